@@ -1,0 +1,6 @@
+using System;
+
+namespace APO_CPL
+{
+    public delegate void pGPIOCallBack(IntPtr pHidObj, uint dw);
+}

@@ -1,0 +1,4 @@
+namespace APO_CPL
+{
+    public delegate int pLoadUIStyle();
+}

@@ -1,0 +1,4 @@
+namespace APO_CPL
+{
+    public delegate int pSetPropertyValue(DEVICEINFO DevInfo, string PropertyName, object Value, object[] ExtraData);
+}
