@@ -11,8 +11,6 @@ using System.Windows.Navigation;
 using System.Xml;
 using System.Threading;
 using System.Windows.Threading;
-using AudioUI;
-using ApoCPLPackage;
 using System.Reflection;
 
 namespace APO_CPL
@@ -107,13 +105,13 @@ namespace APO_CPL
             {
                 DEVICESTATE state = ptrDevInfo.DeviceState;
                 ptrDevInfo.DeviceState = DEVICESTATE.DEVICE_STATE_ACTIVE;
-                GlobalClass.GetPropertyValue(ptrDevInfo, "GetAudioCodecName", null, out computerVar, typeof(String), "0.0.0.0", false);
+                GlobalClass.GetPropertyValue(ptrDevInfo, "GetAudioCodecName", null, ref computerVar, typeof(String), "0.0.0.0", false);
                 m_AudioCodec.Text = (String)computerVar;
-                GlobalClass.GetPropertyValue(ptrDevInfo, "GetDriverVer", null, out computerVar, typeof(String), "0.0.0.0", false);
+                GlobalClass.GetPropertyValue(ptrDevInfo, "GetDriverVer", null, ref computerVar, typeof(String), "0.0.0.0", false);
                 m_DriverVer.Text = (String)computerVar;
-                GlobalClass.GetPropertyValue(ptrDevInfo, "GetFirmwareVer", null, out computerVar, typeof(String), "0.0.0.0", false);
+                GlobalClass.GetPropertyValue(ptrDevInfo, "GetFirmwareVer", null, ref computerVar, typeof(String), "0.0.0.0", false);
                 m_FirmwareVer.Text = (String)computerVar;
-                GlobalClass.GetPropertyValue(ptrDevInfo, "GetDirectXVer", null, out computerVar, typeof(String), "0.0.0.0", false);
+                GlobalClass.GetPropertyValue(ptrDevInfo, "GetDirectXVer", null, ref computerVar, typeof(String), "0.0.0.0", false);
                 m_DirectXVer.Text = (String)computerVar;
                 ptrDevInfo.DeviceState = state;
 
@@ -139,6 +137,12 @@ namespace APO_CPL
         /// </summary>
         /// <returns>empty</returns>
         public override string GenerateXMLUIFunctionString() { return ""; }
+
+        /// <summary>
+        /// the information dialog keeps no property in profiles
+        /// </summary>
+        /// <returns>0</returns>
+        public override int SetPropertyValue(string propertyValue) { return 0; }
 
         /// <summary>
         /// 卸載介面上的用戶操作event回傳函數

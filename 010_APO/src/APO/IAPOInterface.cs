@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Xml;
 using System.Windows.Markup;
-using AudioUI;
-using ApoCPLPackage;
 
 namespace APO_CPL
 {
@@ -18,6 +16,7 @@ namespace APO_CPL
         public EDataFlow m_DataFlow;
         public FormFactor m_JackType;
         public Button m_TitleBtn;                                                  // Device Title(obtain from skin packet)
+        public bool m_IsSupported;                                                 // IsSupported(DevInfo) of its endpoint, set by FreshAPOSupportFeature
 
         public override void EffectSync(int ComponentType, int EventId) { }
 
@@ -148,7 +147,7 @@ namespace APO_CPL
                     }
                     else
                     {
-                        hr = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, strPropertyName, null, out objCurrentValue, convertType);
+                        hr = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, strPropertyName, null, ref objCurrentValue, convertType);
 
                         // 當讀取失敗或驅動回傳之數值與UI不同時, 設定驅動
                         if (hr != 0 || !(Convert.ChangeType(strUIValue, convertType, GlobalClass.NumberFormatBy_enUS.NumberFormat)).Equals(Convert.ChangeType(objCurrentValue, convertType, GlobalClass.NumberFormatBy_enUS.NumberFormat)))
@@ -286,7 +285,7 @@ namespace APO_CPL
                         objArgsValue = null;
                     }
 
-                    hr = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, m_PropertySet[i].Name, objArgsValue, out objValue, m_PropertySet[i].ValueType, Convert.ChangeType(m_PropertySet[i].DefaultValue, m_PropertySet[i].ValueType, GlobalClass.NumberFormatBy_enUS.NumberFormat), false);
+                    hr = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, m_PropertySet[i].Name, objArgsValue, ref objValue, m_PropertySet[i].ValueType, Convert.ChangeType(m_PropertySet[i].DefaultValue, m_PropertySet[i].ValueType, GlobalClass.NumberFormatBy_enUS.NumberFormat), false);
                 }
 
                 // 驅動回傳成功才加入xml

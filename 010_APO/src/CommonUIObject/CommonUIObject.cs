@@ -14,7 +14,6 @@ using System.Windows.Input;
 using System.IO;
 using System.Globalization;
 using Microsoft.Win32;
-using ConfLibrary;
 
 namespace APO_CPL
 {
@@ -35,7 +34,7 @@ namespace APO_CPL
             public String Args;
             public Type ArgType;
 
-            public ProfilePropertySet(String name, String uiname, Type valuetype, Object defaultvalue, String args, Type argtype)
+            public ProfilePropertySet(String name, String uiname, Type valuetype, Object defaultvalue = null, String args = "", Type argtype = null)
             {
                 this.Name = name;
                 this.UIName = uiname;

@@ -5,8 +5,6 @@ using System.Windows.Input;
 
 using System.Windows.Threading;
 
-using ConfLibrary;
-using CommonTools;
 
 namespace APO_CPL
 {

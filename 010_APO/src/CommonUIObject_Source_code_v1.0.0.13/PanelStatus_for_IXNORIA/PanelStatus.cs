@@ -140,7 +140,7 @@ namespace APO_CPL
                 m_DefaultRenderDevice.Text = DevInfo.JackType.ToString() + " Out";
                 m_DefaultRenderDevice.MinWidth = 1;
 
-                if (DevInfo.JackType == FormFactor.Digital0 && (m_EffectStatus_DL.MinWidth == 1 || m_EffectStatus_Interactive.MinWidth == 1))
+                if (DevInfo.JackType == FormFactor.SPDIF && (m_EffectStatus_DL.MinWidth == 1 || m_EffectStatus_Interactive.MinWidth == 1))
                 {
                     m_RenderSampleRate.Text = "48";
                 }

@@ -95,6 +95,15 @@ namespace APO_CPL
             }
         }
 
+        public void FreshAPOSupportFeature()
+        {
+            for (int i = 0; i < this.m_APOEffects.Count; i++)
+            {
+                IAPOInterface iapointerface = (IAPOInterface)this.m_APOEffects[i];
+                iapointerface.m_IsSupported = iapointerface.IsSupported(this.DevInfo);
+            }
+        }
+
         public int GetAPOList()
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(Directory.GetCurrentDirectory() + "\\EffectPlugins");

@@ -5,7 +5,6 @@ using System.Xml;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.Collections.Specialized;
-using System.Windows;
 using System.Windows.Forms;
 
 
@@ -26,6 +25,10 @@ namespace APO_CPL
         public abstract int CloseTestSound();
         public abstract int ShowAsioPanel();
         public abstract int RegisterCallbackFunction(pRegCallbackRoutine RegCallbackRoutine, IntPtr hWnd);
+        public abstract int StartDevice(pGPIOCallBack GPIOCallBack, string VendorId, string ProductId);
+        public abstract int GetCallBack(ref IntPtr SetLEDCallBack);
+        public abstract int GetButtonDescription(IntPtr SetLEDCallBack, uint DeviceId);
+        public abstract int CloseGPIO();
         public IConfigLibrary()
         {
             BuildPropertyList();
@@ -324,6 +327,14 @@ namespace APO_CPL
         public static extern IntPtr OpenProcess(UInt32 dwDesiredAccess, Int32 bInheritHandle, UInt32 dwProcessId);
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern Int32 TerminateProcess(IntPtr hProcess, UInt32 uExitCode);
+        [DllImport("User32.dll", SetLastError = true)]
+        public static extern Boolean EnumWindows(EnumWindowsProc lpEnumFunc, Int32 lParam);
+        [DllImport("User32.dll", SetLastError = true)]
+        public static extern IntPtr GetParent(IntPtr hWnd);
+        [DllImport("User32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
+        public static extern Int32 GetWindowText(IntPtr hWnd, System.Text.StringBuilder lpString, Int32 nMaxCount);
+        [DllImport("User32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
+        public static extern Int32 GetClassName(IntPtr hWnd, System.Text.StringBuilder lpClassName, Int32 nMaxCount);
 
         public const UInt32 EVTATIX_DEVICE_DEFAULT = (0x0801);
         public const UInt32 EVTATIX_DEVICE_8788 = (0x1029);
@@ -367,6 +378,16 @@ namespace APO_CPL
         public delegate int osShowAsioPanel();
         [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
         public delegate int osStopTestSound();
+        [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+        public delegate int osStartDevice(pGPIOCallBack GPIOCallBack, string VendorId, string ProductId);
+        [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+        public delegate int osGetCallBack(ref IntPtr SetLEDCallBack);
+        [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+        public delegate int osGetButtonDescription(IntPtr SetLEDCallBack, uint DeviceId, ref IntPtr ButtonList, ref int ButtonCount);
+        [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+        public delegate int osCloseGPIO();
+        [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+        public delegate int osDirectShowNotifyProc();
 
 
         public osGetDeviceById m_osGetDeviceById;
@@ -380,6 +401,11 @@ namespace APO_CPL
         public osStopTestSound m_osStopTestSound;
         public osCloseTestSound m_osCloseTestSound;
         public osShowAsioPanel m_osShowAsioPanel;
+        public osStartDevice m_osStartDevice;
+        public osGetCallBack m_osGetCallBack;
+        public osGetButtonDescription m_osGetButtonDescription;
+        public osCloseGPIO m_osCloseGPIO;
+        public osDirectShowNotifyProc m_osDirectShowNotifyProc;
         
 
         public IntPtr m_EVTATIXInterface = IntPtr.Zero;
@@ -521,6 +547,26 @@ namespace APO_CPL
                 if (dllIntPtr == IntPtr.Zero)
                     return 15;
                 m_osCloseTestSound = (osCloseTestSound)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osCloseTestSound));
+                dllIntPtr = GetProcAddress(hSubLibrary, "StartDevice");
+                if (dllIntPtr == IntPtr.Zero)
+                    return 16;
+                m_osStartDevice = (osStartDevice)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osStartDevice));
+                dllIntPtr = GetProcAddress(hSubLibrary, "GetCallBack");
+                if (dllIntPtr == IntPtr.Zero)
+                    return 17;
+                m_osGetCallBack = (osGetCallBack)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osGetCallBack));
+                dllIntPtr = GetProcAddress(hSubLibrary, "GetButtonDescription");
+                if (dllIntPtr == IntPtr.Zero)
+                    return 18;
+                m_osGetButtonDescription = (osGetButtonDescription)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osGetButtonDescription));
+                dllIntPtr = GetProcAddress(hSubLibrary, "CloseGPIO");
+                if (dllIntPtr == IntPtr.Zero)
+                    return 19;
+                m_osCloseGPIO = (osCloseGPIO)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osCloseGPIO));
+                dllIntPtr = GetProcAddress(hSubLibrary, "DirectShowNotifyProc");
+                if (dllIntPtr == IntPtr.Zero)
+                    return 20;
+                m_osDirectShowNotifyProc = (osDirectShowNotifyProc)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osDirectShowNotifyProc));
                 return 0;
             }
         }
@@ -754,6 +800,35 @@ namespace APO_CPL
         public override int ShowAsioPanel()
         {
             return m_osShowAsioPanel();
+        }
+        public override int StartDevice(pGPIOCallBack GPIOCallBack, string VendorId, string ProductId)
+        {
+            return m_osStartDevice(GPIOCallBack, VendorId, ProductId);
+        }
+        public override int GetCallBack(ref IntPtr SetLEDCallBack)
+        {
+            return m_osGetCallBack(ref SetLEDCallBack);
+        }
+        /**
+           GetButtonDescription
+           Fill GlobalClass.pGPIOButtonIntPtr with one POBVETRA_HIDINFOR pointer per GPIO button;
+           the records stay owned by the driver library.
+         */
+        public override int GetButtonDescription(IntPtr SetLEDCallBack, uint DeviceId)
+        {
+            IntPtr ButtonList = IntPtr.Zero;
+            int ButtonCount = 0;
+            int result = m_osGetButtonDescription(SetLEDCallBack, DeviceId, ref ButtonList, ref ButtonCount);
+            GlobalClass.pGPIOButtonIntPtr = new IntPtr[ButtonCount];
+            if (ButtonCount != 0)
+            {
+                Marshal.Copy(ButtonList, GlobalClass.pGPIOButtonIntPtr, 0, ButtonCount);
+            }
+            return result;
+        }
+        public override int CloseGPIO()
+        {
+            return m_osCloseGPIO();
         }
     }
 

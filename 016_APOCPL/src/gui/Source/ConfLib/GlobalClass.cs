@@ -58,6 +58,7 @@ namespace APO_CPL
         public static DEVICEINFO CurrentHeadPhoneDevInfo;
         public static DEVICEINFO CurrentMicInDevInfo;
         public static DEVICEINFO CurrentLinInDevInfo;
+        public static DEVICEINFO CurrentSpdifInDevInfo;
         public static int DefaultRenderDevIndex, DefaultCaptureDevIndex;
 
         //for update detail jack port description
@@ -89,22 +90,58 @@ namespace APO_CPL
         public static pLoadProfileValue LoadProfileValue;
         public static pUIUpdate UIUpdate;
         public static pShowDefaultFrameContent ShowDefaultFrameContent;
+        public static pUpdateEndpointInterface UpdateEndpointInterface;
+        public static pModifyProfileImagePath ModifyProfileImagePath;
+        public static pLoadUIStyle LoadUIStyle;
+        public static pLoadDevice LoadDevice;
+        public static pLoadMainPanel LoadMainPanel;
+        public static pRemoveAllUIComponentFromVistualTree RemoveAllUIComponentFromVistualTree;
+        public static pLoadMainMenu LoadMainMenu;
+        public static pLoadPopMenu LoadPopMenu;
+        public static pLoadPageContent LoadPageContent;
+        public static pLoadEndpointButton LoadEndpointButton;
+        public static pChangeSelectDevice ChangeSelectDevice;
+        public static pGPIORegister GPIORegister;
+        public static pGPIOClose GPIOClose;
+
+        /* UI reload operations */
+        public static System.Windows.Threading.DispatcherOperation ReloadUIOperation;
+        public static System.Windows.Threading.DispatcherOperation ReloadSkinOperation;
+        public static string PreviousSkinName;                    // skin named in AppSetting that does not exist
+
+        /* GPIO (HID buttons and LEDs) */
+        public static bool GPIOIsRegistered;
+        public static bool GPIORegisterEnter;
+        public static bool GPIOCanDoUpdateLED;
+        public static bool GPIOHIDGUIDIsOn;
+        public static bool GPIOClick;
+        public static int GPIOLoadStartDevice;
+        public static int GPIOLoadGetCallBack;
+        public static int GPIOLoadGetButtonDescription;
+        public static IntPtr pGPIOIntPtr;                         // SetLED function of the driver library
+        public static IntPtr[] pGPIOButtonIntPtr;                 // one POBVETRA_HIDINFOR per button
 
         /* UI objects */
-        public static object DialogWelcomeMsg;
-        public static object DialogAppSetting;
-        public static object DialogWindow;
+        public static ISkinUIElement DialogWelcomeMsg;
+        public static ISkinUIElement DialogAppSetting;
+        public static ISkinUIElement DialogWindow;
+        public static ISkinUIElement DialogENCPromptMsg;
         public static object StatusPanel;
         public static object PeakMeterPanel;
         public static object ProfilePanel;
         public static object DialogMessageBox;
-        public static object MainWindow;
+        public static ISkinUIElement MainWindow;
         public static object CurrentSelectedPage;
 
         /* Other Functions */
         public static void ForceGC()
         {
             GC.Collect(GC.MaxGeneration, GCCollectionMode.Forced);
+        }
+
+        public enum ProgramReturnCode
+        {
+            ERROR_SUCCESS = 0
         }
 
         static public ConfLibProperty PropertyValue = new ConfLibProperty();
@@ -141,7 +178,7 @@ namespace APO_CPL
             return err;
         }
 
-        static public int GetPropertyValue(DEVICEINFO DevInfo, string PropertyName, object[] ExtraData, ref object Value, Type type, object DefaultValue, bool InitValue)
+        static public int GetPropertyValue(DEVICEINFO DevInfo, string PropertyName, object[] ExtraData, ref object Value, Type type, object DefaultValue, bool InitValue = false)
         {
             int err = 0;
 
@@ -183,7 +220,7 @@ namespace APO_CPL
             return err;
         }
 
-        static public int SetPropertyValue(DEVICEINFO DevInfo, string PropertyName, object Value, object[] ExtraData)
+        static public int SetPropertyValue(DEVICEINFO DevInfo, string PropertyName, object Value, params object[] ExtraData)
         {
             int err = 0;
 
@@ -233,6 +270,7 @@ namespace APO_CPL
     {
         UnknowState = 0x0,
         Active = 0x1,
+        DEVICE_STATE_ACTIVE = Active,
         Nopresent = 0x2,
         Disabled = 0x3,
         Unplugged = 0x4
@@ -241,6 +279,7 @@ namespace APO_CPL
     {
         eRender,
         eCapture,
+        RenderingDevice = eRender, Output = eRender,
         eAll,
         EDataFlow_enum_count
     };
@@ -255,7 +294,8 @@ namespace APO_CPL
     {
         MsgWarning,
         MsgError,
-        MsgConfirmed
+        MsgConfirmed,
+        Warning = MsgWarning, Error = MsgError, Confirm = MsgConfirmed, OK = MsgWarning, Prompt = MsgWarning, Information = MsgWarning
     }
     public enum FormFactor
     {

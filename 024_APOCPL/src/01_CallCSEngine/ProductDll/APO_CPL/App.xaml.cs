@@ -181,17 +181,17 @@ namespace APO_CPL
             //Rednerdevice Order
             m_RenderDeviceOrder = new FormFactor[4];
             m_RenderDeviceOrder[0] = FormFactor.Speakers;
-            m_RenderDeviceOrder[1] = FormFactor.Headphones;
+            m_RenderDeviceOrder[1] = FormFactor.Headphone;
             m_RenderDeviceOrder[2] = FormFactor.SPDIF;
             m_RenderDeviceOrder[3] = FormFactor.HDMI;
 
             //CaptureDevice Order
             m_CaptureDeviceOrder = new FormFactor[5];
-            m_CaptureDeviceOrder[0] = FormFactor.Microphone;
-            m_CaptureDeviceOrder[1] = FormFactor.LineIn;
+            m_CaptureDeviceOrder[0] = FormFactor.Mic;
+            m_CaptureDeviceOrder[1] = FormFactor.Line;
             m_CaptureDeviceOrder[2] = FormFactor.SPDIF;
-            m_CaptureDeviceOrder[3] = FormFactor.Mixer;
-            m_CaptureDeviceOrder[4] = FormFactor.AUX;
+            m_CaptureDeviceOrder[3] = FormFactor.StereoMix;
+            m_CaptureDeviceOrder[4] = FormFactor.Aux;
 
             m_FlagShowWindow = true;
             m_FlagRestoreFactoryDefault = false;
@@ -1260,7 +1260,7 @@ namespace APO_CPL
                 //Pass 2 filter condition , first is deiceid match , second don't know jacktype .
                 // for second condition , we will remove unknown jacktype , and don't need to update
                 // two parameter for this 
-                if (GlobalClass.ValidDeviceList.Contains(tempdev.DeviceId) && GlobalClass.CurrentDeviceId.Equals(tempdev.DeviceId) && !tempdev.JackType.Equals(FormFactor.UnknownFormFactor))
+                if (GlobalClass.ValidDeviceList.Contains(tempdev.DeviceId) && GlobalClass.CurrentDeviceId.Equals(tempdev.DeviceId) && !tempdev.JackType.Equals(FormFactor.UnknowJack))
                 {
                     if (tempdev.JackType == FormFactor.Speakers)
                     {
@@ -1270,15 +1270,15 @@ namespace APO_CPL
                     {
                        GlobalClass.CurrentSpdifOutDevInfo = tempdev;
                     }
-                    if (tempdev.JackType == FormFactor.Headphones)
+                    if (tempdev.JackType == FormFactor.Headphone)
                     {
                        GlobalClass.CurrentHeadPhoneDevInfo = tempdev;
                     }
-                    if (tempdev.JackType == FormFactor.Microphone)
+                    if (tempdev.JackType == FormFactor.Mic)
                     {
                        GlobalClass.CurrentMicInDevInfo = tempdev;
                     }
-                    if (tempdev.JackType == FormFactor.LineIn && tempdev.DataFlow == EDataFlow.eCapture)
+                    if (tempdev.JackType == FormFactor.Line && tempdev.DataFlow == EDataFlow.eCapture)
                     {
                         GlobalClass.CurrentLinInDevInfo = tempdev;
                     }

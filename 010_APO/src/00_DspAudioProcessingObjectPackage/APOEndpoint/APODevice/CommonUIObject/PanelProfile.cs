@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using ConfLibrary;
 using System.IO;
 using System.Xml;
 using System.Collections;
