@@ -206,7 +206,7 @@ namespace APO_CPL
             if (endpoint != null)
             {
                 GlobalClass.SetPropertyValue(endpoint.DevInfo, "DefaultDeviceControl", null, new object[] { 1u });
-                GlobalClass.UIUpdate(GlobalClass.CB_COMPONENTTYPE_MANUAL, GlobalClass.CB_EVENT_DEFAULT_DEVICE);
+                GlobalClass.UIUpdate(0, GlobalClass.CB_EVENT_DEFAULT_DEVICE);      // as the default-device message does
             }
         }
 
