@@ -79,6 +79,25 @@ namespace APO_CPL.Tests
             Assert.False(unsupported.m_IsSupported);
         }
 
+        [Fact]
+        public void PageIsPlacedByTheJackItPresetsAndFollowsItsEndpointsDevInfo()
+        {
+            IEndpointInterface endpoint = new IEndpointInterface(m_Headphone);
+            Page page = new Page();
+            page.DevInfo.DataFlow = EDataFlow.eRender;
+            page.DevInfo.JackType = FormFactor.Headphone;
+
+            Assert.True(page.IsDesignForThisEndpoint(m_Headphone));
+            Assert.False(page.IsDesignForThisEndpoint(new DEVICEINFO { DataFlow = EDataFlow.eRender, JackType = FormFactor.Speakers }));
+
+            endpoint.m_APOEffects.Add(page);
+            DEVICEINFO replaced = m_Headphone;
+            replaced.ExtraInfo = "2";
+            endpoint.DevInfo = replaced;
+
+            Assert.Equal(replaced, page.DevInfo);
+        }
+
         private class Page : IAPOInterface
         {
             public FormFactor SupportedJack;

@@ -17,6 +17,7 @@ namespace APO_CPL
         public FormFactor m_JackType;
         public Button m_TitleBtn;                                                  // Device Title(obtain from skin packet)
         public bool m_IsSupported;                                                 // IsSupported(DevInfo) of its endpoint, set by FreshAPOSupportFeature
+        public DEVICEINFO DevInfo;                                                 // DEVICEINFO of its endpoint, set by IEndpointInterface; a page may preset DataFlow/JackType in its constructor
 
         public override void EffectSync(int ComponentType, int EventId) { }
 
@@ -39,6 +40,12 @@ namespace APO_CPL
         /// <returns>false:不符合 true:符合</returns>
         public bool IsDesignForThisEndpoint(DEVICEINFO DevInfo)
         {
+            if (this.DevInfo.JackType != FormFactor.UnknowJack)
+            {
+                m_DataFlow = this.DevInfo.DataFlow;
+                m_JackType = this.DevInfo.JackType;
+            }
+
             if (DevInfo.JackType == m_JackType && DevInfo.DataFlow == m_DataFlow)
             {
                 return true;

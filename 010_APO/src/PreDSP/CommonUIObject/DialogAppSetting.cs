@@ -129,6 +129,7 @@ namespace APO_CPL
                     if (iapointerface.IsDesignForThisEndpoint(this.DevInfo))
                     {
                         iapointerface.EndpointObject = this;
+                        iapointerface.DevInfo = this.DevInfo;
                         if (iapointerface.IsSupported(this.DevInfo))
                         {
                             iapointerface.MakeUp();
@@ -148,7 +149,26 @@ namespace APO_CPL
             return 0;
         }
 
-        public DEVICEINFO DevInfo;
+        /// <summary>
+        /// DEVICEINFO of this endpoint; a new value is also given to each of its pages
+        /// </summary>
+        public DEVICEINFO DevInfo
+        {
+            get
+            {
+                return this.m_DevInfo;
+            }
+            set
+            {
+                this.m_DevInfo = value;
+                for (int i = 0; i < this.m_APOEffects.Count; i++)
+                {
+                    ((IAPOInterface)this.m_APOEffects[i]).DevInfo = value;
+                }
+            }
+        }
+
+        private DEVICEINFO m_DevInfo;
 
         public ArrayList m_APOEffects;
 
