@@ -3,9 +3,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Collections.Generic;
 
-using CF_API;
-using CF_API.Function_Block_ID;
-
 
 namespace APO_CPL
 {
@@ -22,7 +19,7 @@ namespace APO_CPL
             this.m_UIFileName = "apoHeadPhoneXearSurround.xaml";
 
             DevInfo.DataFlow = EDataFlow.Output;
-            DevInfo.JackType = FormFactor.Headphones;
+            DevInfo.JackType = FormFactor.Headphone;
 
             this.m_PropertySet = new Dictionary<int, ProfilePropertySet>();
             this.m_PropertySet.Add(0,
@@ -32,7 +29,7 @@ namespace APO_CPL
             this.m_PropertySet.Add(2,
             new ProfilePropertySet("CONLAB_HPSPK_ROOMSIZE", "", typeof(UInt32), (UInt32)0, "", null));
 
-            this.EnablePropertyName = new String[1]{"Enable_CONLAB_HPSPK_LFX"};
+            this.EnablePropertyName = new String[1, 2]{{"Enable_CONLAB_HPSPK_LFX", "EffectStatus_XS"}};
             this.m_XearEffectSelector = new RadioButton[2];
             this.m_RoomSizeSelector = new RadioButton[4];
         }
@@ -91,6 +88,7 @@ namespace APO_CPL
             this.m_RoomSizeSelector[0].Click -= new RoutedEventHandler(this.RoomSizeSelector_Click);
             this.m_RoomSizeSelector[0].Click += new RoutedEventHandler(this.RoomSizeSelector_Click);
 
+            base.EventHandlerMapping();
             return 0;
         }
 

@@ -292,6 +292,7 @@ namespace APO_CPL
                 m_cAABalance.IsEnabled = false;
             }
 
+            base.EventHandlerMapping();
             return 0;
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SndTweak;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -8,8 +7,6 @@ using System.Text.RegularExpressions;
 
 namespace APO_CPL
 {
-    using GUIForm;
-
     /// <summary>
     /// 喇叭音量設定頁面
     /// </summary>
@@ -42,7 +39,7 @@ namespace APO_CPL
             Name = "SpeakerVolume";
             m_UIFileName = "apoSpeakerVol.xaml";
             this.DevInfo.DataFlow = EDataFlow.eRender;
-            this.DevInfo.JackType = FormFactor.NA;
+            this.DevInfo.JackType = FormFactor.Speakers;
             m_VolControls = new Slider[8];
             m_dBTextBoxes = new TextBox[8];
             m_LockControls = new CheckBox[4];
@@ -411,6 +408,7 @@ namespace APO_CPL
             m_MinVol = (float)value;
             GlobalClass.GetPropertyValue(DevInfo, "GetVolStep", null, ref value, typeof(float), (float)0, false);
             m_VolStep = (float)value;
+            base.EventHandlerMapping();
             return 0;
         }
     }

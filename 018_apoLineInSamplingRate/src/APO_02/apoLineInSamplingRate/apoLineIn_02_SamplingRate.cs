@@ -30,7 +30,7 @@ namespace APO_CPL
 
 
             DevInfo.DataFlow = EDataFlow.eCapture;
-            DevInfo.JackType = FormFactor.Microphone;
+            DevInfo.JackType = FormFactor.Mic;
 
             // Initial Dictionary
             m_FrequencyUIControlName = new Dictionary<int, string>();
@@ -162,6 +162,7 @@ namespace APO_CPL
                 m_BtnFrequency[i].Click -= new RoutedEventHandler(Frequency_Click);
                 m_BtnFrequency[i].Click += new RoutedEventHandler(Frequency_Click);
             }
+            base.EventHandlerMapping();
             return 0;
         }
     }

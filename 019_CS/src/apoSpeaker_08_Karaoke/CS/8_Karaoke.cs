@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ConfLibrary;
 
 namespace APO_CPL
 {
@@ -21,7 +20,7 @@ namespace APO_CPL
             this.m_UIFileName = "apoSpeakerKaraoke.xaml";
 
             DevInfo.DataFlow = EDataFlow.eRender;
-            DevInfo.JackType = FormFactor.eSpeakers;
+            DevInfo.JackType = FormFactor.Speakers;
 
             m_PropertySet = new System.Collections.Generic.Dictionary<int, ProfilePropertySet>();
             m_PropertySet.Add(0, new ProfilePropertySet("Enable_KEYSHIFT_GFX", "", typeof(uint), (uint)0, "", null));
@@ -29,10 +28,10 @@ namespace APO_CPL
             m_PropertySet.Add(2, new ProfilePropertySet("KEYSHIFT_LEVEL", "", typeof(uint), (uint)0, "", null));
             m_PropertySet.Add(3, new ProfilePropertySet("VOCALCANCEL_LEVEL", "", typeof(uint), (uint)50, "", null));
 
-            this.EnablePropertyName = new string[2]
+            this.EnablePropertyName = new string[2, 2]
             {
-				"Enable_KEYSHIFT_GFX",
-                "Enable_VOCALCANCEL_GFX"
+				{ "Enable_KEYSHIFT_GFX", "EffectStatus_KS" },
+                { "Enable_VOCALCANCEL_GFX", "EffectStatus_VC" }
             };
         }
 
@@ -95,6 +94,7 @@ namespace APO_CPL
             m_VocalCanellation.ValueChanged -= new System.Windows.RoutedPropertyChangedEventHandler<double>(VocalCanellation_ValueChanged);
             m_VocalCanellation.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(VocalCanellation_ValueChanged);
 
+            base.EventHandlerMapping();
             return 0;
         }
 

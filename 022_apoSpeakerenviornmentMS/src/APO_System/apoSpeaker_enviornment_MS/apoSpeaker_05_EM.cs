@@ -18,7 +18,7 @@ namespace APO_CPL
             this.Name = "SpeakerEnviornment";
             this.m_UIFileName = "apoSpeakerEM.xaml";
             this.DevInfo.DataFlow = EDataFlow.eRender;
-            this.DevInfo.JackType = FormFactor.eSpeaker;
+            this.DevInfo.JackType = FormFactor.Speakers;
             m_RoomSizeButton = new RadioButton[3];
             m_EMButton = new RadioButton[4];
 
@@ -27,7 +27,7 @@ namespace APO_CPL
             this.m_PropertySet.Add(1, new ISkinUIElement.ProfilePropertySet("RFX_ENVIRONMENT", "", typeof(UInt32), 0U, "", null));
             this.m_PropertySet.Add(2, new ISkinUIElement.ProfilePropertySet("RFX_ROOMSIZE", "", typeof(UInt32), 0U, "", null));
 
-            this.EnablePropertyName = new String[]{"Enable_RFX_GFX"};            
+            this.EnablePropertyName = new String[,]{{"Enable_RFX_GFX", "EffectStatus_EM"}};            
         }
 
         public override void GetUIValue(System.Object arg1, System.Object arg2)
@@ -133,7 +133,8 @@ namespace APO_CPL
             this.m_BtnEnableEM.Click -= new RoutedEventHandler(BtnEnableEM_Click);
             this.m_BtnEnableEM.Click += new RoutedEventHandler(BtnEnableEM_Click);
             
-            return S_OK;
+            base.EventHandlerMapping();
+            return (int)Error.S_OK;
         }
     }
 }

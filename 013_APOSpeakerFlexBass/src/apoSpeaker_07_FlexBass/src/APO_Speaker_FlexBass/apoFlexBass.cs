@@ -28,7 +28,7 @@ namespace APO_CPL
             Name = "SpeakerFlexBass";
             m_UIFileName = "apoSpeakerFlexBass.xaml";
             DevInfo.DataFlow = EDataFlow.eRender;
-            DevInfo.JackType = FormFactor.Speaker;
+            DevInfo.JackType = FormFactor.Speakers;
 
             m_PropertySet = new Dictionary<int, ProfilePropertySet>
             {
@@ -38,7 +38,7 @@ namespace APO_CPL
                 {3, new ProfilePropertySet("BM_LargeSpeaker", "", typeof(uint), 0u, "", null)},
             };
 
-            EnablePropertyName = new string[1] { "Enable_BM_GFX" };
+            EnablePropertyName = new string[1, 2] { { "Enable_BM_GFX", "EffectStatus_FL" } };
 		}
 
 
@@ -145,6 +145,7 @@ namespace APO_CPL
             m_BassLevel.ValueChanged += new RoutedPropertyChangedEventHandler<double>(BassLevel_ValueChanged);
 
           
+            base.EventHandlerMapping();
             return 0;
 		}
 

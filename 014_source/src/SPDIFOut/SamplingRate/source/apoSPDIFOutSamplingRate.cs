@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
 using APO_CPL;
-using ConfLibrary;
 
 namespace APO_CPL
 {
@@ -32,7 +31,7 @@ namespace APO_CPL
             ((ISkinUIElement)this).m_UIFileName = "apoSPDIFOutSamplingRate.xaml";
 
             DevInfo.DataFlow = EDataFlow.eRender;
-            DevInfo.JackType = FormFactor.Coaxial;
+            DevInfo.JackType = FormFactor.SPDIF;
 
             this.m_FrequencyUIControlName = new Dictionary<int, string>();
             this.m_FrequencyUIControlName.Add(0, "Hz44100");
@@ -67,9 +66,11 @@ namespace APO_CPL
             ((ISkinUIElement)this).m_PropertySet.Add(2, new ISkinUIElement.ProfilePropertySet("DTSInteractiveControl", "", typeof(UInt32), 0u, "", null));
             ((ISkinUIElement)this).m_PropertySet.Add(3, new ISkinUIElement.ProfilePropertySet("DolbyDigitalLiveControl", "", typeof(UInt32), 0u, "", null));
 
-            EnablePropertyName = new string[2];
-            EnablePropertyName[0] = "DTSInteractiveControl";
-            EnablePropertyName[1] = "DolbyDigitalLiveControl";
+            EnablePropertyName = new string[2, 2];
+            EnablePropertyName[0, 0] = "DTSInteractiveControl";
+            EnablePropertyName[0, 1] = "EffectStatus_Interactive";
+            EnablePropertyName[1, 0] = "DolbyDigitalLiveControl";
+            EnablePropertyName[1, 1] = "EffectStatus_DL";
         }
 
         public override void GetUIValue(object arg1, object arg2)
@@ -299,6 +300,7 @@ namespace APO_CPL
             m_BtnDTS.Click -= BtnDTS_Click;
             m_BtnDTS.Click += BtnDTS_Click;
 
+            base.EventHandlerMapping();
             return 0;
         }
 

@@ -76,7 +76,7 @@ namespace APO_CPL
             m_PropertySet.Add(10, new ProfilePropertySet("EQ_Slider10", "", typeof(int), 0));
 
             // 設定啟動致能參數名稱
-            EnablePropertyName = new string[] { "Enable_EQ_GFX" };
+            EnablePropertyName = new string[,] { { "Enable_EQ_GFX", "EffectStatus_EQ" } };
         }
 
         public override void GetUIValue(object arg1, object arg2)
@@ -435,6 +435,7 @@ namespace APO_CPL
             LoadEQProfileList();
             m_EQProfileList.SelectionChanged += EQProfileList_SelectionChanged;
 
+            base.EventHandlerMapping();
             return 0;
         }
         public void EQProfileName_GotFocus(object sender, RoutedEventArgs e)

@@ -56,7 +56,7 @@ namespace APO_CPL
             this.Name = "SpeakerSetting";
             m_UIFileName = "apoSpeakerSetting.xaml";
             DevInfo.DataFlow = EDataFlow.eRender;
-            DevInfo.JackType = FormFactor.Speaker;
+            DevInfo.JackType = FormFactor.Speakers;
             m_PlayTestSoundOrder = new ArrayList();
 
             //This UI element includes properties existing in APOInterface
@@ -70,12 +70,14 @@ namespace APO_CPL
             m_IsPlaying = false;
             m_IsStoping = false;
             m_IsStartPlaying = false;
-            this.EnablePropertyName = new string[5];
-            this.EnablePropertyName[0] = "Enable_SwapSrBk_LFX";
-            this.EnablePropertyName[1] = "Enable_SwapLfeCn_LFX";
-            this.EnablePropertyName[2] = "Enable_Channel_COPY_LFX";
-            this.EnablePropertyName[3] = "Enable_SMART_VOLUME_GFX";
-            this.EnablePropertyName[4] = "EXControl";
+            this.EnablePropertyName = new string[5, 2]
+            {
+                { "Enable_SwapSrBk_LFX", "" },
+                { "Enable_SwapLfeCn_LFX", "" },
+                { "Enable_Channel_COPY_LFX", "" },
+                { "Enable_SMART_VOLUME_GFX", "" },
+                { "EXControl", "" }
+            };
         }
 
         public override void GetUIValue(object arg1, object arg2)
@@ -450,6 +452,7 @@ namespace APO_CPL
             m_ImgWoofer.Click += new RoutedEventHandler(SingleChannelTest_Click);
             m_LHP.Click += new RoutedEventHandler(SingleChannelTest_Click);
             m_RHP.Click += new RoutedEventHandler(SingleChannelTest_Click);
+            base.EventHandlerMapping();
             return 0;
         }
     }

@@ -128,8 +128,9 @@ namespace APO_CPL
             m_PropertySet.Add(19, new ProfilePropertySet("", "Clockwise", typeof(Boolean)));
             m_PropertySet.Add(20, new ProfilePropertySet("", "Manual", typeof(Boolean)));
 
-            EnablePropertyName = new string[1];
-            EnablePropertyName[0] = "Enable_SS_LFX";
+            EnablePropertyName = new string[1, 2];
+            EnablePropertyName[0, 0] = "Enable_SS_LFX";
+            EnablePropertyName[0, 1] = "EffectStatus_VSS";
 
             DevInfo.DataFlow = EDataFlow.eRender;
             DevInfo.JackType = FormFactor.Speakers;
@@ -1068,6 +1069,7 @@ namespace APO_CPL
 
             m_TimerClock.Interval = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(m_UI.Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat));
 
+            base.EventHandlerMapping();
             return 0;
         }
 

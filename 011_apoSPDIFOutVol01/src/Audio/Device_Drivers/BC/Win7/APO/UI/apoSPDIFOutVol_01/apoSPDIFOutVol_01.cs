@@ -183,6 +183,7 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(DevInfo, "GetVolStep", null, ref pv, typeof(float), 0f, false);
             m_VolStep = (float)pv;
 
+            base.EventHandlerMapping();
             return 0;
         }
     }
