@@ -20,11 +20,11 @@ namespace APO_CPL
             Name = "MicInBoost";
             m_UIFileName = "apoMicInBoost.xaml";
             m_DataFlow = EDataFlow.eCapture;
-            m_JackType = FormFactor.eHandset;
+            m_JackType = FormFactor.Mic;
             m_PropertySet = new Dictionary<int, ProfilePropertySet>();
             //Init constructor.
             m_PropertySet.Add((int)PropertyUsage.GET_DEFAULT_UI_VALUE, new ProfilePropertySet(
-                "BoostControl", null, typeof(uint),
+                "BoostControl", "", typeof(uint),
                 (uint)0));
         }
 

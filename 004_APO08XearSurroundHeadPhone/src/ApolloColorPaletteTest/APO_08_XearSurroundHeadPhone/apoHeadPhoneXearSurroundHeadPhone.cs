@@ -8,7 +8,6 @@ namespace APO_CPL
     using System.Resources;
     using System.Collections.Generic;
     using System.Threading;
-    using ConfLibrary;
     using System.Windows.Threading;
 
     public class apoHeadPhoneXearSurroundHeadPhone : IAPOInterface
@@ -42,7 +41,7 @@ namespace APO_CPL
             Name = "HeadPhoneXearSurroundHeadPhone";
             m_UIFileName = "apoHeadPhoneXearSurroundHeadPhone.xaml";
             m_DataFlow = EDataFlow.RenderingDevice;
-            m_JackType = FormFactor.Headphones;
+            m_JackType = FormFactor.Headphone;
 
             //Step 1. settup Properties Add m_PropertySet
             m_PropertySet = new Dictionary<int, ProfilePropertySet>();
@@ -84,12 +83,12 @@ namespace APO_CPL
         {
             object oValue = 0;
 
-            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, m_PropertySet[0].Name, null, out oValue);
+            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, m_PropertySet[0].Name, null, ref oValue, typeof(UInt32), (UInt32)0);
             m_BtnEnableXearSurroundHeadPhone.IsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
 
             int result = 0;
 
-            result = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DevChannelNumControl", null, out oValue, 2);           
+            result = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DevChannelNumControl", null, ref oValue, typeof(UInt16), (UInt16)2);           
                                  
             m_BtnEnableXearSurroundHeadPhone.IsEnabled = false;
             m_UI.Resources["ConditionEnable"] = false;
@@ -109,12 +108,12 @@ namespace APO_CPL
             }
           
             
-            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, m_PropertySet[2].Name, null, out oValue);
+            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, m_PropertySet[2].Name, null, ref oValue, typeof(UInt32), (UInt32)1);
             m_RoomSizeSelector[Convert.ToInt32(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat)].IsChecked = true;
             pre_oValue = Convert.ToInt32(oValue);
 
 
-            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, m_PropertySet[5].Name, null, out oValue);
+            GlobalClass.GetPropertyValue(EndpointObject.DevInfo, m_PropertySet[5].Name, null, ref oValue, typeof(UInt32), (UInt32)0);
             m_ChannelCopy.IsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat); 
 
 

@@ -388,6 +388,10 @@ namespace APO_CPL
         public delegate int osCloseGPIO();
         [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
         public delegate int osDirectShowNotifyProc();
+        [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+        public delegate int osRunListen2Device(ACLDEVICEINFO DevInfo);
+        [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+        public delegate int osStopListen2Device(ACLDEVICEINFO DevInfo);
 
 
         public osGetDeviceById m_osGetDeviceById;
@@ -406,6 +410,8 @@ namespace APO_CPL
         public osGetButtonDescription m_osGetButtonDescription;
         public osCloseGPIO m_osCloseGPIO;
         public osDirectShowNotifyProc m_osDirectShowNotifyProc;
+        public osRunListen2Device m_osRunListen2Device;
+        public osStopListen2Device m_osStopListen2Device;
         
 
         public IntPtr m_EVTATIXInterface = IntPtr.Zero;
@@ -567,6 +573,14 @@ namespace APO_CPL
                 if (dllIntPtr == IntPtr.Zero)
                     return 20;
                 m_osDirectShowNotifyProc = (osDirectShowNotifyProc)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osDirectShowNotifyProc));
+                dllIntPtr = GetProcAddress(hSubLibrary, "RunListen2Device");
+                if (dllIntPtr == IntPtr.Zero)
+                    return 21;
+                m_osRunListen2Device = (osRunListen2Device)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osRunListen2Device));
+                dllIntPtr = GetProcAddress(hSubLibrary, "StopListen2Device");
+                if (dllIntPtr == IntPtr.Zero)
+                    return 22;
+                m_osStopListen2Device = (osStopListen2Device)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osStopListen2Device));
                 return 0;
             }
         }

@@ -23,7 +23,7 @@ namespace APO_CPL
             Name         = "HeadPhoneVolume";
             m_UIFileName = "apoHeadPhoneVol.xaml";
             m_DataFlow   = EDataFlow.eRender;
-            m_JackType   = FormFactor.Headphones;
+            m_JackType   = FormFactor.Headphone;
 
             m_VolControls = new Slider[2];
             m_dBTextBoxes = new TextBox[2];

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using ConfLibrary;
 namespace APO_CPL
 {
     public class apoHeadPhoneSamplingRate : IAPOInterface
@@ -68,7 +67,7 @@ namespace APO_CPL
             Name = "HeadPhoneSamplingRate";
             m_UIFileName = "apoHeadPhoneSamplingRate.xaml";
             m_DataFlow = EDataFlow.eRender;
-            m_JackType = FormFactor.Headphones;
+            m_JackType = FormFactor.Headphone;
         }
         public override void GetUIValue(Object arg1, Object arg2)
         {

@@ -36,7 +36,7 @@ namespace APO_CPL
             //设备的数据流向
             m_DataFlow = EDataFlow.eCapture;
             //插孔类型
-            m_JackType = FormFactor.eMicrophone;
+            m_JackType = FormFactor.Mic;
 
             //定义注册表属性
             m_PropertySet = new Dictionary<int, ProfilePropertySet>();

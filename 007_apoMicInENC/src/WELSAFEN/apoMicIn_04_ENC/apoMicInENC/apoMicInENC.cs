@@ -13,7 +13,7 @@ namespace APO_CPL
             Name = "MicInENC";
             m_UIFileName = "apoMicInENC.xaml";
             m_DataFlow = EDataFlow.eCapture;
-            m_JackType = FormFactor.eMicrophone;
+            m_JackType = FormFactor.Mic;
             m_PropertySet = new Dictionary<int, ProfilePropertySet>();
             m_PropertySet.Add(0, new ProfilePropertySet("Enable_ENC_LFX", "", typeof(UInt32), (System.UInt32)0, "", null));
             EnablePropertyName = new string[,] { { "Enable_ENC_LFX", "EffectStatus_ENC" } };

@@ -15,7 +15,7 @@ namespace APO_CPL
             Name = "MicInAEC";
             m_UIFileName = "apoMicInAEC.xaml";
             m_DataFlow = EDataFlow.eCapture;
-            m_JackType = FormFactor.eHandset;
+            m_JackType = FormFactor.Mic;
             m_PropertySet = new Dictionary<int, ProfilePropertySet>();
             m_PropertySet.Add(0, new ProfilePropertySet(
                 "Enable_AEC_LFX",

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using CommonUIObject;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
 
@@ -37,7 +36,7 @@ namespace APO_CPL
             Name = "MicInVolume";
             m_UIFileName = "apoMicInVol.xaml";
             m_DataFlow = EDataFlow.eCapture;
-            m_JackType = FormFactor.Microphone;
+            m_JackType = FormFactor.Mic;
 
             this.m_PropertySet = new System.Collections.Generic.Dictionary<int, ISkinUIElement.ProfilePropertySet>();
             this.m_PropertySet.Add(0, new ProfilePropertySet("MuteControl", "", typeof(int), 0, "", null));
@@ -58,7 +57,7 @@ namespace APO_CPL
             int Status = 0;
             bool bADCSelector = false;
             bool bDefaultDevice = false;
-            CommomApo.ConfLibary ConfObj = (CommomApo.ConfLibary)GlobalClass.ConfLib;
+            ConfLibary ConfObj = (ConfLibary)GlobalClass.ConfLib;
             if (m_ListenToDevice.IsChecked == true)
             {
                 if (0x100 == EventId)
@@ -67,7 +66,7 @@ namespace APO_CPL
                     {
                         return;
                     }
-                    ConfObj.m_osStopListen2Device(new CommomApo.ACLDEVICEINFO(EndpointObject.DevInfo));
+                    ConfObj.m_osStopListen2Device(new ACLDEVICEINFO(EndpointObject.DevInfo));
                 }
                 if (0x40 == EventId)
                 {
@@ -85,7 +84,7 @@ namespace APO_CPL
                         }
                     }
                     GetDefaultRenderDeviceIndex();
-                    ConfObj.m_osStopListen2Device(new CommomApo.ACLDEVICEINFO(EndpointObject.DevInfo));
+                    ConfObj.m_osStopListen2Device(new ACLDEVICEINFO(EndpointObject.DevInfo));
                 }
                 if (true == m_IsShareADC)
                 {
@@ -101,16 +100,16 @@ namespace APO_CPL
                     }
                     if ((true == bADCSelector) && (true == bDefaultDevice))
                     {
-                        ConfObj.m_osRunListen2Device(new CommomApo.ACLDEVICEINFO(EndpointObject.DevInfo));
+                        ConfObj.m_osRunListen2Device(new ACLDEVICEINFO(EndpointObject.DevInfo));
                     }
                     else
                     {
-                        ConfObj.m_osStopListen2Device(new CommomApo.ACLDEVICEINFO(EndpointObject.DevInfo));
+                        ConfObj.m_osStopListen2Device(new ACLDEVICEINFO(EndpointObject.DevInfo));
                     }
                 }
                 else
                 {
-                    ConfObj.m_osRunListen2Device(new CommomApo.ACLDEVICEINFO(EndpointObject.DevInfo));
+                    ConfObj.m_osRunListen2Device(new ACLDEVICEINFO(EndpointObject.DevInfo));
                 }
             }
         }
@@ -132,7 +131,7 @@ namespace APO_CPL
 
         private void ListenToDevice_Click(object sender, RoutedEventArgs e)
         {
-            CommomApo.ConfLibary ConfObj = (CommomApo.ConfLibary)GlobalClass.ConfLib;
+            ConfLibary ConfObj = (ConfLibary)GlobalClass.ConfLib;
             if (m_ListenToDevice.IsChecked == true)
             {
                 int Status = 0;
@@ -147,7 +146,7 @@ namespace APO_CPL
                         LinkDevice = (IEndpointInterface)GlobalClass.EndpointList[i];
                         if (LinkDevice.DevInfo.DataFlow.Equals(EDataFlow.eCapture))
                         {
-                            if (LinkDevice.DevInfo.JackType.Equals(FormFactor.LineIn))
+                            if (LinkDevice.DevInfo.JackType.Equals(FormFactor.Line))
                             {
                                 IsExistFoundLinkDevice = true;
                                 break;
@@ -170,7 +169,7 @@ namespace APO_CPL
                         if (true == IsExistFoundLinkDevice)
                         {
                             ((CheckBox)effect.m_UI.FindName("ListenToDevice")).IsChecked = false;
-                            ConfObj.m_osStopListen2Device(new CommomApo.ACLDEVICEINFO(LinkDevice.DevInfo));
+                            ConfObj.m_osStopListen2Device(new ACLDEVICEINFO(LinkDevice.DevInfo));
                         }
                     }
                     GlobalClass.SetPropertyValue(EndpointObject.DevInfo, "DefaultDeviceControl", null, new object[] { 1u });
@@ -191,12 +190,12 @@ namespace APO_CPL
                 }
                 if (0 == Status)
                 {
-                    ConfObj.m_osRunListen2Device(new CommomApo.ACLDEVICEINFO(EndpointObject.DevInfo));
+                    ConfObj.m_osRunListen2Device(new ACLDEVICEINFO(EndpointObject.DevInfo));
                 }
             }
             else
             {
-                ConfObj.m_osStopListen2Device(new CommomApo.ACLDEVICEINFO(EndpointObject.DevInfo));
+                ConfObj.m_osStopListen2Device(new ACLDEVICEINFO(EndpointObject.DevInfo));
             }
         }
         public override void GetUIValue(object arg1, object arg2)

@@ -1,0 +1,10 @@
+namespace APO_CPL
+{
+    /// <summary>
+    /// Event that a page's GetUIValue receives as second argument
+    /// </summary>
+    public enum EDataUpdatedEvent
+    {
+        Value_Changed = -1                                          // App shows the page: GetUIValue(null, -1); 017 resets its speaker test on -1
+    }
+}
