@@ -35,6 +35,7 @@ namespace APO_CPL.Tests
             m_Driver.Values["DevSampleRateControl"] = "96000";
             m_Driver.Values["DevChannelNumControl"] = "6";
             m_Driver.Values["GetDeviceFriendlyName"] = "Headphones (USB Audio)";
+            m_Driver.Values["GetSupportFeature"] = "4096,0,0,0,0,0,0,0";
 
             IEndpointInterface endpoint = new IEndpointInterface(m_Headphone);
 
@@ -42,6 +43,7 @@ namespace APO_CPL.Tests
             Assert.Equal(96000U, endpoint.m_SampleRate);
             Assert.Equal(6, endpoint.m_ChannelNumber);
             Assert.Equal("Headphones (USB Audio)", endpoint.m_FriendlyName);
+            Assert.Equal(4096U, endpoint.m_FeatureSupportDSP0);
             Assert.True(endpoint.m_IsValidDriver);
             Assert.Empty(endpoint.m_APOEffects);
 

@@ -39,7 +39,7 @@ namespace APO_CPL
             object obj = null;
             GlobalClass.GetPropertyValue(this.DevInfo, "GetSupportFeature", null, ref obj, typeof(string), "0,0,0,0,0,0,0,0", false);
             this.m_IsValidDriver = true;
-            this.m_FeatureSupportDSP0 = 24639U;
+            this.m_FeatureSupportDSP0 = Convert.ToUInt32(((string)obj).Split(',')[0], GlobalClass.NumberFormatBy_enUS.NumberFormat);
             this.m_FeatureSupportDSP1 = 0U;
             this.m_FeatureSupportDSP2 = 0U;
             this.m_FeatureSupportDSP3 = 0U;
@@ -217,6 +217,7 @@ namespace APO_CPL
             this.m_PropertySet.Add(4, new ISkinUIElement.ProfilePropertySet("", "UITransparent", typeof(double), 1.0, "", null));
             this.m_PropertySet.Add(5, new ISkinUIElement.ProfilePropertySet("", "SystemTray", typeof(bool), true, "", null));
             this.m_PropertySet.Add(6, new ISkinUIElement.ProfilePropertySet("", "BtnDisableWelcomeMsg", typeof(bool), true, "", null));
+            this.m_PropertySet.Add(7, new ISkinUIElement.ProfilePropertySet("", "BtnDisableENCPromptMsg", typeof(bool), true, "", null));
             this.m_CanClose = false;
         }
 
@@ -260,6 +261,7 @@ namespace APO_CPL
             this.m_SystemTray.IsChecked = new bool?(mainWindow.m_SystemTray.Visible);
             DialogWelcomeMsg dialogWelcomeMsg = (DialogWelcomeMsg)GlobalClass.DialogWelcomeMsg;
             this.m_BtnDisableWelcomeMsg.IsChecked = dialogWelcomeMsg.m_BtnDisableWelcomeMsg.IsChecked;
+            ((System.Windows.Controls.CheckBox)this.m_UI.FindName("BtnDisableENCPromptMsg")).IsChecked = ((DialogENCPromptMsg)GlobalClass.DialogENCPromptMsg).m_BtnDisableENCPromptMsg.IsChecked;
             for (int j = 0; j < this.m_MultiLanguage.Items.Count; j++)
             {
                 ComboBoxItem comboBoxItem2 = (ComboBoxItem)this.m_MultiLanguage.Items[j];
