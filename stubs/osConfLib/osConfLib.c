@@ -7,7 +7,8 @@
  *   - PropertyControl keeps what the program writes, per endpoint, property and channel, and reads it back
  *     as text; a property never written answers failure, so the program's own defaults apply; the device's
  *     facts (names, versions, volume range, formats, channels, silence for the spectrum) are answered from
- *     the tables below;
+ *     the tables below, and it starts with its own format, mic boost and volume (VolumeControl is the
+ *     VolumeScalarControl of the same channel in dB); a change of format is told through the callback;
  *   - no GPIO buttons; test sounds play no audio but end with the completion callback the pages wait for.
  * Built with Debian's i686-w64-mingw32-gcc (package gcc-mingw-w64-i686) by APO_CPL.csproj; every export is
  * __stdcall, undecorated through osConfLib.def.
@@ -433,20 +434,22 @@ int __stdcall DirectShowNotifyProc(void)
     return 0;                           /* no DirectShow graph to tell about */
 }
 
-int __stdcall RunListen2Device(DEVICEINFO dev)
+/* "listen to this device": the endpoint's sound played on the default output (none here), kept per endpoint */
+static int SetListening(const DEVICEINFO *dev, int listening)
 {
-    int ep = FindEndpoint(&dev);
+    int ep = FindEndpoint(dev);
     if (ep < 0)
         return 1;
-    g_listening[ep] = 1;
+    g_listening[ep] = listening;
     return 0;
+}
+
+int __stdcall RunListen2Device(DEVICEINFO dev)
+{
+    return SetListening(&dev, 1);
 }
 
 int __stdcall StopListen2Device(DEVICEINFO dev)
 {
-    int ep = FindEndpoint(&dev);
-    if (ep < 0)
-        return 1;
-    g_listening[ep] = 0;
-    return 0;
+    return SetListening(&dev, 0);
 }
