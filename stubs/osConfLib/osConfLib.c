@@ -76,6 +76,7 @@ static const struct
     { L"GetAudioCodecName", ANY_ENDPOINT, 0, L"USB Audio Device (osConfLib stand-in)", 0 },
     { L"GetDriverVer",      ANY_ENDPOINT, 0, L"1.0.0.0", 0 },
     { L"GetFirmwareVer",    ANY_ENDPOINT, 0, L"1.0.0.0", 0 },
+    { L"GetSupportFeature", ANY_ENDPOINT, 0, L"192575,0,0,0,0,0,0,0", 0 },   /* DSP0 0x2F03F: all the effects the pages ask for */
     { L"GetSpectrumData",   ANY_ENDPOINT, 0, L"-6291456,-6291456,-6291456,-6291456,-6291456,-6291456,-6291456,-6291456,-6291456,-6291456", 0 },
     { L"GetMaxVol",         ANY_ENDPOINT, 0, NULL, VOL_MAX_DB },
     { L"GetMinVol",         ANY_ENDPOINT, 0, NULL, VOL_MIN_DB },
