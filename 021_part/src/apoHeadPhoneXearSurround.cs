@@ -50,7 +50,6 @@ namespace APO_CPL
                                         (UInt32)1, true);
             this.m_XearEffectSelector[(Convert.ToInt32(Value, GlobalClass.NumberFormatBy_enUS.NumberFormat))].IsChecked = true;
 
-            this.m_XearEffectSelector[1].IsChecked = true;
             GlobalClass.GetPropertyValue(this.DevInfo, this.m_PropertySet[2].Name, null, ref Value,
                                         typeof(UInt32),
                                         (UInt32)0, true);

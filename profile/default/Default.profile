@@ -29,7 +29,7 @@
 		<ApoEffect Name="SpeakerKaraoke">
 			<Property Name="Enable_KEYSHIFT_GFX" Value="0" UIName="" ValueType="System.UInt32" Args="" ArgsType=""/>
 			<Property Name="Enable_VOCALCANCEL_GFX" Value="0" UIName="" ValueType="System.UInt32" Args="" ArgsType=""/>
-			<Property Name="KEYSHIFT_LEVEL" Value="0" UIName="" ValueType="System.UInt32" Args="" ArgsType=""/>
+			<Property Name="KEYSHIFT_LEVEL" Value="0" UIName="" ValueType="System.Int32" Args="" ArgsType=""/>
 			<Property Name="VOCALCANCEL_LEVEL" Value="50" UIName="" ValueType="System.UInt32" Args="" ArgsType=""/>
 		</ApoEffect>
 		<ApoEffect Name="SpeakerEnviornment">
@@ -76,7 +76,7 @@
 			<Property Name="DolbyDigitalLiveControl" Value="0" UIName="" ValueType="System.UInt32" Args="" ArgsType=""/>
 		</ApoEffect>
 	</Endpoint>
-	<Endpoint Name="Mic" DataFlow="In">
+	<Endpoint Name="Line" DataFlow="In">
 		<ApoEffect Name="LineInSamplingRate">
 			<Property Name="DevSampleRateControl" Value="48000" UIName="" ValueType="System.UInt32" Args="" ArgsType=""/>
 			<Property Name="DevBitDepthControl" Value="16" UIName="" ValueType="System.UInt16" Args="" ArgsType=""/>

@@ -24,8 +24,8 @@ namespace APO_CPL
             m_PropertySet = new Dictionary<int, ProfilePropertySet>();
             //Init constructor.
             m_PropertySet.Add((int)PropertyUsage.GET_DEFAULT_UI_VALUE, new ProfilePropertySet(
-                "BoostControl", "", typeof(uint),
-                (uint)0));
+                "BoostControl", "", typeof(float),
+                0f, "0", typeof(int)));
         }
 
         public override void GetUIValue(object arg1, object arg2)

@@ -30,7 +30,7 @@ namespace APO_CPL
 
 
             DevInfo.DataFlow = EDataFlow.eCapture;
-            DevInfo.JackType = FormFactor.Mic;
+            DevInfo.JackType = FormFactor.Line;
 
             // Initial Dictionary
             m_FrequencyUIControlName = new Dictionary<int, string>();

@@ -25,7 +25,7 @@ namespace APO_CPL
             m_PropertySet = new System.Collections.Generic.Dictionary<int, ProfilePropertySet>();
             m_PropertySet.Add(0, new ProfilePropertySet("Enable_KEYSHIFT_GFX", "", typeof(uint), (uint)0, "", null));
             m_PropertySet.Add(1, new ProfilePropertySet("Enable_VOCALCANCEL_GFX", "", typeof(uint), (uint)0, "", null));
-            m_PropertySet.Add(2, new ProfilePropertySet("KEYSHIFT_LEVEL", "", typeof(uint), (uint)0, "", null));
+            m_PropertySet.Add(2, new ProfilePropertySet("KEYSHIFT_LEVEL", "", typeof(int), (int)0, "", null));
             m_PropertySet.Add(3, new ProfilePropertySet("VOCALCANCEL_LEVEL", "", typeof(uint), (uint)50, "", null));
 
             this.EnablePropertyName = new string[2, 2]
