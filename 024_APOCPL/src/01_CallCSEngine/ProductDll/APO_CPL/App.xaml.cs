@@ -597,6 +597,7 @@ namespace APO_CPL
                 if (((IEndpointInterface)GlobalClass.EndpointList[0]).m_IsValidDriver)
                 {
                     ShowDefaultFrameContent();
+                    m_PanelPeakMeter.GetUIValue(null, null);
 
                     if (m_AppSettingProperty.ContainsKey("UITransparent"))
                     {
@@ -1854,6 +1855,8 @@ namespace APO_CPL
                     #endregion           
                     
                     // Loading UI Transparency
+                    m_AppSettingProperty.Clear();
+                    LoadAppSetting();
                     if (m_AppSettingProperty.ContainsKey("UITransparent"))
                     {
                         GlobalClass.MainWindow.m_UI.Opacity = Convert.ToDouble(m_AppSettingProperty["UITransparent"], GlobalClass.NumberFormatBy_enUS.NumberFormat);

@@ -50,6 +50,8 @@ namespace APO_CPL
         private Button m_BtnMasterVol;
         private Slider m_MasterVolume;
         private CheckBox m_MasterMute;
+        private Button m_BtnWinMinimize;
+        private Button m_BtnWinClose;
         #endregion
 
         public MainWindow()
@@ -90,11 +92,10 @@ namespace APO_CPL
             m_BtnMasterVol = (Button)m_UI.FindName("BtnMasterVol");
             m_MasterVolume = (Slider)m_UI.FindName("MasterVolume");
             m_MasterMute = (CheckBox)m_UI.FindName("MasterMute");
+            m_BtnWinMinimize = (Button)m_UI.FindName("BtnWinMinimize");
+            m_BtnWinClose = (Button)m_UI.FindName("BtnWinClose");
 
-            //Place the panels
-            ((Panel)m_UI.FindName("StatusPanel")).Children.Add(((ISkinUIElement)GlobalClass.StatusPanel).m_UI);
-            ((Panel)m_UI.FindName("PeakMeterPanel")).Children.Add(((ISkinUIElement)GlobalClass.PeakMeterPanel).m_UI);
-            ((Panel)m_UI.FindName("ProfilePanel")).Children.Add(((ISkinUIElement)GlobalClass.ProfilePanel).m_UI);
+            PlacePanels();
 
             m_SystemTray.Text = ((Window)m_UI).Title;
 
@@ -106,6 +107,9 @@ namespace APO_CPL
             m_BtnMasterVol.Click += new RoutedEventHandler(BtnMasterVol_Click);
             m_MasterVolume.ValueChanged += new RoutedPropertyChangedEventHandler<double>(MasterVolume_ValueChanged);
             m_MasterMute.Click += new RoutedEventHandler(MasterMute_Click);
+            m_BtnWinMinimize.Click += new RoutedEventHandler(BtnWinMinimize_Click);
+            m_BtnWinClose.Click += new RoutedEventHandler(BtnWinClose_Click);
+            ((Window)m_UI).MouseLeftButtonDown += new MouseButtonEventHandler(Window_MouseLeftButtonDown);
             ((Window)m_UI).Closing += new System.ComponentModel.CancelEventHandler(MainWindow_Closing);
             m_UI.Unloaded += new RoutedEventHandler(UnloadUI);
             return 0;
@@ -144,6 +148,10 @@ namespace APO_CPL
 
                 GlobalClass.GetPropertyValue(DevInfo, "MuteControl", null, ref value, typeof(int), (int)0, false);
                 m_MasterMute.IsChecked = Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
+            }
+            else
+            {
+                m_PWindowMasterVol.IsOpen = false;
             }
         }
         #endregion
@@ -225,9 +233,9 @@ namespace APO_CPL
 
         private void ShowPage(IAPOInterface APO)
         {
-            if (GlobalClass.CurrentSelectedPage != null)
+            foreach (UIElement Page in ((Panel)m_UI.FindName("FrameContent")).Children)
             {
-                ((ISkinUIElement)GlobalClass.CurrentSelectedPage).m_UI.Visibility = Visibility.Hidden;
+                Page.Visibility = Visibility.Hidden;
             }
             GlobalClass.CurrentSelectedPage = APO;
             GlobalClass.ShowDefaultFrameContent();
@@ -235,6 +243,24 @@ namespace APO_CPL
         #endregion
 
         #region Launch menu, master volume, profile panel
+        private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)     //Drag effect
+        {
+            if (e.Source == m_UI || e.Source == m_UI.FindName("ml_MainWindowTitleBar_Text"))
+            {
+                ((Window)m_UI).DragMove();
+            }
+        }
+
+        private void BtnWinMinimize_Click(object sender, RoutedEventArgs e)
+        {
+            ((Window)m_UI).WindowState = WindowState.Minimized;
+        }
+
+        private void BtnWinClose_Click(object sender, RoutedEventArgs e)
+        {
+            ((Window)m_UI).Close();     // MainWindow_Closing hides it to the tray, or quits
+        }
+
         private void BtnLaunchMenu_Click(object sender, RoutedEventArgs e)
         {
             m_LaunchMenu.IsOpen = true;
@@ -363,12 +389,48 @@ namespace APO_CPL
             m_BtnMasterVol.Click -= new RoutedEventHandler(BtnMasterVol_Click);
             m_MasterVolume.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(MasterVolume_ValueChanged);
             m_MasterMute.Click -= new RoutedEventHandler(MasterMute_Click);
+            m_BtnWinMinimize.Click -= new RoutedEventHandler(BtnWinMinimize_Click);
+            m_BtnWinClose.Click -= new RoutedEventHandler(BtnWinClose_Click);
+            ((Window)m_UI).MouseLeftButtonDown -= new MouseButtonEventHandler(Window_MouseLeftButtonDown);
             ((Window)m_UI).Closing -= new System.ComponentModel.CancelEventHandler(MainWindow_Closing);
 
             m_UI.Unloaded -= new RoutedEventHandler(UnloadUI);
             m_UI = null;
 
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new pBuildUI(MakeUp));
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new pDispatchThread(Rebuild));
+        }
+
+        /// <summary>
+        /// After a skin reload, once the panels and pages are made again: place the panels, reload jacks, menus, pages,
+        /// tray and transparency, and show the window again if it was shown
+        /// </summary>
+        private void Rebuild()
+        {
+            PlacePanels();
+            GlobalClass.UIReload();
+            if (m_IsWindowShow)
+            {
+                ((Window)m_UI).Show();
+            }
+        }
+
+        /// <summary>
+        /// Place the status, peak meter and profile panels that are made and not yet placed
+        /// </summary>
+        private void PlacePanels()
+        {
+            string[] PanelNames = { "StatusPanel", "PeakMeterPanel", "ProfilePanel" };
+            object[] Panels = { GlobalClass.StatusPanel, GlobalClass.PeakMeterPanel, GlobalClass.ProfilePanel };
+            for (int i = 0; i < Panels.Length; i++)
+            {
+                Panel Place = (Panel)m_UI.FindName(PanelNames[i]);
+                UIElement PanelUI = ((ISkinUIElement)Panels[i]).m_UI;
+                if (PanelUI != null && Place.Children.Count == 0)
+                {
+                    Place.Children.Add(PanelUI);
+                }
+            }
         }
 
         public override String GenerateXMLPropertyString()
