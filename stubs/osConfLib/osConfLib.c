@@ -2,18 +2,26 @@
  * Stand-in for the sound card driver's configuration library (conf\vista\osConfLib.dll), for running the
  * program without the device. The driver and its library cannot be had; this one answers ConfLibary
  * (016_APOCPL/src/Utility/SrcStudio/ConfLibary.cs) from its own state:
- *   - one USB sound device whose id passes App's vendor/product filter, with five active endpoints:
- *     speakers, headphone and S/PDIF out, mic and line in;
+ *   - one USB sound device, VID_0B05&PID_17B1 (so it passes App's vendor/product filter), with five active
+ *     endpoints: speakers, headphone and S/PDIF out, mic and line in;
  *   - PropertyControl keeps what the program writes, per endpoint, property and channel, and reads it back
  *     as text; a property never written answers failure, so the program's own defaults apply; the device's
- *     facts (names, versions, volume range, formats, channels, silence for the spectrum) are answered from
- *     the tables below, and it starts with its own format, mic boost and volume (VolumeControl is the
- *     VolumeScalarControl of the same channel in dB); a change of format is told through the callback;
- *   - no GPIO buttons; test sounds play no audio but end with the completion callback the pages wait for.
+ *     facts (names, versions, volume range, the line in's monitor volume range, formats, channels) are
+ *     answered from the tables below, and it starts with its own format, mic boost and volume (VolumeControl
+ *     is the VolumeScalarControl of the same channel in dB);
+ *   - a write that changes a kept value calls the callback, so the pages follow (App.UIUpdate): volume and
+ *     mute with (ComponentType 0, EventId 0) as a mixer change, the format with (7, 0x100), any other value
+ *     with (7, 128); making another endpoint the default device calls it with (0, 64); writing the value
+ *     already kept calls nothing;
+ *   - test sounds play no audio: a WAV file "plays" for its length, then the completion callback comes;
+ *     while one plays on the speakers with SpectrumControl on, the spectrum follows the speakers' master
+ *     volume and mute, else it is silence;
+ *   - GPIO starts for the device's own vendor and product ids only, and it has no buttons.
  * Built with Debian's i686-w64-mingw32-gcc (package gcc-mingw-w64-i686) by APO_CPL.csproj; every export is
  * __stdcall, undecorated through osConfLib.def.
  */
 #include <windows.h>
+#include <string.h>
 #include <wchar.h>
 
 /* DEVICEINFO.cs: one endpoint, passed by value to PropertyControl and PlayTestSound */
@@ -31,15 +39,22 @@ _Static_assert(sizeof(DEVICEINFO) == 1056, "DEVICEINFO must match DEVICEINFO.cs"
 typedef void (__stdcall *REGCALLBACKROUTINE)(int Type, int Id, int ComponentType, UINT EventId);
 typedef void (__stdcall *GPIOCALLBACK)(void *pHidObj, DWORD dw);
 
-#define DEVICE_ID           L"USB\\VID_0D8C&PID_0302&MI_00\\7&1A2B3C&0&0000"
+#define VENDOR_ID           L"0B05"
+#define PRODUCT_ID          L"17B1"
+#define DEVICE_ID           L"USB\\VID_" VENDOR_ID L"&PID_" PRODUCT_ID L"&MI_00\\7&1A2B3C&0&0000"
 #define DEVICE_STATE_ACTIVE 1
 #define ANY_ENDPOINT        (-1)
 #define VOL_MIN_DB          (-60.0f)
 #define VOL_MAX_DB          (0.0f)
 #define VOL_STEP_DB         (0.5f)
-#define TEST_SOUND_MS       1000            /* how long a test sound "plays" */
+#define SILENCE             (-6291456)      /* a spectrum band with no sound */
+#define SPECTRUM_BANDS      10
+#define CB_COMPONENTTYPE_VOLUMEANDMUTE      0
 #define CB_COMPONENTTYPE_SYSTEM_MONITOR     7
 #define CB_COMPONENTTYPE_PLAYWAVE_COMPLETE  8
+#define CB_EVENT_DEFAULT                    0
+#define CB_EVENT_DEFAULT_DEVICE             64
+#define CB_EVENT_DEVICE_PROPERTY            128
 #define CB_EVENT_DEVICE_FORMAT              0x100
 #define MAX_VALUES          1024
 #define MAX_NAME            48
@@ -77,13 +92,12 @@ static const struct
     { L"GetDriverVer",      ANY_ENDPOINT, 0, L"1.0.0.0", 0 },
     { L"GetFirmwareVer",    ANY_ENDPOINT, 0, L"1.0.0.0", 0 },
     { L"GetSupportFeature", ANY_ENDPOINT, 0, L"192575,0,0,0,0,0,0,0", 0 },   /* DSP0 0x2F03F: all the effects the pages ask for */
-    { L"GetSpectrumData",   ANY_ENDPOINT, 0, L"-6291456,-6291456,-6291456,-6291456,-6291456,-6291456,-6291456,-6291456,-6291456,-6291456", 0 },
     { L"GetMaxVol",         ANY_ENDPOINT, 0, NULL, VOL_MAX_DB },
     { L"GetMinVol",         ANY_ENDPOINT, 0, NULL, VOL_MIN_DB },
     { L"GetVolStep",        ANY_ENDPOINT, 0, NULL, VOL_STEP_DB },
-    { L"GetAAMaxVol",       ANY_ENDPOINT, 0, NULL, VOL_MAX_DB },
-    { L"GetAAMinVol",       ANY_ENDPOINT, 0, NULL, VOL_MIN_DB },
-    { L"GetAAVolStep",      ANY_ENDPOINT, 0, NULL, VOL_STEP_DB },
+    { L"GetAAMaxVol",       EP_LINEIN,    0, NULL, VOL_MAX_DB },     /* the monitor volume: the line in's only */
+    { L"GetAAMinVol",       EP_LINEIN,    0, NULL, VOL_MIN_DB },
+    { L"GetAAVolStep",      EP_LINEIN,    0, NULL, VOL_STEP_DB },
     { L"BoostControl",      EP_MIC,       1, NULL, 30.0f },      /* max, min, step of the mic boost */
     { L"BoostControl",      EP_MIC,       2, NULL, 0.0f },
     { L"BoostControl",      EP_MIC,       3, NULL, 10.0f },
@@ -104,11 +118,11 @@ static int g_valueCount;
 static int g_list[2][EP_COUNT];         /* endpoints per data flow, made by CreateDeviceList */
 static int g_listCount[2];
 static int g_default[2];                /* default endpoint per data flow */
-static int g_listening[EP_COUNT];       /* "listen to this device" per endpoint */
 static REGCALLBACKROUTINE g_callBack;
-static GPIOCALLBACK g_gpioCallBack;
 static volatile LONG g_playing;         /* number of the test sound playing, 0 when none */
 static LONG g_sounds;
+static int g_playingEp;                 /* the endpoint it plays on */
+static DWORD g_playingMs;               /* and its length */
 
 enum { T_INT, T_SHORT, T_FLOAT };
 
@@ -180,17 +194,35 @@ static int IsSupportFormat(int ep, const BYTE *extra)
     return 0;
 }
 
+/* each spectrum band: silence unless a test sound plays on the speakers with SpectrumControl on; then the
+   speakers' master volume, linear from SILENCE (0.0, or muted) to 0 (1.0) */
+static int SpectrumLevel(void)
+{
+    int on = FindValue(EP_SPEAKERS, L"SpectrumControl", 0, 0);
+    int volume = FindValue(EP_SPEAKERS, L"VolumeScalarControl", -1, 0);
+    int mute = FindValue(EP_SPEAKERS, L"MuteControl", 0, 0);
+    if (!g_playing || g_playingEp != EP_SPEAKERS || on < 0 || !g_values[on].Value.i || volume < 0
+        || (mute >= 0 && g_values[mute].Value.i))
+        return SILENCE;
+    return (int)(SILENCE * (1.0f - g_values[volume].Value.f));
+}
+
 /* a fact of the device as text; non-zero when it has none of that name */
 static int ReadFact(int ep, const WCHAR *name, int channel, const BYTE *extra, WCHAR *text)
 {
     DWORD size = TEXT_SIZE * sizeof(WCHAR);
-    int i;
+    int i, n;
     if (!wcscmp(name, L"GetDeviceFriendlyName"))
         wcscpy(text, g_endpoints[ep].FriendlyName);
     else if (!wcscmp(name, L"DefaultDeviceControl"))
         swprintf(text, TEXT_SIZE, L"%d", g_default[g_endpoints[ep].DataFlow] == ep);
     else if (!wcscmp(name, L"IsSupportFormat"))
         swprintf(text, TEXT_SIZE, L"%d", IsSupportFormat(ep, extra));
+    else if (!wcscmp(name, L"GetSpectrumData"))
+    {
+        for (i = 0, n = 0; i < SPECTRUM_BANDS; i++)
+            n += swprintf(text + n, TEXT_SIZE - n, i ? L",%d" : L"%d", SpectrumLevel());
+    }
     else if (!wcscmp(name, L"GetDirectXVer"))
         return RegGetValueW(HKEY_LOCAL_MACHINE, L"SOFTWARE\\Microsoft\\DirectX", L"Version", RRF_RT_REG_SZ, NULL, text, &size) != ERROR_SUCCESS;
     else
@@ -241,12 +273,17 @@ static int WriteProperty(int ep, const WCHAR *name, const BYTE *value, const BYT
     int type = TypeOf(name);
     int channel = (type == T_FLOAT) ? *(const int *)extra : 0;
     float f = *(const float *)value;
-    int v, old;
+    int v, old, count = g_valueCount;
+    int *def = &g_default[g_endpoints[ep].DataFlow];
     if (!wcsncmp(name, L"Get", 3))
         return 1;                       /* the facts are read-only */
     if (!wcscmp(name, L"DefaultDeviceControl"))
     {
-        g_default[g_endpoints[ep].DataFlow] = ep;       /* the value is not sent: the write means "make default" */
+        if (*def != ep)                 /* the value is not sent: the write means "make default" */
+        {
+            *def = ep;
+            Notify(0, CB_EVENT_DEFAULT_DEVICE);         /* as App's winmm_devicechange message does */
+        }
         return 0;
     }
     if (!wcscmp(name, L"VolumeControl"))
@@ -261,8 +298,14 @@ static int WriteProperty(int ep, const WCHAR *name, const BYTE *value, const BYT
         g_values[v].Value.f = f;
     else
         g_values[v].Value.i = (type == T_SHORT) ? *(const USHORT *)value : *(const int *)value;
-    if (IsFormat(name) && g_values[v].Value.i != old)
+    if (g_valueCount == count && g_values[v].Value.i == old)
+        return 0;                       /* the value it had: nothing to tell */
+    if (IsFormat(name))
         Notify(CB_COMPONENTTYPE_SYSTEM_MONITOR, CB_EVENT_DEVICE_FORMAT);
+    else if (wcsstr(name, L"Volume") || wcsstr(name, L"Mute"))   /* the (AA) volume and mute controls */
+        Notify(CB_COMPONENTTYPE_VOLUMEANDMUTE, CB_EVENT_DEFAULT);     /* as App's mixer control change does */
+    else
+        Notify(CB_COMPONENTTYPE_SYSTEM_MONITOR, CB_EVENT_DEVICE_PROPERTY);
     return 0;
 }
 
@@ -357,22 +400,62 @@ int __stdcall RegisterCallbackFunction(REGCALLBACKROUTINE callBack, HWND hWnd)
     return 0;
 }
 
+/* the length in ms of a WAV file's sound: its data chunk's bytes over its fmt chunk's nAvgBytesPerSec;
+   non-zero when the file is not a WAV */
+static int ReadWave(const WCHAR *fileName, DWORD *ms)
+{
+    HANDLE file = CreateFileW(fileName, GENERIC_READ, FILE_SHARE_READ, NULL, OPEN_EXISTING, 0, NULL);
+    DWORD head[3], got, bytesPerSec = 0, dataSize = 0, hasData = 0;
+    LARGE_INTEGER skip;
+    if (file == INVALID_HANDLE_VALUE)
+        return 1;
+    if (ReadFile(file, head, 12, &got, NULL) && got == 12 && !memcmp(head, "RIFF", 4) && !memcmp(head + 2, "WAVE", 4))
+    {
+        /* walk the chunks, each an id and a size, its data padded to an even size */
+        while (!(bytesPerSec && hasData) && ReadFile(file, head, 8, &got, NULL) && got == 8)
+        {
+            skip.QuadPart = head[1] + (head[1] & 1);
+            if (!memcmp(head, "fmt ", 4) && head[1] >= 12 && ReadFile(file, head, 12, &got, NULL) && got == 12)
+            {
+                bytesPerSec = head[2];  /* after wFormatTag, nChannels and nSamplesPerSec */
+                skip.QuadPart -= 12;
+            }
+            else if (!memcmp(head, "data", 4))
+            {
+                dataSize = head[1];
+                hasData = 1;
+            }
+            if (!SetFilePointerEx(file, skip, NULL, FILE_CURRENT))
+                break;
+        }
+    }
+    CloseHandle(file);
+    if (!bytesPerSec || !hasData)
+        return 1;
+    *ms = (DWORD)((ULONGLONG)dataSize * 1000 / bytesPerSec);
+    return 0;
+}
+
 static DWORD WINAPI TestSoundEnd(LPVOID sound)
 {
-    Sleep(TEST_SOUND_MS);
+    Sleep(g_playingMs);                 /* if another sound has started since, this one is over anyway */
     if (InterlockedCompareExchange(&g_playing, 0, (LONG)(INT_PTR)sound) == (LONG)(INT_PTR)sound)
         Notify(CB_COMPONENTTYPE_PLAYWAVE_COMPLETE, 0);
     return 0;
 }
 
-/* no audio: the sound "plays" for TEST_SOUND_MS, then the completion callback comes from another thread */
+/* no audio: the WAV file "plays" for its length, then the completion callback comes from another thread */
 int __stdcall PlayTestSound(const WCHAR *fileName, UINT channelMask, DEVICEINFO dev)
 {
     LONG sound;
     HANDLE thread;
-    if (FindEndpoint(&dev) < 0)
+    DWORD ms;
+    int ep = FindEndpoint(&dev);
+    if (ep < 0 || !fileName || ReadWave(fileName, &ms))
         return 1;
     sound = InterlockedIncrement(&g_sounds);
+    g_playingEp = ep;
+    g_playingMs = ms;
     InterlockedExchange(&g_playing, sound);
     if (!(thread = CreateThread(NULL, 0, TestSoundEnd, (LPVOID)(INT_PTR)sound, 0, NULL)))
         return 1;
@@ -404,11 +487,10 @@ static void __stdcall SetLed(void *pHidObj, DWORD dw)
     /* the device has no buttons, so no LEDs */
 }
 
-/* GPIO: the device has no HID buttons; registering succeeds with none, so App does not retry */
+/* GPIO: the device has no HID buttons; registering its own ids succeeds with none, so App does not retry */
 int __stdcall StartDevice(GPIOCALLBACK callBack, const WCHAR *vendorId, const WCHAR *productId)
 {
-    g_gpioCallBack = callBack;
-    return 0;
+    return !vendorId || !productId || _wcsicmp(vendorId, VENDOR_ID) || _wcsicmp(productId, PRODUCT_ID);
 }
 
 int __stdcall GetCallBack(void **ppSetLed)
@@ -426,7 +508,6 @@ int __stdcall GetButtonDescription(void *setLed, UINT deviceId, void ***ppButton
 
 int __stdcall CloseGPIO(void)
 {
-    g_gpioCallBack = NULL;
     return 0;
 }
 
@@ -435,22 +516,13 @@ int __stdcall DirectShowNotifyProc(void)
     return 0;                           /* no DirectShow graph to tell about */
 }
 
-/* "listen to this device": the endpoint's sound played on the default output (none here), kept per endpoint */
-static int SetListening(const DEVICEINFO *dev, int listening)
-{
-    int ep = FindEndpoint(dev);
-    if (ep < 0)
-        return 1;
-    g_listening[ep] = listening;
-    return 0;
-}
-
+/* "listen to this device": the endpoint's sound played on the default output; no audio here */
 int __stdcall RunListen2Device(DEVICEINFO dev)
 {
-    return SetListening(&dev, 1);
+    return FindEndpoint(&dev) < 0;
 }
 
 int __stdcall StopListen2Device(DEVICEINFO dev)
 {
-    return SetListening(&dev, 0);
+    return FindEndpoint(&dev) < 0;
 }
