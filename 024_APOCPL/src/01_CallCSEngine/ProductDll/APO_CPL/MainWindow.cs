@@ -214,7 +214,6 @@ namespace APO_CPL
             if (endpoint != null)
             {
                 GlobalClass.SetPropertyValue(endpoint.DevInfo, "DefaultDeviceControl", null, new object[] { 1u });
-                GlobalClass.UIUpdate(0, GlobalClass.CB_EVENT_DEFAULT_DEVICE);      // as the default-device message does
             }
         }
 
@@ -300,22 +299,12 @@ namespace APO_CPL
         {
             DEVICEINFO DevInfo = (DEVICEINFO)GlobalClass.DevInfoList[GlobalClass.DefaultRenderDevIndex];
             GlobalClass.SetPropertyValue(DevInfo, "VolumeScalarControl", Convert.ToSingle(m_MasterVolume.Value / 100, GlobalClass.NumberFormatBy_enUS.NumberFormat), -1);
-            UpdateCurrentPage();
         }
 
         private void MasterMute_Click(object sender, RoutedEventArgs e)
         {
             DEVICEINFO DevInfo = (DEVICEINFO)GlobalClass.DevInfoList[GlobalClass.DefaultRenderDevIndex];
             GlobalClass.SetPropertyValue(DevInfo, "MuteControl", Convert.ToInt32(m_MasterMute.IsChecked, GlobalClass.NumberFormatBy_enUS.NumberFormat), (object[])null);
-            UpdateCurrentPage();
-        }
-
-        private void UpdateCurrentPage()
-        {
-            if (GlobalClass.CurrentSelectedPage != null)
-            {
-                ((ISkinUIElement)GlobalClass.CurrentSelectedPage).GetUIValue(null, null);
-            }
         }
 
         private void PanelSwitchButton_Click(object sender, RoutedEventArgs e)
