@@ -386,17 +386,16 @@ namespace APO_CPL
             m_UI.Unloaded -= new RoutedEventHandler(UnloadUI);
             m_UI = null;
 
-            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new pBuildUI(MakeUp));
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new pDispatchThread(Rebuild));
         }
 
         /// <summary>
-        /// After a skin reload, once the panels and pages are made again: place the panels, reload jacks, menus, pages,
-        /// tray and transparency, and show the window again if it was shown
+        /// After a skin reload, once the panels and pages are made again (at Normal priority): make the window with its
+        /// panels, reload jacks, menus, pages, tray and transparency, and show the window again if it was shown
         /// </summary>
         private void Rebuild()
         {
-            PlacePanels();
+            MakeUp();
             GlobalClass.UIReload();
             if (m_IsWindowShow)
             {
@@ -405,7 +404,7 @@ namespace APO_CPL
         }
 
         /// <summary>
-        /// Place the status, peak meter and profile panels that are made and not yet placed
+        /// Place the status, peak meter and profile panels that are made
         /// </summary>
         private void PlacePanels()
         {
@@ -415,7 +414,7 @@ namespace APO_CPL
             {
                 Panel Place = (Panel)m_UI.FindName(PanelNames[i]);
                 UIElement PanelUI = ((ISkinUIElement)Panels[i]).m_UI;
-                if (PanelUI != null && Place.Children.Count == 0)
+                if (PanelUI != null)
                 {
                     Place.Children.Add(PanelUI);
                 }
