@@ -211,7 +211,7 @@ static int SpectrumLevel(void)
 static int ReadFact(int ep, const WCHAR *name, int channel, const BYTE *extra, WCHAR *text)
 {
     DWORD size = TEXT_SIZE * sizeof(WCHAR);
-    int i, n;
+    int i, n, level;
     if (!wcscmp(name, L"GetDeviceFriendlyName"))
         wcscpy(text, g_endpoints[ep].FriendlyName);
     else if (!wcscmp(name, L"DefaultDeviceControl"))
@@ -220,8 +220,9 @@ static int ReadFact(int ep, const WCHAR *name, int channel, const BYTE *extra, W
         swprintf(text, TEXT_SIZE, L"%d", IsSupportFormat(ep, extra));
     else if (!wcscmp(name, L"GetSpectrumData"))
     {
+        level = SpectrumLevel();        /* the same level in every band */
         for (i = 0, n = 0; i < SPECTRUM_BANDS; i++)
-            n += swprintf(text + n, TEXT_SIZE - n, i ? L",%d" : L"%d", SpectrumLevel());
+            n += swprintf(text + n, TEXT_SIZE - n, i ? L",%d" : L"%d", level);
     }
     else if (!wcscmp(name, L"GetDirectXVer"))
         return RegGetValueW(HKEY_LOCAL_MACHINE, L"SOFTWARE\\Microsoft\\DirectX", L"Version", RRF_RT_REG_SZ, NULL, text, &size) != ERROR_SUCCESS;
