@@ -95,7 +95,9 @@ namespace APO_CPL
             m_BtnWinMinimize = (Button)m_UI.FindName("BtnWinMinimize");
             m_BtnWinClose = (Button)m_UI.FindName("BtnWinClose");
 
-            PlacePanels();
+            PlacePanel("StatusPanel", GlobalClass.StatusPanel);
+            PlacePanel("PeakMeterPanel", GlobalClass.PeakMeterPanel);
+            PlacePanel("ProfilePanel", GlobalClass.ProfilePanel);
 
             m_SystemTray.Text = ((Window)m_UI).Title;
 
@@ -404,20 +406,14 @@ namespace APO_CPL
         }
 
         /// <summary>
-        /// Place the status, peak meter and profile panels that are made
+        /// Place a status, peak meter or profile panel in its place, once the panel is made
         /// </summary>
-        private void PlacePanels()
+        private void PlacePanel(string PlaceName, object PanelObject)
         {
-            string[] PanelNames = { "StatusPanel", "PeakMeterPanel", "ProfilePanel" };
-            object[] Panels = { GlobalClass.StatusPanel, GlobalClass.PeakMeterPanel, GlobalClass.ProfilePanel };
-            for (int i = 0; i < Panels.Length; i++)
+            UIElement PanelUI = ((ISkinUIElement)PanelObject).m_UI;
+            if (PanelUI != null)
             {
-                Panel Place = (Panel)m_UI.FindName(PanelNames[i]);
-                UIElement PanelUI = ((ISkinUIElement)Panels[i]).m_UI;
-                if (PanelUI != null)
-                {
-                    Place.Children.Add(PanelUI);
-                }
+                ((Panel)m_UI.FindName(PlaceName)).Children.Add(PanelUI);
             }
         }
 
