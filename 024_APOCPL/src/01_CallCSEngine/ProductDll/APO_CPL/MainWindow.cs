@@ -95,9 +95,9 @@ namespace APO_CPL
             m_BtnWinMinimize = (Button)m_UI.FindName("BtnWinMinimize");
             m_BtnWinClose = (Button)m_UI.FindName("BtnWinClose");
 
-            PlacePanel("StatusPanel", GlobalClass.StatusPanel);
-            PlacePanel("PeakMeterPanel", GlobalClass.PeakMeterPanel);
-            PlacePanel("ProfilePanel", GlobalClass.ProfilePanel);
+            PlacePanel((Panel)m_UI.FindName("StatusPanel"), GlobalClass.StatusPanel);
+            PlacePanel((Panel)m_UI.FindName("PeakMeterPanel"), GlobalClass.PeakMeterPanel);
+            PlacePanel((Panel)m_UI.FindName("ProfilePanel"), GlobalClass.ProfilePanel);
 
             m_SystemTray.Text = ((Window)m_UI).Title;
 
@@ -408,12 +408,12 @@ namespace APO_CPL
         /// <summary>
         /// Place a status, peak meter or profile panel in its place, once the panel is made
         /// </summary>
-        private void PlacePanel(string PlaceName, object PanelObject)
+        private void PlacePanel(Panel Place, object PanelObject)
         {
             UIElement PanelUI = ((ISkinUIElement)PanelObject).m_UI;
             if (PanelUI != null)
             {
-                ((Panel)m_UI.FindName(PlaceName)).Children.Add(PanelUI);
+                Place.Children.Add(PanelUI);
             }
         }
 
