@@ -58,6 +58,7 @@ namespace APO_CPL
 
         public override void UnloadUI(object sender, RoutedEventArgs e)
         {
+            base.UnloadUI(sender, e);
         }
 
 

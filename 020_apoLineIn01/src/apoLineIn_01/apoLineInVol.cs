@@ -112,6 +112,7 @@ namespace APO_CPL
         //  Do what you want to do before unload UI
         public override void UnloadUI(Object sender, RoutedEventArgs e)
         {
+            base.UnloadUI(sender, e);
         }
 
         private void VolControls_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)

@@ -115,7 +115,7 @@ namespace APO_CPL
         /// <summary>
         /// UI Object unload event(Clean up event)
         /// </summary>
-        public override void UnloadUI(object sender, RoutedEventArgs e) { }
+        public override void UnloadUI(object sender, RoutedEventArgs e) { base.UnloadUI(sender, e); }
 
         #region Handler process
 

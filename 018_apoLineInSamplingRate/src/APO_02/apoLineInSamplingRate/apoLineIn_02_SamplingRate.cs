@@ -121,6 +121,7 @@ namespace APO_CPL
 
         public override void UnloadUI(object sender, RoutedEventArgs e)
         {
+            base.UnloadUI(sender, e);
         }
 
         void Frequency_Click(object sender, System.Windows.RoutedEventArgs e)

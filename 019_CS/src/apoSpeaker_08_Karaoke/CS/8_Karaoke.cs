@@ -68,6 +68,7 @@ namespace APO_CPL
 
         public override void UnloadUI(Object sender, System.Windows.RoutedEventArgs e)
         {
+            base.UnloadUI(sender, e);
         }
 
         public override int EventHandlerMapping()

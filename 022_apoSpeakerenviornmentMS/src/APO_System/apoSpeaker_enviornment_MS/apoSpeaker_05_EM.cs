@@ -65,6 +65,7 @@ namespace APO_CPL
 
         public override void UnloadUI(System.Object sender, RoutedEventArgs e)
         {
+            base.UnloadUI(sender, e);
         }
         
 

@@ -93,6 +93,7 @@ namespace APO_CPL
 		/// <param name="e">Event status.</param>
 		public override void UnloadUI(object sender, RoutedEventArgs e)
 		{
+			base.UnloadUI(sender, e);
 		}
 
         void CutFrequency_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)

@@ -183,6 +183,7 @@ namespace APO_CPL
         }
         public override void UnloadUI(System.Object sender, System.Windows.RoutedEventArgs e)
         {
+            base.UnloadUI(sender, e);
         }
         private void Frequency_Click(object sender, RoutedEventArgs e)
         {

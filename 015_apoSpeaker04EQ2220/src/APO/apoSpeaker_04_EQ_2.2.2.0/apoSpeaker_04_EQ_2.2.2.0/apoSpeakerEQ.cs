@@ -187,6 +187,7 @@ namespace APO_CPL
         }
         public override void UnloadUI(object sender, RoutedEventArgs e)
         {
+            base.UnloadUI(sender, e);
         }
 
         private void Hz30_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)

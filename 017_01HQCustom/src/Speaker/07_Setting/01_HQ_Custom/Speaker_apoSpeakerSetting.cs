@@ -259,6 +259,7 @@ namespace APO_CPL
 
         public override void UnloadUI(object sender, RoutedEventArgs e)
         {
+            base.UnloadUI(sender, e);
         }
 
         private void ChannelNumber_Click(object sender, RoutedEventArgs e)

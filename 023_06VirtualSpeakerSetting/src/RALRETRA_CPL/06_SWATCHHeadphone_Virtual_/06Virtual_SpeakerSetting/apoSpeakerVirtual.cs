@@ -272,6 +272,7 @@ namespace APO_CPL
         public override void UnloadUI(object sender, System.Windows.RoutedEventArgs e)
         {
             m_TimerClock.IsEnabled = false;
+            base.UnloadUI(sender, e);
         }
 
         private void SoundField_MouseDown(object sender, MouseButtonEventArgs e)

@@ -66,7 +66,7 @@ namespace APO_CPL
 
         public override void UnloadUI(object sender, RoutedEventArgs e)
         {
-
+            base.UnloadUI(sender, e);
         }
 
         private void VolControls_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
