@@ -67,6 +67,17 @@ namespace APO_CPL.Tests
         }
 
         [Fact]
+        public void EndpointHasNoPagesWithoutAnEffectPluginsFolder()
+        {
+            Directory.SetCurrentDirectory(m_ProgramDirectory + "\\EffectPlugins");
+
+            IEndpointInterface endpoint = new IEndpointInterface(m_Headphone);
+
+            Assert.Empty(endpoint.m_APOEffects);
+            Assert.Equal(1, endpoint.GetAPOList());
+        }
+
+        [Fact]
         public void FreshAPOSupportFeatureAsksEachPageAboutItsEndpoint()
         {
             IEndpointInterface endpoint = new IEndpointInterface(m_Headphone);

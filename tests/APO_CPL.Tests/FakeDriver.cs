@@ -8,12 +8,13 @@ namespace APO_CPL.Tests
 {
     /// <summary>
     /// Driver library for the tests: keeps each written value as text and answers it back,
-    /// fails for a value never written, and records every write.
+    /// fails for a value never written, and records every read and write.
     /// </summary>
     public class FakeDriver : IConfigLibrary
     {
         public Dictionary<string, string> Values = new Dictionary<string, string>();
         public List<ConfLibProperty> Writes = new List<ConfLibProperty>();
+        public List<ConfLibProperty> Reads = new List<ConfLibProperty>();
 
         public FakeDriver()
         {
@@ -23,6 +24,7 @@ namespace APO_CPL.Tests
         public override int GetValue(ref ConfLibProperty propertyValue)
         {
             string text;
+            Reads.Add(propertyValue);
             if (!Values.TryGetValue(propertyValue.PropertyName, out text))
             {
                 return 1;

@@ -71,6 +71,22 @@ namespace APO_CPL.Tests
         }
 
         [Fact]
+        public void EachCallSendsOnlyItsOwnExtraData()
+        {
+            object value = null;
+            GlobalClass.GetPropertyValue(m_Speakers, "VolumeScalarControl", new object[] { 1 }, ref value, typeof(float));
+            GlobalClass.GetPropertyValue(m_Speakers, "GetMaxVol", null, ref value, typeof(float), 0f);
+            GlobalClass.GetPropertyValue(m_Speakers, "VolumeScalarControl", new object[] { 2 }, ref value, typeof(float), 0f);
+            GlobalClass.GetPropertyValue(m_Speakers, "GetMaxVol", null, ref value, typeof(float));
+            GlobalClass.SetPropertyValue(m_Speakers, "MuteControl", 1, 3);
+            GlobalClass.SetPropertyValue(m_Speakers, "EQ_Slider1", 5, null);
+
+            Assert.Null(m_Driver.Reads[1].ExtraData);
+            Assert.Null(m_Driver.Reads[3].ExtraData);
+            Assert.Null(m_Driver.Writes[1].ExtraData);
+        }
+
+        [Fact]
         public void DecibelAndSliderScalarConvertBothWays()
         {
             Assert.Equal(0f, GlobalClass.GetDecibelByVolumeScalar(0f, 1f, 100f), 3);
@@ -102,6 +118,8 @@ namespace APO_CPL.Tests
             Assert.Equal(DEVICESTATE.Active, dev.DeviceState);
             Assert.Equal("rear", dev.ExtraInfo);
             Assert.Equal(7, dev.id);
+            // the driver's data flow numbers
+            Assert.Equal(new[] { 0, 1, 2, 3 }, new[] { (int)EDataFlow.eRender, (int)EDataFlow.eCapture, (int)EDataFlow.eAll, (int)EDataFlow.EDataFlow_enum_count });
         }
     }
 }

@@ -74,6 +74,10 @@ namespace APO_CPL
             }
 
             XmlNodeList nodeList = xmlDoc.GetElementsByTagName("ApoEffect");
+            if (nodeList.Count == 0)
+            {
+                return 1;
+            }
             FrameworkElement obj;
             String objType;
             String strPropertyName;
@@ -154,7 +158,7 @@ namespace APO_CPL
                     }
                     else
                     {
-                        hr = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, strPropertyName, null, ref objCurrentValue, convertType);
+                        hr = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, strPropertyName, objArgsValue, ref objCurrentValue, convertType);
 
                         // 當讀取失敗或驅動回傳之數值與UI不同時, 設定驅動
                         if (hr != 0 || !(Convert.ChangeType(strUIValue, convertType, GlobalClass.NumberFormatBy_enUS.NumberFormat)).Equals(Convert.ChangeType(objCurrentValue, convertType, GlobalClass.NumberFormatBy_enUS.NumberFormat)))
@@ -182,6 +186,7 @@ namespace APO_CPL
                 if (!m_PropertySet[i].UIName.Equals(""))
                 {
                     iUINum++;
+                    objValue = null;
                     obj = (FrameworkElement)m_UI.FindName(m_PropertySet[i].UIName);
                     if (obj != null)
                     {
@@ -213,9 +218,9 @@ namespace APO_CPL
                         }
                     }
 
-                    String strArgsType = "";
+                    String strArgsType = m_PropertySet[i].ArgType == null ? "" : m_PropertySet[i].ArgType.ToString();
                     strResult += "\t\t\t<Property Name=\"" + m_PropertySet[i].Name +
-                                                        "\" Value=\"" + Convert.ToString(objValue, GlobalClass.NumberFormatBy_enUS.NumberFormat) +
+                                                        "\" Value=\"" + GlobalClass.XamlEncoder(Convert.ToString(objValue, GlobalClass.NumberFormatBy_enUS.NumberFormat)) +
                                                         "\" UIName=\"" + m_PropertySet[i].UIName +
                                                         "\" ValueType=\"" + m_PropertySet[i].ValueType +
                                                         "\" Args=\"" + m_PropertySet[i].Args +
@@ -300,7 +305,7 @@ namespace APO_CPL
                 {
                     propertyName = m_PropertySet[i].ArgType == null ? "" : m_PropertySet[i].ArgType.ToString();
                     strResult += "\t\t\t<Property Name=\"" + m_PropertySet[i].Name +
-                                                      "\" Value=\"" + Convert.ToString(objValue, GlobalClass.NumberFormatBy_enUS.NumberFormat) +
+                                                      "\" Value=\"" + GlobalClass.XamlEncoder(Convert.ToString(objValue, GlobalClass.NumberFormatBy_enUS.NumberFormat)) +
                                                       "\" UIName=\"" + m_PropertySet[i].UIName +
                                                       "\" ValueType=\"" + m_PropertySet[i].ValueType +
                                                       "\" Args=\"" + m_PropertySet[i].Args +

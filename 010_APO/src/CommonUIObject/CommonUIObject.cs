@@ -67,6 +67,9 @@ namespace APO_CPL
             }
             catch (Exception)
             {
+            }
+            if (ApoRes == null) //language-specific xaml missing or failed
+            {
                 ApoRes = (ResourceDictionary)LoadUIFromXAML(GlobalClass.LanguageBasePath + "\\en-US\\" + m_UIFileName); //Replace by using the en-US version
             }
             
@@ -209,28 +212,30 @@ namespace APO_CPL
 
             if (UIComponent is FrameworkElement)
             {
-                for (int i = ((FrameworkElement)UIComponent).Resources.Count - 1; i > -1; i--)
+                System.Collections.ArrayList Keys = new System.Collections.ArrayList(((FrameworkElement)UIComponent).Resources.Keys);
+                for (int i = Keys.Count - 1; i > -1; i--)
                 {
-                    if (((FrameworkElement)UIComponent).Resources[i] is UIElement)
+                    if (((FrameworkElement)UIComponent).Resources[Keys[i]] is UIElement)
                     {
-                        RemoveFromVisualTree((UIElement)((FrameworkElement)UIComponent).Resources[i]);
+                        RemoveFromVisualTree((UIElement)((FrameworkElement)UIComponent).Resources[Keys[i]]);
                     }
-                    if (((FrameworkElement)UIComponent).Resources[i] != null)
+                    if (((FrameworkElement)UIComponent).Resources[Keys[i]] != null)
                     {
-                        ((FrameworkElement)UIComponent).Resources.Remove(((FrameworkElement)UIComponent).Resources[i]);
+                        ((FrameworkElement)UIComponent).Resources.Remove(Keys[i]);
                     }
                 }
                 foreach (ResourceDictionary ResDic in ((FrameworkElement)UIComponent).Resources.MergedDictionaries)
                 {
-                    for (int i = ResDic.Count - 1; i > -1; i--)
+                    Keys = new System.Collections.ArrayList(ResDic.Keys);
+                    for (int i = Keys.Count - 1; i > -1; i--)
                     {
-                        if (ResDic[i] is UIElement)
+                        if (ResDic[Keys[i]] is UIElement)
                         {
-                            RemoveFromVisualTree((UIElement)ResDic[i]);
+                            RemoveFromVisualTree((UIElement)ResDic[Keys[i]]);
                         }
-                        if (ResDic[i] != null)
+                        if (ResDic[Keys[i]] != null)
                         {
-                            ResDic.Remove(ResDic[i]);
+                            ResDic.Remove(Keys[i]);
                         }
                     }
                 }

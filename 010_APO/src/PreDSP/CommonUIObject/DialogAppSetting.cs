@@ -107,7 +107,7 @@ namespace APO_CPL
         public int GetAPOList()
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(Directory.GetCurrentDirectory() + "\\EffectPlugins");
-            if (directoryInfo == null)
+            if (!directoryInfo.Exists)
             {
                 return 1;
             }
@@ -495,7 +495,7 @@ namespace APO_CPL
 
         private void LangReloading()
         {
-            for (int i = 0; i < System.Windows.Application.Current.Resources.MergedDictionaries.Count; i++)
+            for (int i = System.Windows.Application.Current.Resources.MergedDictionaries.Count - 1; i > -1; i--)
             {
                 System.Windows.ResourceDictionary value = System.Windows.Application.Current.Resources.MergedDictionaries[i];
                 if (value["StyleResource"] == null)
@@ -534,28 +534,30 @@ namespace APO_CPL
         public void SkinReloading()
         {
             GlobalClass.RemoveAllUIComponentFromVistualTree();
-            for (int i = System.Windows.Application.Current.Resources.Count - 1; i > -1; i--)
+            ArrayList keys = new ArrayList(System.Windows.Application.Current.Resources.Keys);
+            for (int i = keys.Count - 1; i > -1; i--)
             {
-                if (System.Windows.Application.Current.Resources[i] is UIElement)
+                if (System.Windows.Application.Current.Resources[keys[i]] is UIElement)
                 {
-                    ISkinUIElement.RemoveFromVisualTree((UIElement)System.Windows.Application.Current.Resources[i]);
+                    ISkinUIElement.RemoveFromVisualTree((UIElement)System.Windows.Application.Current.Resources[keys[i]]);
                 }
-                if (System.Windows.Application.Current.Resources[i] != null)
+                if (System.Windows.Application.Current.Resources[keys[i]] != null)
                 {
-                    System.Windows.Application.Current.Resources.Remove(System.Windows.Application.Current.Resources[i]);
+                    System.Windows.Application.Current.Resources.Remove(keys[i]);
                 }
             }
             foreach (System.Windows.ResourceDictionary resourceDictionary in System.Windows.Application.Current.Resources.MergedDictionaries)
             {
-                for (int i = resourceDictionary.Count - 1; i > -1; i--)
+                keys = new ArrayList(resourceDictionary.Keys);
+                for (int i = keys.Count - 1; i > -1; i--)
                 {
-                    if (resourceDictionary[i] is UIElement)
+                    if (resourceDictionary[keys[i]] is UIElement)
                     {
-                        ISkinUIElement.RemoveFromVisualTree((UIElement)resourceDictionary[i]);
+                        ISkinUIElement.RemoveFromVisualTree((UIElement)resourceDictionary[keys[i]]);
                     }
-                    if (resourceDictionary[i] != null)
+                    if (resourceDictionary[keys[i]] != null)
                     {
-                        resourceDictionary.Remove(resourceDictionary[i]);
+                        resourceDictionary.Remove(keys[i]);
                     }
                 }
             }

@@ -712,14 +712,14 @@ namespace APO_CPL
                         case "Int16":
                         case "UInt16":
                             Int16[] sInt16 = new Int16[1] { 0x0 };
-                            sInt16[0] = Convert.ToInt16(ObjectList[index], GlobalClass.NumberFormatBy_enUS.NumberFormat);
+                            sInt16[0] = unchecked((Int16)Convert.ToInt32(ObjectList[index], GlobalClass.NumberFormatBy_enUS.NumberFormat));
                             Marshal.Copy(sInt16, 0, pointer, sInt16.Length);
                             sInt16 = null;
                             break;
                         case "Int32":
                         case "UInt32":
                             Int32[] sInt32 = new Int32[1] { 0x0 };
-                            sInt32[0] = Convert.ToInt32(ObjectList[index], GlobalClass.NumberFormatBy_enUS.NumberFormat);
+                            sInt32[0] = unchecked((Int32)Convert.ToInt64(ObjectList[index], GlobalClass.NumberFormatBy_enUS.NumberFormat));
                             Marshal.Copy(sInt32, 0, pointer, sInt32.Length);
                             sInt32 = null;
                             break;
@@ -732,7 +732,7 @@ namespace APO_CPL
                         case "Int64":
                         case "UInt64":
                             Int64[] sInt64 = new Int64[1] { 0x0 };
-                            sInt64[0] = Convert.ToInt64(ObjectList[index], GlobalClass.NumberFormatBy_enUS.NumberFormat);
+                            sInt64[0] = ObjectList[index] is UInt64 ? unchecked((Int64)(UInt64)ObjectList[index]) : Convert.ToInt64(ObjectList[index], GlobalClass.NumberFormatBy_enUS.NumberFormat);
                             Marshal.Copy(sInt64, 0, pointer, sInt64.Length);
                             sInt64 = null;
                             break;
@@ -750,11 +750,11 @@ namespace APO_CPL
                         iCount = TypeSizeMapping[tempType.Name];
                     else
                         iCount = sizeof(UInt16) * (((string)ObjectList[index]).Length + 1);
-                    pointer = (IntPtr)((uint)(int)(IntPtr)pointer + iCount);
+                    pointer = IntPtr.Add(pointer, iCount);
                     ++index;
                     tempType = null;
                 }
-                pointer = (IntPtr)((uint)(int)(IntPtr)pointer - structSize);
+                pointer = IntPtr.Subtract(pointer, structSize);
                 return 0;
             }
             return 1;
@@ -795,8 +795,7 @@ namespace APO_CPL
 		 */
         public override int RegisterCallbackFunction(pRegCallbackRoutine RegCallbackRoutine, IntPtr hWnd)
         {
-            m_osRegisterCallbackFunction(RegCallbackRoutine, hWnd);
-            return 0;
+            return m_osRegisterCallbackFunction(RegCallbackRoutine, hWnd);
         }
 
         public override int PlayTestSound(string wFileName, UInt32 ChannelMask, DEVICEINFO DevInfo)

@@ -152,10 +152,7 @@ namespace APO_CPL
             PropertyValue.DeviceInfo = DevInfo;
             IntPtr ptr = IntPtr.Zero;
 
-            if (ExtraData != null)
-            {
-                PropertyValue.ExtraData = ExtraData;
-            }
+            PropertyValue.ExtraData = ExtraData;
             PropertyValue.PropertyName = PropertyName;
             err = ConfLib.GetValue(ref PropertyValue);
             if (err == 0 && (IntPtr)PropertyValue.Value[0] != IntPtr.Zero)
@@ -185,10 +182,7 @@ namespace APO_CPL
             PropertyValue.DeviceInfo = DevInfo;
             IntPtr ptr = IntPtr.Zero;
 
-            if (ExtraData != null)
-            {
-                PropertyValue.ExtraData = ExtraData;
-            }
+            PropertyValue.ExtraData = ExtraData;
             PropertyValue.PropertyName = PropertyName;
             err = ConfLib.GetValue(ref PropertyValue);
             if (err == 0 && (IntPtr)PropertyValue.Value[0] != IntPtr.Zero)
@@ -225,10 +219,8 @@ namespace APO_CPL
             int err = 0;
 
             PropertyValue.DeviceInfo = DevInfo;
-            if (ExtraData != null)
-            {
-                PropertyValue.ExtraData = ExtraData;
-            }
+            PropertyValue.ExtraData = ExtraData;
+            PropertyValue.Value = null;
             if (Value != null)
             {
                 PropertyValue.Value = new object[1];
@@ -279,9 +271,9 @@ namespace APO_CPL
     {
         eRender,
         eCapture,
-        RenderingDevice = eRender, Output = eRender,
         eAll,
-        EDataFlow_enum_count
+        EDataFlow_enum_count,
+        RenderingDevice = eRender, Output = eRender
     };
     public enum ERole
     {

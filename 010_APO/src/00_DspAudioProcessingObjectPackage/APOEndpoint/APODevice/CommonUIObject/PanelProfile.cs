@@ -295,7 +295,12 @@ namespace APO_CPL
                 GlobalClass.SaveCurrentSettingToProfile(m_NewProfileName.Text + ".profile", "UserDefine");
                 xmldoc.Save(System.Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\FaceLift\\Profile\\" + m_NewProfileName.Text + ".xaml");
             }
-            catch (Exception) { }
+            catch (Exception msg)
+            {
+                DialogMessageBox dialogmessagebox = (DialogMessageBox)GlobalClass.DialogMessageBox;
+                dialogmessagebox.ShowMessageBox(MessageType.Error, msg.Message, m_NewProfileWindow);
+                return;
+            }
             GetProfileList();
             CreateUIProfileShortcutList();
             GetUIValue(null, null);
