@@ -741,6 +741,7 @@ namespace APO_CPL
             
 
             ConfLibary.RegisterDeviceNotificationW(GlobalClass.MHWND.Handle, ref DbcAudio, 0x00000000);
+            ConfLibary.RegisterDeviceNotificationW(GlobalClass.MHWND.Handle, ref DbcHid, 0x00000000);
 
             GlobalClass.ConfLib.RegisterCallbackFunction(this.pRegCallback, GlobalClass.MHWND.Handle);
 
@@ -769,7 +770,10 @@ namespace APO_CPL
             GlobalClass.GPIOLoadStartDevice = GlobalClass.ConfLib.StartDevice(this.pRegGPIOCallBack, m_VendorAndProductID[1, 0], m_VendorAndProductID[1, 1]);
             GlobalClass.pGPIOIntPtr = IntPtr.Zero; 
             GlobalClass.GPIOLoadGetCallBack = GlobalClass.ConfLib.GetCallBack(ref GlobalClass.pGPIOIntPtr);
-            this.pRegSetLED = (pGPIOCallBack)Marshal.GetDelegateForFunctionPointer(GlobalClass.pGPIOIntPtr, typeof(pGPIOCallBack)); 
+            if (GlobalClass.pGPIOIntPtr != IntPtr.Zero)
+            {
+                this.pRegSetLED = (pGPIOCallBack)Marshal.GetDelegateForFunctionPointer(GlobalClass.pGPIOIntPtr, typeof(pGPIOCallBack)); 
+            }
             GlobalClass.GPIOLoadGetButtonDescription = GlobalClass.ConfLib.GetButtonDescription(GlobalClass.pGPIOIntPtr, DeviceId);
 
 
@@ -1517,6 +1521,7 @@ namespace APO_CPL
             double btnheight = Convert.ToDouble(JackMenu.Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat);
 
             JackMenu.Children.Clear();
+            JackMenu.RowDefinitions.Clear();
 
             int j = 0;
             for (int i = 0; i < GlobalClass.EndpointList.Count; i++)
@@ -1936,11 +1941,12 @@ namespace APO_CPL
                     profilepath.Create();
                 }
 
-                StreamWriter sw = new StreamWriter(FilePath + "\\Profile.xml");
-               
-                sw.Write(content);
-                sw.Flush();
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(FilePath + "\\Profile.xml"))
+                {
+                    sw.Write(content);
+                    sw.Flush();
+                    sw.Close();
+                }
             }
             catch (Exception expt)
             { }
@@ -1978,11 +1984,12 @@ namespace APO_CPL
                 profilepath.Create();
             }
 
-            StreamWriter sw = new StreamWriter(FilePath + "\\" + FileName);
-
-            sw.Write(content);
-            sw.Flush();
-            sw.Close();
+            using (StreamWriter sw = new StreamWriter(FilePath + "\\" + FileName))
+            {
+                sw.Write(content);
+                sw.Flush();
+                sw.Close();
+            }
         }
 
 
@@ -2182,13 +2189,13 @@ namespace APO_CPL
                     break;
 
                 case 0x0218:	// WM_POWERBROADCAST
-                    if ((Convert.ToUInt32(wParam.ToInt32()) & 0x0004) == 0x0004)
+                    if (Convert.ToUInt32(wParam.ToInt32()) == 0x0004)
                     {
                         ProfileBackup();
                         GlobalClass.GPIOClose();
                         GlobalClass.GPIOHIDGUIDIsOn = false;
                     }
-                    if ((Convert.ToUInt32(wParam.ToInt32()) & 0x0007) == 0x0007)
+                    if (Convert.ToUInt32(wParam.ToInt32()) == 0x0007)
                     {
                         m_RefreshUI.IsEnabled = true;
                         GlobalClass.GPIOHIDGUIDIsOn = true;
@@ -2250,7 +2257,7 @@ namespace APO_CPL
                     {
                         for (int l = 0; l < subprofilelist.Length; l++)
                         {
-                            file = System.IO.Directory.GetCurrentDirectory() + "\\" + GlobalClass.ProfileBasePath + "\\default\\" + subprofilelist[l].Name;
+                            file = System.IO.Directory.GetCurrentDirectory() + "\\" + GlobalClass.ProfileBasePath + "\\" + subprofilepath[i].Name + "\\" + subprofilelist[l].Name;
 
                             StreamReader sw = System.IO.File.OpenText(file);
                             string body = sw.ReadToEnd();
@@ -2337,7 +2344,7 @@ namespace APO_CPL
                     {
                         for (int l = 0; l < subprofilelist.Length; l++)
                         {
-                            file = System.IO.Directory.GetCurrentDirectory() + "\\" + GlobalClass.ProfileBasePath + "\\default\\" + subprofilelist[l].Name;
+                            file = System.IO.Directory.GetCurrentDirectory() + "\\" + GlobalClass.ProfileBasePath + "\\" + subprofilepath[i].Name + "\\" + subprofilelist[l].Name;
 
                             StreamReader sw = System.IO.File.OpenText(file);
                             string body = sw.ReadToEnd();
@@ -2376,7 +2383,7 @@ namespace APO_CPL
             string        PATH_TARGET               = Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\FaceLift\\Profile";
 
             INDEXFILE_PATH_TARGET = new DirectoryInfo(PATH_TARGET);
-            FACELIFT_PROFILE_LIST = INDEXFILE_PATH_TARGET.GetFiles();
+            FACELIFT_PROFILE_LIST = INDEXFILE_PATH_TARGET.Exists ? INDEXFILE_PATH_TARGET.GetFiles() : new FileInfo[0];
 
             for (int k = 0; k < FACELIFT_PROFILE_LIST.Length; k++)
             {
