@@ -192,7 +192,7 @@ namespace APO_CPL
         {
             TextBox textbox = (TextBox)sender;
             Regex regex = new Regex("^-?[0-9]*\\.?[0-9]*$");
-            string StrValue = textbox.Text.Insert(textbox.SelectionStart, e.Text);
+            string StrValue = textbox.Text.Remove(textbox.SelectionStart, textbox.SelectionLength).Insert(textbox.SelectionStart, e.Text);
 
             if (!regex.IsMatch(StrValue))
             {
@@ -329,7 +329,7 @@ namespace APO_CPL
         {
             //  ToolTip
             string str;
-            str = m_cAABalance.IsChecked == true ? "ml_LineInVol_UnBalance" : "ml_MicInVol_Balance";
+            str = m_cAABalance.IsChecked == true ? "ml_LineInVol_UnBalance" : "ml_LineInVol_Balance";
             m_cAABalance.ToolTip = (string)Application.Current.Resources[str];
         }
     }

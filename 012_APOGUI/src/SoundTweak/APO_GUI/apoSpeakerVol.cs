@@ -226,7 +226,7 @@ namespace APO_CPL
                     DialogMessageBox show = GlobalClass.DialogMessageBox as DialogMessageBox;
                     show.ShowMessageBox(MessageType.Error, string.Format((string)Application.Current.Resources["ml_SpeakerVol_VoldB_Range_Error"], m_MinVol, m_MaxVol), ((MainWindow)GlobalClass.MainWindow).m_UI);
                     GlobalClass.GetPropertyValue(DevInfo, "VolumeControl", new object[] { idx }, ref value, typeof(float), (float)0, false);
-                    texts.Text = Math.Round((float)value, 1).ToString();
+                    texts.Text = Math.Round((float)value, 1).ToString(GlobalClass.NumberFormatBy_enUS.NumberFormat);
                 }
             }
         }
@@ -271,7 +271,7 @@ namespace APO_CPL
                     DialogMessageBox show = GlobalClass.DialogMessageBox as DialogMessageBox;
                     show.ShowMessageBox(MessageType.Error, string.Format((string)Application.Current.Resources["ml_SpeakerVol_VoldB_Range_Error"], m_MinVol, m_MaxVol), ((MainWindow)GlobalClass.MainWindow).m_UI);
                     GlobalClass.GetPropertyValue(DevInfo, "VolumeControl", new object[] { idx }, ref value, typeof(float), (float)0, false);
-                    texts.Text = Math.Round((float)value, 1).ToString();
+                    texts.Text = Math.Round((float)value, 1).ToString(GlobalClass.NumberFormatBy_enUS.NumberFormat);
                 }
             }
         }
@@ -279,7 +279,7 @@ namespace APO_CPL
         {
             TextBox textBoxe = (TextBox)sender;
             Regex re = new Regex(@"^-?[0-9]*\.?[0-9]*$");
-            string concat = textBoxe.Text.Insert(textBoxe.SelectionStart, e.Text);
+            string concat = textBoxe.Text.Remove(textBoxe.SelectionStart, textBoxe.SelectionLength).Insert(textBoxe.SelectionStart, e.Text);
             if (!re.IsMatch(concat))
             {
                 e.Handled = true;
@@ -352,6 +352,7 @@ namespace APO_CPL
             m_dBTextBoxes[5].LostFocus += new RoutedEventHandler(dBTextBox_LostFocus);
             m_dBTextBoxes[6].LostFocus += new RoutedEventHandler(dBTextBox_LostFocus);
             m_dBTextBoxes[7].LostFocus += new RoutedEventHandler(dBTextBox_LostFocus);
+            m_dBTextBoxes[0].PreviewTextInput -= new TextCompositionEventHandler(dBTextBoxes_PreviewTextInput);
             m_dBTextBoxes[1].PreviewTextInput -= new TextCompositionEventHandler(dBTextBoxes_PreviewTextInput);
             m_dBTextBoxes[2].PreviewTextInput -= new TextCompositionEventHandler(dBTextBoxes_PreviewTextInput);
             m_dBTextBoxes[3].PreviewTextInput -= new TextCompositionEventHandler(dBTextBoxes_PreviewTextInput);

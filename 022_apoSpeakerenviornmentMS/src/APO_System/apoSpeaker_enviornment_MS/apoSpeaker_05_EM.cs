@@ -36,6 +36,7 @@ namespace APO_CPL
 
             GlobalClass.GetPropertyValue(this.DevInfo, "RFX_ENVIRONMENT", null, ref value, typeof(UInt32), 0U, true);
 
+            m_BtnEffectInCombox.IsChecked = true;
             for (int i = 0; i < 4; i++)
             {
                 if(m_EMButton[i].Tag.Equals(value.ToString()))
@@ -45,6 +46,7 @@ namespace APO_CPL
                 }
             }
 
+            m_EffectList.SelectionChanged -= EffectList_SelectionChangedEventHandler;
             for (int i = 0; i < m_EffectList.Items.Count; i++)
             {
                 ComboBoxItem comItem2 = (ComboBoxItem)m_EffectList.Items[i];
@@ -54,6 +56,7 @@ namespace APO_CPL
                     break;
                 }
             }
+            m_EffectList.SelectionChanged += EffectList_SelectionChangedEventHandler;
 
             GlobalClass.GetPropertyValue(this.DevInfo, "Enable_RFX_GFX", null, ref value, typeof(UInt32), 0U, true);                       
             this.m_BtnEnableEM.IsChecked = Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);

@@ -166,7 +166,7 @@ namespace APO_CPL
                     dialogMessageBox = (DialogMessageBox) GlobalClass.DialogMessageBox;
                     dialogMessageBox.ShowMessageBox(MessageType.Error, String.Format((String) Application.Current.Resources["ml_HeadphoneVol_VoldB_Range_Error"], m_MinVol, m_MaxVol), ((MainWindow) GlobalClass.MainWindow).m_UI);
                     GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "VolumeControl", new object[] { channel }, ref ReadBack, typeof(Single), 0.0f, false);
-                    TxtBox_Sender.Text = Math.Round((Single) ReadBack, 1).ToString();
+                    TxtBox_Sender.Text = Math.Round((Single) ReadBack, 1).ToString(GlobalClass.NumberFormatBy_enUS.NumberFormat);
                 }
             }
         }
@@ -175,7 +175,7 @@ namespace APO_CPL
         {
             TextBox Txt_BoxSender = (TextBox) sender;
             System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("^-?[0-9]*\\.?[0-9]*$");
-            String text_after = Txt_BoxSender.Text.Insert(Txt_BoxSender.SelectionStart, e.Text);
+            String text_after = Txt_BoxSender.Text.Remove(Txt_BoxSender.SelectionStart, Txt_BoxSender.SelectionLength).Insert(Txt_BoxSender.SelectionStart, e.Text);
             if (!regex.IsMatch(text_after))
                 e.Handled = true;
         }

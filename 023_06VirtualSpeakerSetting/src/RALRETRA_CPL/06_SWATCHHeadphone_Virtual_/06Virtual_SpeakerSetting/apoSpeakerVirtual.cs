@@ -290,7 +290,7 @@ namespace APO_CPL
                 double yValue = -1 * (PosXY4_SF.Y - SoundField_CenterY);
 
                 double dist = System.Math.Sqrt(xValue * xValue + yValue * yValue);
-                m_LastPosAngle = System.Math.Asin(yValue / dist) * m_180dividePI;
+                m_LastPosAngle = System.Math.Asin(dist == 0 ? 0 : yValue / dist) * m_180dividePI;
                 m_LastPosAngle = GetQuadrantAngle(xValue, yValue, m_LastPosAngle);
 
             }
@@ -310,10 +310,12 @@ namespace APO_CPL
                     double yValue = -1 * (MousePos.Y - SoundField_CenterY);
 
                     double dist = System.Math.Sqrt(xValue * xValue + yValue * yValue);
-                    double MouseAngle = System.Math.Asin(yValue / dist) * m_180dividePI;
+                    double MouseAngle = System.Math.Asin(dist == 0 ? 0 : yValue / dist) * m_180dividePI;
                     MouseAngle = GetQuadrantAngle(xValue, yValue, MouseAngle);
 
                     Int32 step = -1 * Convert.ToInt32((m_LastPosAngle - MouseAngle), GlobalClass.NumberFormatBy_enUS.NumberFormat);
+                    if (Math.Abs(step) > 180)
+                        step -= 360 * Math.Sign(step);
                     if (step == 0)
                         return;
 
@@ -323,30 +325,30 @@ namespace APO_CPL
                     }
 
 
-                    Int32 tempStep = 181 * step;
-                    Int32 tempStepMinus = -(tempStep - 2 * step);
+                    Int32 tempStep = 180;
+                    Int32 tempStepMinus = 360 * Math.Sign(step);
                     m_LastXPoint = MousePos.X;
                     m_Angle_C += step;
-                    if (m_Angle_C == tempStep)
-                        m_Angle_C = tempStepMinus;
+                    if (Math.Abs(m_Angle_C) > tempStep)
+                        m_Angle_C -= tempStepMinus;
                     m_Angle_LF += step;
-                    if (m_Angle_LF == tempStep)
-                        m_Angle_LF = tempStepMinus;
+                    if (Math.Abs(m_Angle_LF) > tempStep)
+                        m_Angle_LF -= tempStepMinus;
                     m_Angle_RF += step;
-                    if (m_Angle_RF == tempStep)
-                        m_Angle_RF = tempStepMinus;
+                    if (Math.Abs(m_Angle_RF) > tempStep)
+                        m_Angle_RF -= tempStepMinus;
                     m_Angle_LB += step;
-                    if (m_Angle_LB == tempStep)
-                        m_Angle_LB = tempStepMinus;
+                    if (Math.Abs(m_Angle_LB) > tempStep)
+                        m_Angle_LB -= tempStepMinus;
                     m_Angle_RB += step;
-                    if (m_Angle_RB == tempStep)
-                        m_Angle_RB = tempStepMinus;
+                    if (Math.Abs(m_Angle_RB) > tempStep)
+                        m_Angle_RB -= tempStepMinus;
                     m_Angle_LS += step;
-                    if (m_Angle_LS == tempStep)
-                        m_Angle_LS = tempStepMinus;
+                    if (Math.Abs(m_Angle_LS) > tempStep)
+                        m_Angle_LS -= tempStepMinus;
                     m_Angle_RS += step;
-                    if (m_Angle_RS == tempStep)
-                        m_Angle_RS = tempStepMinus;
+                    if (Math.Abs(m_Angle_RS) > tempStep)
+                        m_Angle_RS -= tempStepMinus;
 
                     GlobalClass.SetPropertyValue(DevInfo, "SS_C_ANGLE", m_Angle_C, null);
                     GlobalClass.SetPropertyValue(DevInfo, "SS_LF_ANGLE", m_Angle_LF, null);
@@ -426,7 +428,7 @@ namespace APO_CPL
 
                 // 角度: 弧度 * 180/π
                 double dist = System.Math.Sqrt(diff_X * diff_X + diff_Y * diff_Y);
-                Int32 angle = Convert.ToInt32((System.Math.Asin(diff_Y / dist) * m_180dividePI), GlobalClass.NumberFormatBy_enUS.NumberFormat);
+                Int32 angle = Convert.ToInt32((System.Math.Asin(dist == 0 ? 0 : diff_Y / dist) * m_180dividePI), GlobalClass.NumberFormatBy_enUS.NumberFormat);
 
                 angle = (Int32)GetQuadrantAngle(diff_X, diff_Y, angle);
                 UInt32 dist_Value = Convert.ToUInt32((dist / m_DistanceRatio), GlobalClass.NumberFormatBy_enUS.NumberFormat);
@@ -703,7 +705,7 @@ namespace APO_CPL
 
         private double GetQuadrantAngle(double x, double y, double angle)
         {
-            if (x < 0 && y > 0)
+            if (x < 0 && y >= 0)
             {
                 angle = 180 - angle;
             }
@@ -1078,6 +1080,7 @@ namespace APO_CPL
         {
             Image Speaker = e.Source as Image;
             m_Flag_Drag = false;
+            m_Flag_SettingByUI = false;
             if (Speaker != null && m_Manual.IsChecked == true)
             {
                 Panel.SetZIndex(Speaker, 0);

@@ -59,7 +59,7 @@ namespace APO_CPL
                     dialogMessageBox = (DialogMessageBox)GlobalClass.DialogMessageBox;
                     dialogMessageBox.ShowMessageBox(MessageType.Error, String.Format((String)Application.Current.Resources["ml_MicInVol_VoldB_Range_Error"], MinVol, MaxVol), ((MainWindow)GlobalClass.MainWindow).m_UI);
                     GlobalClass.GetPropertyValue(EndpointObject.DevInfo, PropertyName, new object[] { channel }, ref ReadBack, typeof(float), 0f, false);
-                    TxtBox_Sender.Text = Math.Round((float)ReadBack, 1).ToString();
+                    TxtBox_Sender.Text = Math.Round((float)ReadBack, 1).ToString(GlobalClass.NumberFormatBy_enUS.NumberFormat);
                 }
             }
         }

@@ -387,7 +387,7 @@ namespace APO_CPL
         {
             TextBox text = (TextBox)sender;
             Regex re = new Regex("^-?[0-9]*\\.?[0-9]*$");
-            String ss = text.Text.Insert(text.SelectionStart, e.Text);
+            String ss = text.Text.Remove(text.SelectionStart, text.SelectionLength).Insert(text.SelectionStart, e.Text);
             if (!re.IsMatch(ss))
             {
                 e.Handled = true;

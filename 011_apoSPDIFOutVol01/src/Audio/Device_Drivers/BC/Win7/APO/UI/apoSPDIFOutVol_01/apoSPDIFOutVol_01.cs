@@ -134,7 +134,7 @@ namespace APO_CPL
             TextBox uielement = (TextBox)sender;
             System.Text.RegularExpressions.Regex yourRegex = new System.Text.RegularExpressions.Regex(@"^-?[0-9]*\.?[0-9]*$");
 
-            String tmpSenderText = uielement.Text.Insert(uielement.SelectionStart, e.Text);
+            String tmpSenderText = uielement.Text.Remove(uielement.SelectionStart, uielement.SelectionLength).Insert(uielement.SelectionStart, e.Text);
 
             if (!yourRegex.IsMatch(tmpSenderText))
             {
