@@ -1,7 +1,7 @@
 /*
  * Stand-in for the sound card driver's configuration library (conf\vista\osConfLib.dll), for running the
  * program without the device. The driver and its library cannot be had; this one answers ConfLibary
- * (016_APOCPL/src/Utility/SrcStudio/ConfLibary.cs) from its own state:
+ * (APO_CPL/ConfLibary.cs) from its own state:
  *   - one USB sound device, VID_0B05&PID_17B1 (so it passes App's vendor/product filter), with five active
  *     endpoints: speakers, headphone and S/PDIF out, mic and line in;
  *   - PropertyControl keeps what the program writes, per endpoint, property and channel, and reads it back
