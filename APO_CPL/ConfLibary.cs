@@ -126,7 +126,7 @@ namespace APO_CPL
             {
                 profile.Save(filename);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return 1;
             }
@@ -146,7 +146,7 @@ namespace APO_CPL
             {
                 profile.Load(filename);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return 1;
             }
@@ -632,7 +632,7 @@ namespace APO_CPL
                 }
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return 3;
             }
@@ -662,7 +662,7 @@ namespace APO_CPL
                 {
                     result = m_osPropertyControl(propertyValue.DeviceInfo, propertyValue.PropertyName, ref m_getValueBuffer, ref m_getExtraBuffer, 0);
                 }
-                catch (Exception exc)
+                catch (Exception)
                 {
                     result = -1;
                 }
@@ -782,7 +782,7 @@ namespace APO_CPL
                 {
                     result = m_osPropertyControl(propertyValue.DeviceInfo, propertyValue.PropertyName, ref m_setValueBuffer, ref m_setExtraBuffer, 1);
                 }
-                catch (Exception exc)
+                catch (Exception)
                 {
                     result = -1;
                 }
