@@ -163,8 +163,7 @@ namespace APO_CPL
 
                     string SourceValue = Marshal.PtrToStringUni(ptr);
 
-                    CultureInfo MyCultureInfo = System.Globalization.CultureInfo.GetCultureInfo("en-US");
-                    Value = Convert.ChangeType(SourceValue, type, MyCultureInfo.NumberFormat);
+                    Value = Convert.ChangeType(SourceValue, type, NumberFormatBy_enUS.NumberFormat);
                 }
                 catch (System.Exception)
                 {
@@ -193,8 +192,7 @@ namespace APO_CPL
 
                     string SourceValue = Marshal.PtrToStringUni(ptr);
 
-                    CultureInfo MyCultureInfo = System.Globalization.CultureInfo.GetCultureInfo("en-US");
-                    Value = Convert.ChangeType(SourceValue, type, MyCultureInfo.NumberFormat);
+                    Value = Convert.ChangeType(SourceValue, type, NumberFormatBy_enUS.NumberFormat);
                 }
                 catch (System.Exception)
                 {
