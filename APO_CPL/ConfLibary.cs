@@ -496,59 +496,48 @@ namespace APO_CPL
                     return 4;
                 }
 
-                dllIntPtr = IntPtr.Zero;
                 dllIntPtr = GetProcAddress(hSubLibrary, "GetDeviceById");
                 if (dllIntPtr == IntPtr.Zero)
                     return 5;
                 m_osGetDeviceById = (osGetDeviceById)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osGetDeviceById));
 
-                dllIntPtr = IntPtr.Zero;
                 dllIntPtr = GetProcAddress(hSubLibrary, "SetDeviceListMapping");
                 if (dllIntPtr == IntPtr.Zero)
                     return 6;
                 m_osSetDeviceListMapping = (osSetDeviceListMapping)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osSetDeviceListMapping));
 
-                dllIntPtr = IntPtr.Zero;
                 dllIntPtr = GetProcAddress(hSubLibrary, "PropertyControl");
                 if (dllIntPtr == IntPtr.Zero)
                     return 7;
                 m_osPropertyControl = (osPropertyControl)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osPropertyControl));
-                dllIntPtr = IntPtr.Zero;
                 dllIntPtr = GetProcAddress(hSubLibrary, "RegisterCallbackFunction");
                 if (dllIntPtr == IntPtr.Zero)
                     return 9;
                 m_osRegisterCallbackFunction = (osRegisterCallbackFunction)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osRegisterCallbackFunction));
-                dllIntPtr = IntPtr.Zero;
                 dllIntPtr = GetProcAddress(hSubLibrary, "GetDeviceCount");
                 if (dllIntPtr == IntPtr.Zero)
                     return 10;
                 m_osGetDeviceCount = (osGetDeviceCount)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osGetDeviceCount));
-                dllIntPtr = IntPtr.Zero;
                 dllIntPtr = GetProcAddress(hSubLibrary, "GetDeviceListSize");
                 if (dllIntPtr == IntPtr.Zero)
                     return 11;
                 m_osGetDeviceListSize = (osGetDeviceListSize)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osGetDeviceListSize));
-                dllIntPtr = IntPtr.Zero;
                 dllIntPtr = GetProcAddress(hSubLibrary, "CreateDeviceList");
                 if (dllIntPtr == IntPtr.Zero)
                     return 12;
                 m_osCreateDeviceList = (osCreateDeviceList)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osCreateDeviceList));
-                dllIntPtr = IntPtr.Zero;
                 dllIntPtr = GetProcAddress(hSubLibrary, "PlayTestSound");
                 if (dllIntPtr == IntPtr.Zero)
                     return 13;
                 m_osPlayTestSound = (osPlayTestSound)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osPlayTestSound));
-                dllIntPtr = IntPtr.Zero;
                 dllIntPtr = GetProcAddress(hSubLibrary, "ShowAsioPanel");
                 if (dllIntPtr == IntPtr.Zero)
                     return 14;
                 m_osShowAsioPanel = (osShowAsioPanel)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osShowAsioPanel));
-                dllIntPtr = IntPtr.Zero;
                 dllIntPtr = GetProcAddress(hSubLibrary, "StopTestSound");
                 if (dllIntPtr == IntPtr.Zero)
                     return 15;
                 m_osStopTestSound = (osStopTestSound)Marshal.GetDelegateForFunctionPointer(dllIntPtr, typeof(osStopTestSound));
-                dllIntPtr = IntPtr.Zero;
                 dllIntPtr = GetProcAddress(hSubLibrary, "CloseTestSound");
                 if (dllIntPtr == IntPtr.Zero)
                     return 15;
@@ -617,9 +606,7 @@ namespace APO_CPL
                         nRet = m_osGetDeviceById(t, iIndex, ref pDev1);
                         if (nRet == 0)
                         {
-                            DEVICEINFO dinfo;
-                            dinfo = new DEVICEINFO();
-                            dinfo = (DEVICEINFO)Marshal.PtrToStructure(pDev1, typeof(DEVICEINFO));
+                            DEVICEINFO dinfo = (DEVICEINFO)Marshal.PtrToStructure(pDev1, typeof(DEVICEINFO));
                             dinfo.DeviceId = dinfo.DeviceId.ToLowerInvariant();
                             Marshal.FreeHGlobal(pDev1);
                             deviceList.Add(dinfo);

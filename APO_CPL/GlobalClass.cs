@@ -150,7 +150,6 @@ namespace APO_CPL
             int err = 0;
 
             PropertyValue.DeviceInfo = DevInfo;
-            IntPtr ptr = IntPtr.Zero;
 
             PropertyValue.ExtraData = ExtraData;
             PropertyValue.PropertyName = PropertyName;
@@ -159,7 +158,7 @@ namespace APO_CPL
             {
                 try
                 {
-                    ptr = (IntPtr)PropertyValue.Value[0];
+                    IntPtr ptr = (IntPtr)PropertyValue.Value[0];
 
                     string SourceValue = Marshal.PtrToStringUni(ptr);
 
@@ -179,7 +178,6 @@ namespace APO_CPL
             int err = 0;
 
             PropertyValue.DeviceInfo = DevInfo;
-            IntPtr ptr = IntPtr.Zero;
 
             PropertyValue.ExtraData = ExtraData;
             PropertyValue.PropertyName = PropertyName;
@@ -188,7 +186,7 @@ namespace APO_CPL
             {
                 try
                 {
-                    ptr = (IntPtr)PropertyValue.Value[0];
+                    IntPtr ptr = (IntPtr)PropertyValue.Value[0];
 
                     string SourceValue = Marshal.PtrToStringUni(ptr);
 
