@@ -212,8 +212,6 @@ namespace APO_CPL
 
         static public int SetPropertyValue(DEVICEINFO DevInfo, string PropertyName, object Value, params object[] ExtraData)
         {
-            int err = 0;
-
             PropertyValue.DeviceInfo = DevInfo;
             PropertyValue.ExtraData = ExtraData;
             PropertyValue.Value = null;
@@ -223,8 +221,7 @@ namespace APO_CPL
                 PropertyValue.Value[0] = Value;
             }
             PropertyValue.PropertyName = PropertyName;
-            err = ConfLib.SetValue(PropertyValue);
-            return err;
+            return ConfLib.SetValue(PropertyValue);
         }
 
         // Convert between slider scalar (0 ~ 100) and decibel dB
