@@ -443,9 +443,9 @@ namespace APO_CPL
             string pArch = System.Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE").ToLowerInvariant();
 
             TypeSizeMapping.Add("IntPtr", pArch.Equals("x86") ? 4 : 8);
-            m_setValueBuffer = Marshal.AllocHGlobal(1024);
+            m_setValueBuffer = Marshal.AllocHGlobal(GlobalClass.SET_VALUE_BUFFER_SIZE);
             m_setExtraBuffer = Marshal.AllocHGlobal(1024);
-            m_getValueBuffer = Marshal.AllocHGlobal(1024);
+            m_getValueBuffer = Marshal.AllocHGlobal(GlobalClass.GET_VALUE_BUFFER_SIZE);
             m_getExtraBuffer = Marshal.AllocHGlobal(1024);
             m_isInit = true;
         }
