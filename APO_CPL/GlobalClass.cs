@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Globalization;
-using System.Windows;
 using System.Windows.Interop;
-using System.Windows.Media.Animation;
 using System.Threading;
 using System.Runtime.InteropServices;
 using System.Xml;
