@@ -126,7 +126,7 @@ static DWORD g_playingMs;               /* and its length */
 
 enum { T_INT, T_SHORT, T_FLOAT };
 
-/* the types the callers read and write (census driver-interface.md §3); the float ones are per channel */
+/* the types the callers read and write; the float ones are per channel */
 static int TypeOf(const WCHAR *name)
 {
     if (!wcscmp(name, L"DevBitDepthControl") || !wcscmp(name, L"DevChannelNumControl"))
