@@ -5,6 +5,6 @@ namespace APO_CPL
     /// </summary>
     public enum EAPOInterfaceBroadcastEvent
     {
-        STOP = GlobalClass.CB_COMPONENTTYPE_PLAYWAVE_COMPLETE       // test sound played to its end (017 compares 8)
+        STOP = GlobalClass.CB_COMPONENTTYPE_PLAYWAVE_COMPLETE       // test sound played to its end (apoSpeakerSetting compares 8)
     }
 }

@@ -5,6 +5,6 @@ namespace APO_CPL
     /// </summary>
     public enum EDataUpdatedEvent
     {
-        Value_Changed = -1                                          // App shows the page: GetUIValue(null, -1); 017 resets its speaker test on -1
+        Value_Changed = -1                                          // App shows the page: GetUIValue(null, -1); apoSpeakerSetting resets its speaker test on -1
     }
 }
