@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Globalization;
-using System.Windows;
 using System.Windows.Interop;
-using System.Windows.Media.Animation;
 using System.Threading;
 using System.Runtime.InteropServices;
 using System.Xml;
@@ -150,7 +148,6 @@ namespace APO_CPL
             int err = 0;
 
             PropertyValue.DeviceInfo = DevInfo;
-            IntPtr ptr = IntPtr.Zero;
 
             PropertyValue.ExtraData = ExtraData;
             PropertyValue.PropertyName = PropertyName;
@@ -159,12 +156,11 @@ namespace APO_CPL
             {
                 try
                 {
-                    ptr = (IntPtr)PropertyValue.Value[0];
+                    IntPtr ptr = (IntPtr)PropertyValue.Value[0];
 
                     string SourceValue = Marshal.PtrToStringUni(ptr);
 
-                    CultureInfo MyCultureInfo = System.Globalization.CultureInfo.GetCultureInfo("en-US");
-                    Value = Convert.ChangeType(SourceValue, type, MyCultureInfo.NumberFormat);
+                    Value = Convert.ChangeType(SourceValue, type, NumberFormatBy_enUS.NumberFormat);
                 }
                 catch (System.Exception)
                 {
@@ -180,7 +176,6 @@ namespace APO_CPL
             int err = 0;
 
             PropertyValue.DeviceInfo = DevInfo;
-            IntPtr ptr = IntPtr.Zero;
 
             PropertyValue.ExtraData = ExtraData;
             PropertyValue.PropertyName = PropertyName;
@@ -189,12 +184,11 @@ namespace APO_CPL
             {
                 try
                 {
-                    ptr = (IntPtr)PropertyValue.Value[0];
+                    IntPtr ptr = (IntPtr)PropertyValue.Value[0];
 
                     string SourceValue = Marshal.PtrToStringUni(ptr);
 
-                    CultureInfo MyCultureInfo = System.Globalization.CultureInfo.GetCultureInfo("en-US");
-                    Value = Convert.ChangeType(SourceValue, type, MyCultureInfo.NumberFormat);
+                    Value = Convert.ChangeType(SourceValue, type, NumberFormatBy_enUS.NumberFormat);
                 }
                 catch (System.Exception)
                 {
@@ -216,8 +210,6 @@ namespace APO_CPL
 
         static public int SetPropertyValue(DEVICEINFO DevInfo, string PropertyName, object Value, params object[] ExtraData)
         {
-            int err = 0;
-
             PropertyValue.DeviceInfo = DevInfo;
             PropertyValue.ExtraData = ExtraData;
             PropertyValue.Value = null;
@@ -227,8 +219,7 @@ namespace APO_CPL
                 PropertyValue.Value[0] = Value;
             }
             PropertyValue.PropertyName = PropertyName;
-            err = ConfLib.SetValue(PropertyValue);
-            return err;
+            return ConfLib.SetValue(PropertyValue);
         }
 
         // Convert between slider scalar (0 ~ 100) and decibel dB
