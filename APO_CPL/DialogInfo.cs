@@ -77,7 +77,7 @@ namespace APO_CPL
                     winObj.DragMove();
                 }
             }
-            catch (Exception exc)
+            catch (Exception)
             {
             }
         }
@@ -276,7 +276,7 @@ namespace APO_CPL
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
 
@@ -314,7 +314,7 @@ namespace APO_CPL
                 }
 
             }
-            catch (Exception exc)
+            catch (Exception)
             {
             }
         }

@@ -68,7 +68,7 @@ namespace APO_CPL
             {
                 xmlDoc.LoadXml(propertyValue);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return 1;
             }
