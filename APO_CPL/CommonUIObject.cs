@@ -2,18 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using System.Windows.Media.Animation;
-using System.Windows.Controls.Primitives;
-using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using System.Windows.Markup;
 using System.Windows.Input;
 using System.IO;
 using System.Globalization;
-using Microsoft.Win32;
 
 namespace APO_CPL
 {

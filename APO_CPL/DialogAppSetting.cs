@@ -2,22 +2,12 @@ using global::System;
 using global::System.Collections;
 using global::System.Collections.Generic;
 using global::System.ComponentModel;
-using global::System.Diagnostics;
-using global::System.Drawing;
 using global::System.IO;
 using global::System.Security;
 using global::System.Windows;
 using global::System.Windows.Controls;
-using global::System.Windows.Data;
-using global::System.Windows.Documents;
-using global::System.Windows.Forms;
 using global::System.Windows.Input;
-using global::System.Windows.Media;
-using global::System.Windows.Media.Imaging;
-using global::System.Windows.Navigation;
-using global::System.Windows.Shapes;
 using global::System.Windows.Threading;
-using global::System.Xml;
 
 namespace APO_CPL
 {

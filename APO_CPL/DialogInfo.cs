@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -11,7 +10,6 @@ using System.Windows.Navigation;
 using System.Xml;
 using System.Threading;
 using System.Windows.Threading;
-using System.Reflection;
 
 namespace APO_CPL
 {

@@ -1,11 +1,8 @@
 using System;
-using System.ComponentModel;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Xml;
-using System.Windows.Markup;
 
 namespace APO_CPL
 {
