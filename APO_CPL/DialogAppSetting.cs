@@ -416,57 +416,57 @@ namespace APO_CPL
 
         private void SaveSetting()
         {
-            bool flag = false;
-            bool flag2 = false;
-            bool flag3 = false;
-            bool flag4 = false;
-            bool flag5 = false;
+            bool languageChanged = false;
+            bool deviceChanged = false;
+            bool skinChanged = false;
+            bool transparencyChanged = false;
+            bool systemTrayChanged = false;
             this.m_MultiLanguageSelectedItemTag = ((System.Windows.FrameworkElement)this.m_MultiLanguage.SelectedItem).Tag;
             ComboBoxItem comboBoxItem = (ComboBoxItem)this.m_AudioDevice.SelectedItem;
             MainWindow mainWindow = (MainWindow)GlobalClass.MainWindow;
             if (!comboBoxItem.Tag.Equals(GlobalClass.CurrentDeviceId))
             {
-                flag2 = true;
+                deviceChanged = true;
                 GlobalClass.CurrentDeviceId = (string)comboBoxItem.Tag;
             }
             if (!GlobalClass.Language.Equals(this.m_MultiLanguageSelectedItemTag))
             {
-                flag = true;
+                languageChanged = true;
                 GlobalClass.Language = (string)this.m_MultiLanguageSelectedItemTag;
             }
             bool visible = mainWindow.m_SystemTray.Visible;
             bool? isChecked = this.m_SystemTray.IsChecked;
             if (visible != isChecked.GetValueOrDefault() || isChecked == null)
             {
-                flag5 = true;
+                systemTrayChanged = true;
             }
             if (mainWindow.m_UI.Opacity != this.m_Transparency)
             {
-                flag4 = true;
+                transparencyChanged = true;
             }
-            this.m_IsChanaged = (flag || flag2 || flag3 || flag4 || flag5 || this.FlagWlCMsg);
+            this.m_IsChanaged = (languageChanged || deviceChanged || skinChanged || transparencyChanged || systemTrayChanged || this.FlagWlCMsg);
             if (this.m_IsChanaged)
             {
                 this.GenerateXMLPropertyString();
                 this.FlagWlCMsg = false;
             }
-            if (flag5)
+            if (systemTrayChanged)
             {
                 mainWindow.ShowSystemTray(this.m_SystemTray.IsChecked.Value);
             }
-            if (flag2)
+            if (deviceChanged)
             {
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, GlobalClass.ChangeSelectDevice);
             }
-            if (flag3)
+            if (skinChanged)
             {
                 this.SkinReloading();
             }
-            if (flag || flag3)
+            if (languageChanged || skinChanged)
             {
                 this.LangReloading();
             }
-            if ((flag || flag2) && !flag3)
+            if ((languageChanged || deviceChanged) && !skinChanged)
             {
                 if (GlobalClass.ReloadUIOperation != null)
                 {
