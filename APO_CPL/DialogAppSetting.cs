@@ -53,17 +53,17 @@ namespace APO_CPL
 
         public bool IsFormatChanged()
         {
-            uint num = 48000U;
-            ushort num2 = 16;
-            ushort num3 = 2;
+            uint sampleRate = 48000U;
+            ushort bitDepth = 16;
+            ushort channelNumber = 2;
             object obj = null;
             GlobalClass.GetPropertyValue(this.DevInfo, "DevBitDepthControl", null, ref obj, typeof(ushort), (ushort)16, false);
-            num2 = (ushort)obj;
+            bitDepth = (ushort)obj;
             GlobalClass.GetPropertyValue(this.DevInfo, "DevSampleRateControl", null, ref obj, typeof(uint), 48000U, false);
-            num = (uint)obj;
+            sampleRate = (uint)obj;
             GlobalClass.GetPropertyValue(this.DevInfo, "DevChannelNumControl", null, ref obj, typeof(ushort), (ushort)2, false);
-            num3 = Convert.ToUInt16(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat);
-            return num2 != this.m_BitDepth || num != this.m_SampleRate || num3 != this.m_ChannelNumber;
+            channelNumber = Convert.ToUInt16(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat);
+            return bitDepth != this.m_BitDepth || sampleRate != this.m_SampleRate || channelNumber != this.m_ChannelNumber;
         }
 
         public void ReloadAPOUI()
