@@ -53,9 +53,9 @@ namespace APO_CPL
 
         public bool IsFormatChanged()
         {
-            uint sampleRate = 48000U;
-            ushort bitDepth = 16;
-            ushort channelNumber = 2;
+            uint sampleRate;
+            ushort bitDepth;
+            ushort channelNumber;
             object obj = null;
             GlobalClass.GetPropertyValue(this.DevInfo, "DevBitDepthControl", null, ref obj, typeof(ushort), (ushort)16, false);
             bitDepth = (ushort)obj;
