@@ -70,7 +70,7 @@ namespace APO_CPL
         {
             for (int i = 0; i < this.m_APOEffects.Count; i++)
             {
-                IAPOInterface iapointerface = (IAPOInterface)this.m_APOEffects[i];
+                IAPOInterface apoEffect = (IAPOInterface)this.m_APOEffects[i];
             }
         }
 
@@ -89,8 +89,8 @@ namespace APO_CPL
         {
             for (int i = 0; i < this.m_APOEffects.Count; i++)
             {
-                IAPOInterface iapointerface = (IAPOInterface)this.m_APOEffects[i];
-                iapointerface.m_IsSupported = iapointerface.IsSupported(this.DevInfo);
+                IAPOInterface apoEffect = (IAPOInterface)this.m_APOEffects[i];
+                apoEffect.m_IsSupported = apoEffect.IsSupported(this.DevInfo);
             }
         }
 
@@ -109,21 +109,21 @@ namespace APO_CPL
             for (int i = 0; i < files.Length; i++)
             {
                 System.Reflection.Assembly assembly = null;
-                IAPOInterface iapointerface = null;
+                IAPOInterface apoEffect = null;
                 try
                 {
                     assembly = System.Reflection.Assembly.LoadFrom(files[i].FullName);
                     assembly.GetName();
                     System.Reflection.AssemblyProductAttribute[] array = (System.Reflection.AssemblyProductAttribute[])assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyProductAttribute), true);
-                    iapointerface = (IAPOInterface)assembly.CreateInstance("APO_CPL." + array[0].Product);
-                    if (iapointerface.IsDesignForThisEndpoint(this.DevInfo))
+                    apoEffect = (IAPOInterface)assembly.CreateInstance("APO_CPL." + array[0].Product);
+                    if (apoEffect.IsDesignForThisEndpoint(this.DevInfo))
                     {
-                        iapointerface.EndpointObject = this;
-                        iapointerface.DevInfo = this.DevInfo;
-                        if (iapointerface.IsSupported(this.DevInfo))
+                        apoEffect.EndpointObject = this;
+                        apoEffect.DevInfo = this.DevInfo;
+                        if (apoEffect.IsSupported(this.DevInfo))
                         {
-                            iapointerface.MakeUp();
-                            this.m_APOEffects.Add(iapointerface);
+                            apoEffect.MakeUp();
+                            this.m_APOEffects.Add(apoEffect);
                         }
                     }
                 }
@@ -133,7 +133,7 @@ namespace APO_CPL
                 finally
                 {
                     assembly = null;
-                    iapointerface = null;
+                    apoEffect = null;
                 }
             }
             return 0;
@@ -508,8 +508,8 @@ namespace APO_CPL
                 IEndpointInterface endpointInterface = (IEndpointInterface)GlobalClass.EndpointList[j];
                 for (int k = 0; k < endpointInterface.m_APOEffects.Count; k++)
                 {
-                    IAPOInterface iapointerface = (IAPOInterface)endpointInterface.m_APOEffects[k];
-                    iapointerface.LangStringMapping();
+                    IAPOInterface apoEffect = (IAPOInterface)endpointInterface.m_APOEffects[k];
+                    apoEffect.LangStringMapping();
                 }
             }
             ((ISkinUIElement)GlobalClass.DialogAppSetting).LangStringMapping();
