@@ -114,8 +114,8 @@ namespace APO_CPL
                 {
                     assembly = System.Reflection.Assembly.LoadFrom(files[i].FullName);
                     assembly.GetName();
-                    System.Reflection.AssemblyProductAttribute[] array = (System.Reflection.AssemblyProductAttribute[])assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyProductAttribute), true);
-                    apoEffect = (IAPOInterface)assembly.CreateInstance("APO_CPL." + array[0].Product);
+                    System.Reflection.AssemblyProductAttribute[] productAttributes = (System.Reflection.AssemblyProductAttribute[])assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyProductAttribute), true);
+                    apoEffect = (IAPOInterface)assembly.CreateInstance("APO_CPL." + productAttributes[0].Product);
                     if (apoEffect.IsDesignForThisEndpoint(this.DevInfo))
                     {
                         apoEffect.EndpointObject = this;
