@@ -266,11 +266,11 @@ namespace APO_CPL
         public override string GenerateXMLPropertyString()
         {
             System.Windows.FrameworkElement frameworkElement = null;
-            string text = "<AppSetting>\r\n";
+            string settingXml = "<AppSetting>\r\n";
             object obj = null;
             for (int i = 0; i < this.m_PropertySet.Count; i++)
             {
-                text = text + "\t<Property UIName=\"" + this.m_PropertySet[i].UIName + "\" ";
+                settingXml = settingXml + "\t<Property UIName=\"" + this.m_PropertySet[i].UIName + "\" ";
                 frameworkElement = (System.Windows.FrameworkElement)this.m_UI.FindName(this.m_PropertySet[i].UIName);
                 if (frameworkElement != null)
                 {
@@ -301,18 +301,18 @@ namespace APO_CPL
                             break;
                     }
                 }
-                text = text + "Value=\"" + Convert.ToString(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat) + "\">\r\n";
-                text += "\t</Property>\r\n";
+                settingXml = settingXml + "Value=\"" + Convert.ToString(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat) + "\">\r\n";
+                settingXml += "\t</Property>\r\n";
             }
-            text += "</AppSetting>\r\n";
-            string text2 = Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\FaceLift";
-            DirectoryInfo directoryInfo = new DirectoryInfo(text2);
+            settingXml += "</AppSetting>\r\n";
+            string settingFolder = Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\FaceLift";
+            DirectoryInfo directoryInfo = new DirectoryInfo(settingFolder);
             if (!directoryInfo.Exists)
             {
                 directoryInfo.Create();
             }
-            StreamWriter streamWriter = new StreamWriter(text2 + "\\AppSetting.xml");
-            streamWriter.Write(text);
+            StreamWriter streamWriter = new StreamWriter(settingFolder + "\\AppSetting.xml");
+            streamWriter.Write(settingXml);
             streamWriter.Flush();
             streamWriter.Close();
             return "";
