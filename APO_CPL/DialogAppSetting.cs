@@ -254,10 +254,10 @@ namespace APO_CPL
             ((System.Windows.Controls.CheckBox)this.m_UI.FindName("BtnDisableENCPromptMsg")).IsChecked = ((DialogENCPromptMsg)GlobalClass.DialogENCPromptMsg).m_BtnDisableENCPromptMsg.IsChecked;
             for (int j = 0; j < this.m_MultiLanguage.Items.Count; j++)
             {
-                ComboBoxItem comboBoxItem2 = (ComboBoxItem)this.m_MultiLanguage.Items[j];
-                if (comboBoxItem2.Tag.Equals(GlobalClass.Language))
+                ComboBoxItem languageItem = (ComboBoxItem)this.m_MultiLanguage.Items[j];
+                if (languageItem.Tag.Equals(GlobalClass.Language))
                 {
-                    comboBoxItem2.IsSelected = true;
+                    languageItem.IsSelected = true;
                     return;
                 }
             }
@@ -398,9 +398,9 @@ namespace APO_CPL
             this.m_MultiLanguage.Items.Clear();
             DirectoryInfo directoryInfo = new DirectoryInfo(Directory.GetCurrentDirectory() + "\\" + GlobalClass.LanguageBasePath);
             DirectoryInfo[] directories = directoryInfo.GetDirectories();
-            foreach (DirectoryInfo directoryInfo2 in directories)
+            foreach (DirectoryInfo languageDirectory in directories)
             {
-                FileInfo[] files = directoryInfo2.GetFiles("common.xaml");
+                FileInfo[] files = languageDirectory.GetFiles("common.xaml");
                 if (files.Length != 0)
                 {
                     ResourceDictionary resourceDictionary = (ResourceDictionary)ISkinUIElement.LoadUIFromXAML(files[0].FullName);
