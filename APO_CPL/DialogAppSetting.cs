@@ -487,10 +487,10 @@ namespace APO_CPL
         {
             for (int i = System.Windows.Application.Current.Resources.MergedDictionaries.Count - 1; i > -1; i--)
             {
-                System.Windows.ResourceDictionary value = System.Windows.Application.Current.Resources.MergedDictionaries[i];
-                if (value["StyleResource"] == null)
+                System.Windows.ResourceDictionary mergedDictionary = System.Windows.Application.Current.Resources.MergedDictionaries[i];
+                if (mergedDictionary["StyleResource"] == null)
                 {
-                    System.Windows.Application.Current.Resources.MergedDictionaries.Remove(value);
+                    System.Windows.Application.Current.Resources.MergedDictionaries.Remove(mergedDictionary);
                 }
             }
             GlobalClass.LanguagePath = GlobalClass.LanguageBasePath + "\\" + GlobalClass.Language + "\\";
