@@ -319,20 +319,20 @@ namespace APO_CPL
             if (m_UserDefileProfileCount > 4)
             {//UserDefine有五個
                 DialogMessageBox dialogmessagebox = (DialogMessageBox)GlobalClass.DialogMessageBox;
-                dialogmessagebox.ShowMessageBox(MessageType.Information, (String)System.Windows.Application.Current.Resources["ml_PanelProfile_ProfileNumberLimit"], ((MainWindow)(ISkinUIElement)GlobalClass.MainWindow).m_UI);
+                dialogmessagebox.ShowMessageBox(MessageType.Information, (String)System.Windows.Application.Current.Resources["ml_PanelProfile_ProfileNumberLimit"], ((MainWindow)GlobalClass.MainWindow).m_UI);
                 return;
             }
             if (m_ProfileManualButton.Tag == null)
             {
                 DialogMessageBox dialogmessagebox = (DialogMessageBox)GlobalClass.DialogMessageBox;
-                dialogmessagebox.ShowMessageBox(MessageType.Information, (String)System.Windows.Application.Current.Resources["ml_PanelProfile_HasTheSameSettingInProfileList"], ((MainWindow)(ISkinUIElement)GlobalClass.MainWindow).m_UI);
+                dialogmessagebox.ShowMessageBox(MessageType.Information, (String)System.Windows.Application.Current.Resources["ml_PanelProfile_HasTheSameSettingInProfileList"], ((MainWindow)GlobalClass.MainWindow).m_UI);
                 return;
             }
             m_NewProfileName.Text = "";
             m_NewProfileDescription.Text = "";
-            ((Window)((ISkinUIElement)GlobalClass.MainWindow).m_UI).ShowInTaskbar = false;
+            ((Window)GlobalClass.MainWindow.m_UI).ShowInTaskbar = false;
             m_NewProfileWindow.ShowDialog();
-            ((Window)((ISkinUIElement)GlobalClass.MainWindow).m_UI).ShowInTaskbar = true;
+            ((Window)GlobalClass.MainWindow.m_UI).ShowInTaskbar = true;
         }
         #endregion
 
@@ -370,9 +370,9 @@ namespace APO_CPL
                 return;
             }
             LoadUserDefineProfileToDeleteComboBox();
-            ((Window)((ISkinUIElement)GlobalClass.MainWindow).m_UI).ShowInTaskbar = false;
+            ((Window)GlobalClass.MainWindow.m_UI).ShowInTaskbar = false;
             m_DeleteProfileWindow.ShowDialog();
-            ((Window)((ISkinUIElement)GlobalClass.MainWindow).m_UI).ShowInTaskbar = true;
+            ((Window)GlobalClass.MainWindow.m_UI).ShowInTaskbar = true;
         }
         #endregion
 
