@@ -248,7 +248,7 @@ namespace APO_CPL
             }
             this.m_AudioDevice.IsEnabled = (GlobalClass.ValidDeviceList.Count >= 2);
             MainWindow mainWindow = (MainWindow)GlobalClass.MainWindow;
-            this.m_SystemTray.IsChecked = new bool?(mainWindow.m_SystemTray.Visible);
+            this.m_SystemTray.IsChecked = mainWindow.m_SystemTray.Visible;
             DialogWelcomeMsg dialogWelcomeMsg = (DialogWelcomeMsg)GlobalClass.DialogWelcomeMsg;
             this.m_BtnDisableWelcomeMsg.IsChecked = dialogWelcomeMsg.m_BtnDisableWelcomeMsg.IsChecked;
             ((System.Windows.Controls.CheckBox)this.m_UI.FindName("BtnDisableENCPromptMsg")).IsChecked = ((DialogENCPromptMsg)GlobalClass.DialogENCPromptMsg).m_BtnDisableENCPromptMsg.IsChecked;
