@@ -214,8 +214,8 @@ namespace APO_CPL
                 XmlNodeList nodeList = myXmlDoc.GetElementsByTagName("Information");
                 XmlNode nd = nodeList[0];
                 XmlAttribute SourceValue = null;
-                XmlAttribute LicenseValue = null;
                 XmlAttribute VersionValue = null;
+                XmlAttribute ModifiedDateValue = null;
 
                 Border newBorder = null;
                 TextBlock newTextBlock = null;
@@ -226,8 +226,8 @@ namespace APO_CPL
                 {
                     m_DetailContent.RowDefinitions.Add(new RowDefinition());
                     SourceValue = (XmlAttribute)nd.ChildNodes[i].Attributes.GetNamedItem("Name");
-                    LicenseValue = (XmlAttribute)nd.ChildNodes[i].Attributes.GetNamedItem("Version");
-                    VersionValue = (XmlAttribute)nd.ChildNodes[i].Attributes.GetNamedItem("ModifiedDate");
+                    VersionValue = (XmlAttribute)nd.ChildNodes[i].Attributes.GetNamedItem("Version");
+                    ModifiedDateValue = (XmlAttribute)nd.ChildNodes[i].Attributes.GetNamedItem("ModifiedDate");
 
                     newBorder = new Border();
                     newBorder.BorderThickness = new Thickness(0, 0, 1, 1);
@@ -249,7 +249,7 @@ namespace APO_CPL
                     newTextBlock = new TextBlock();
                     newTextBlock.TextAlignment = TextAlignment.Center;
                     newTextBlock.Foreground = (SolidColorBrush)m_MainContent.Resources["DetailFontColor"];
-                    newTextBlock.Text = LicenseValue.Value;
+                    newTextBlock.Text = VersionValue.Value;
                     newBorder.Child = newTextBlock;
                     m_DetailContent.Children.Add(newBorder);
 
@@ -268,7 +268,7 @@ namespace APO_CPL
                     newTextBlock = new TextBlock();
                     newTextBlock.TextAlignment = TextAlignment.Center;
                     newTextBlock.Foreground = (SolidColorBrush)m_MainContent.Resources["DetailFontColor"];
-                    newTextBlock.Text = VersionValue.Value;
+                    newTextBlock.Text = ModifiedDateValue.Value;
                     newBorder.Child = newTextBlock;
                     m_DetailContent.Children.Add(newBorder);
                 }
