@@ -241,7 +241,7 @@ namespace APO_CPL
         public override string GenerateXMLPropertyString()
         {
             string strResult = "\t\t<ApoEffect Name=\"" + this.Name + "\">\r\n";
-            string propertyName;
+            string strArgsType;
             FrameworkElement obj;
             object objValue = null;
             object[] objArgsValue = null;
@@ -300,13 +300,13 @@ namespace APO_CPL
                 // 驅動回傳成功才加入xml
                 if (hr == 0)
                 {
-                    propertyName = m_PropertySet[i].ArgType == null ? "" : m_PropertySet[i].ArgType.ToString();
+                    strArgsType = m_PropertySet[i].ArgType == null ? "" : m_PropertySet[i].ArgType.ToString();
                     strResult += "\t\t\t<Property Name=\"" + m_PropertySet[i].Name +
                                                       "\" Value=\"" + GlobalClass.XamlEncoder(Convert.ToString(objValue, GlobalClass.NumberFormatBy_enUS.NumberFormat)) +
                                                       "\" UIName=\"" + m_PropertySet[i].UIName +
                                                       "\" ValueType=\"" + m_PropertySet[i].ValueType +
                                                       "\" Args=\"" + m_PropertySet[i].Args +
-                                                      "\" ArgsType=\"" + propertyName +
+                                                      "\" ArgsType=\"" + strArgsType +
                                                       "\"/>\r\n";
                 }
             }
