@@ -118,7 +118,7 @@ namespace APO_CPL
         public override void GetUIValue(Object arg1, Object arg2)
         {
             object PropertyValue = null;
-            uint BitValue = 0;
+            uint ChannelNumber = 0;
             DEVICEINFO CurrentDevInfo = GlobalClass.CurrentSpeakerDevInfo;
             DEVICEINFO CurrentCaptureDevInfo = GlobalClass.CurrentMicInDevInfo;
             bool CSIStatus = false;
@@ -233,8 +233,8 @@ namespace APO_CPL
             if (m_DefaultRenderDevice.MinWidth == 1)
             {
                 GlobalClass.GetPropertyValue(CurrentDevInfo, "DevChannelNumControl", null, ref PropertyValue, typeof(UInt16), (UInt16)2);
-                BitValue = Convert.ToUInt16(PropertyValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
-                m_ChannelStatus[(BitValue / 2) - 1].MinWidth = 1;
+                ChannelNumber = Convert.ToUInt16(PropertyValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
+                m_ChannelStatus[(ChannelNumber / 2) - 1].MinWidth = 1;
 
                 for (Int32 iLoop = 0; iLoop < GlobalClass.EndpointList.Count; iLoop++)
                 {
