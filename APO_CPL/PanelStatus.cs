@@ -118,7 +118,7 @@ namespace APO_CPL
         public override void GetUIValue(Object arg1, Object arg2)
         {
             object PropertyValue = null;
-            uint ChannelNumber = 0;
+            uint ChannelNumber;
             DEVICEINFO CurrentDevInfo = GlobalClass.CurrentSpeakerDevInfo;
             DEVICEINFO CurrentCaptureDevInfo = GlobalClass.CurrentMicInDevInfo;
             bool CSIStatus = false;
