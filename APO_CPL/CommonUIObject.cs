@@ -318,8 +318,8 @@ namespace APO_CPL
                 if (element is Window && element.Name == "DialogWelcomeMsg" || element is Image && element.Name == "WelcomeMsgTitleBar" || element is TextBlock
                     && element.Name == "ml_DialogWelcomeMsgBar_Text")
                 {
-                    Window mainWindow = (Window)m_UI;
-                    mainWindow.DragMove();
+                    Window dialogWindow = (Window)m_UI;
+                    dialogWindow.DragMove();
                 }
             }
             catch (Exception)
@@ -607,8 +607,8 @@ namespace APO_CPL
                 if (element is Window && element.Name == "DialogMessageBox" || element is Image && element.Name == "MessageBoxTitleBar" || element is TextBlock
                     && element.Name == "ml_MessageBoxTitleBar_Text")
                 {
-                    Window mainWindow = (Window)m_UI;
-                    mainWindow.DragMove();
+                    Window dialogWindow = (Window)m_UI;
+                    dialogWindow.DragMove();
                 }
             }
             catch (Exception)
