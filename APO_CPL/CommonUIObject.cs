@@ -477,17 +477,17 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(GlobalClass.CurrentSpeakerDevInfo, "GetSpectrumData", null, ref obj, typeof(String), m_DefaultSpectrumData, false);
 
             String SpectrumDataString = Convert.ToString(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat);
-            String[] SpectrumDataString2 = SpectrumDataString.Split(',');
-            m_PeakMeterProgressBar[0].Height = ((((Convert.ToDouble(SpectrumDataString2[0], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
-            m_PeakMeterProgressBar[1].Height = ((((Convert.ToDouble(SpectrumDataString2[1], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
-            m_PeakMeterProgressBar[2].Height = ((((Convert.ToDouble(SpectrumDataString2[2], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
-            m_PeakMeterProgressBar[3].Height = ((((Convert.ToDouble(SpectrumDataString2[3], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
-            m_PeakMeterProgressBar[4].Height = ((((Convert.ToDouble(SpectrumDataString2[4], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
-            m_PeakMeterProgressBar[5].Height = ((((Convert.ToDouble(SpectrumDataString2[5], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
-            m_PeakMeterProgressBar[6].Height = ((((Convert.ToDouble(SpectrumDataString2[6], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
-            m_PeakMeterProgressBar[7].Height = ((((Convert.ToDouble(SpectrumDataString2[7], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
-            m_PeakMeterProgressBar[8].Height = ((((Convert.ToDouble(SpectrumDataString2[8], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
-            m_PeakMeterProgressBar[9].Height = ((((Convert.ToDouble(SpectrumDataString2[9], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
+            String[] SpectrumDataValues = SpectrumDataString.Split(',');
+            m_PeakMeterProgressBar[0].Height = ((((Convert.ToDouble(SpectrumDataValues[0], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
+            m_PeakMeterProgressBar[1].Height = ((((Convert.ToDouble(SpectrumDataValues[1], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
+            m_PeakMeterProgressBar[2].Height = ((((Convert.ToDouble(SpectrumDataValues[2], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
+            m_PeakMeterProgressBar[3].Height = ((((Convert.ToDouble(SpectrumDataValues[3], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
+            m_PeakMeterProgressBar[4].Height = ((((Convert.ToDouble(SpectrumDataValues[4], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
+            m_PeakMeterProgressBar[5].Height = ((((Convert.ToDouble(SpectrumDataValues[5], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
+            m_PeakMeterProgressBar[6].Height = ((((Convert.ToDouble(SpectrumDataValues[6], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
+            m_PeakMeterProgressBar[7].Height = ((((Convert.ToDouble(SpectrumDataValues[7], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
+            m_PeakMeterProgressBar[8].Height = ((((Convert.ToDouble(SpectrumDataValues[8], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
+            m_PeakMeterProgressBar[9].Height = ((((Convert.ToDouble(SpectrumDataValues[9], GlobalClass.NumberFormatBy_enUS.NumberFormat)) + 6291456.0)) / m_HeightRatio);
         }
 
         public override int EventHandlerMapping()
