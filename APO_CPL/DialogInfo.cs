@@ -85,7 +85,7 @@ namespace APO_CPL
         /// </summary>
         public void GetInformationData()
         {
-            object computerVar = null;
+            object propertyValue = null;
             DEVICEINFO ptrDevInfo = new DEVICEINFO();
 
             // Get Device Information
@@ -103,14 +103,14 @@ namespace APO_CPL
             {
                 DEVICESTATE state = ptrDevInfo.DeviceState;
                 ptrDevInfo.DeviceState = DEVICESTATE.DEVICE_STATE_ACTIVE;
-                GlobalClass.GetPropertyValue(ptrDevInfo, "GetAudioCodecName", null, ref computerVar, typeof(String), "0.0.0.0", false);
-                m_AudioCodec.Text = (String)computerVar;
-                GlobalClass.GetPropertyValue(ptrDevInfo, "GetDriverVer", null, ref computerVar, typeof(String), "0.0.0.0", false);
-                m_DriverVer.Text = (String)computerVar;
-                GlobalClass.GetPropertyValue(ptrDevInfo, "GetFirmwareVer", null, ref computerVar, typeof(String), "0.0.0.0", false);
-                m_FirmwareVer.Text = (String)computerVar;
-                GlobalClass.GetPropertyValue(ptrDevInfo, "GetDirectXVer", null, ref computerVar, typeof(String), "0.0.0.0", false);
-                m_DirectXVer.Text = (String)computerVar;
+                GlobalClass.GetPropertyValue(ptrDevInfo, "GetAudioCodecName", null, ref propertyValue, typeof(String), "0.0.0.0", false);
+                m_AudioCodec.Text = (String)propertyValue;
+                GlobalClass.GetPropertyValue(ptrDevInfo, "GetDriverVer", null, ref propertyValue, typeof(String), "0.0.0.0", false);
+                m_DriverVer.Text = (String)propertyValue;
+                GlobalClass.GetPropertyValue(ptrDevInfo, "GetFirmwareVer", null, ref propertyValue, typeof(String), "0.0.0.0", false);
+                m_FirmwareVer.Text = (String)propertyValue;
+                GlobalClass.GetPropertyValue(ptrDevInfo, "GetDirectXVer", null, ref propertyValue, typeof(String), "0.0.0.0", false);
+                m_DirectXVer.Text = (String)propertyValue;
                 ptrDevInfo.DeviceState = state;
 
                 m_CPLVer.Text = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
