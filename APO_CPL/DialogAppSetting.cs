@@ -2,22 +2,12 @@ using global::System;
 using global::System.Collections;
 using global::System.Collections.Generic;
 using global::System.ComponentModel;
-using global::System.Diagnostics;
-using global::System.Drawing;
 using global::System.IO;
 using global::System.Security;
 using global::System.Windows;
 using global::System.Windows.Controls;
-using global::System.Windows.Data;
-using global::System.Windows.Documents;
-using global::System.Windows.Forms;
 using global::System.Windows.Input;
-using global::System.Windows.Media;
-using global::System.Windows.Media.Imaging;
-using global::System.Windows.Navigation;
-using global::System.Windows.Shapes;
 using global::System.Windows.Threading;
-using global::System.Xml;
 
 namespace APO_CPL
 {
@@ -63,24 +53,24 @@ namespace APO_CPL
 
         public bool IsFormatChanged()
         {
-            uint num = 48000U;
-            ushort num2 = 16;
-            ushort num3 = 2;
+            uint sampleRate;
+            ushort bitDepth;
+            ushort channelNumber;
             object obj = null;
             GlobalClass.GetPropertyValue(this.DevInfo, "DevBitDepthControl", null, ref obj, typeof(ushort), (ushort)16, false);
-            num2 = (ushort)obj;
+            bitDepth = (ushort)obj;
             GlobalClass.GetPropertyValue(this.DevInfo, "DevSampleRateControl", null, ref obj, typeof(uint), 48000U, false);
-            num = (uint)obj;
+            sampleRate = (uint)obj;
             GlobalClass.GetPropertyValue(this.DevInfo, "DevChannelNumControl", null, ref obj, typeof(ushort), (ushort)2, false);
-            num3 = Convert.ToUInt16(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat);
-            return num2 != this.m_BitDepth || num != this.m_SampleRate || num3 != this.m_ChannelNumber;
+            channelNumber = Convert.ToUInt16(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat);
+            return bitDepth != this.m_BitDepth || sampleRate != this.m_SampleRate || channelNumber != this.m_ChannelNumber;
         }
 
         public void ReloadAPOUI()
         {
             for (int i = 0; i < this.m_APOEffects.Count; i++)
             {
-                IAPOInterface iapointerface = (IAPOInterface)this.m_APOEffects[i];
+                IAPOInterface apoEffect = (IAPOInterface)this.m_APOEffects[i];
             }
         }
 
@@ -99,8 +89,8 @@ namespace APO_CPL
         {
             for (int i = 0; i < this.m_APOEffects.Count; i++)
             {
-                IAPOInterface iapointerface = (IAPOInterface)this.m_APOEffects[i];
-                iapointerface.m_IsSupported = iapointerface.IsSupported(this.DevInfo);
+                IAPOInterface apoEffect = (IAPOInterface)this.m_APOEffects[i];
+                apoEffect.m_IsSupported = apoEffect.IsSupported(this.DevInfo);
             }
         }
 
@@ -119,21 +109,21 @@ namespace APO_CPL
             for (int i = 0; i < files.Length; i++)
             {
                 System.Reflection.Assembly assembly = null;
-                IAPOInterface iapointerface = null;
+                IAPOInterface apoEffect = null;
                 try
                 {
                     assembly = System.Reflection.Assembly.LoadFrom(files[i].FullName);
                     assembly.GetName();
-                    System.Reflection.AssemblyProductAttribute[] array = (System.Reflection.AssemblyProductAttribute[])assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyProductAttribute), true);
-                    iapointerface = (IAPOInterface)assembly.CreateInstance("APO_CPL." + array[0].Product);
-                    if (iapointerface.IsDesignForThisEndpoint(this.DevInfo))
+                    System.Reflection.AssemblyProductAttribute[] productAttributes = (System.Reflection.AssemblyProductAttribute[])assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyProductAttribute), true);
+                    apoEffect = (IAPOInterface)assembly.CreateInstance("APO_CPL." + productAttributes[0].Product);
+                    if (apoEffect.IsDesignForThisEndpoint(this.DevInfo))
                     {
-                        iapointerface.EndpointObject = this;
-                        iapointerface.DevInfo = this.DevInfo;
-                        if (iapointerface.IsSupported(this.DevInfo))
+                        apoEffect.EndpointObject = this;
+                        apoEffect.DevInfo = this.DevInfo;
+                        if (apoEffect.IsSupported(this.DevInfo))
                         {
-                            iapointerface.MakeUp();
-                            this.m_APOEffects.Add(iapointerface);
+                            apoEffect.MakeUp();
+                            this.m_APOEffects.Add(apoEffect);
                         }
                     }
                 }
@@ -143,7 +133,7 @@ namespace APO_CPL
                 finally
                 {
                     assembly = null;
-                    iapointerface = null;
+                    apoEffect = null;
                 }
             }
             return 0;
@@ -258,16 +248,16 @@ namespace APO_CPL
             }
             this.m_AudioDevice.IsEnabled = (GlobalClass.ValidDeviceList.Count >= 2);
             MainWindow mainWindow = (MainWindow)GlobalClass.MainWindow;
-            this.m_SystemTray.IsChecked = new bool?(mainWindow.m_SystemTray.Visible);
+            this.m_SystemTray.IsChecked = mainWindow.m_SystemTray.Visible;
             DialogWelcomeMsg dialogWelcomeMsg = (DialogWelcomeMsg)GlobalClass.DialogWelcomeMsg;
             this.m_BtnDisableWelcomeMsg.IsChecked = dialogWelcomeMsg.m_BtnDisableWelcomeMsg.IsChecked;
             ((System.Windows.Controls.CheckBox)this.m_UI.FindName("BtnDisableENCPromptMsg")).IsChecked = ((DialogENCPromptMsg)GlobalClass.DialogENCPromptMsg).m_BtnDisableENCPromptMsg.IsChecked;
             for (int j = 0; j < this.m_MultiLanguage.Items.Count; j++)
             {
-                ComboBoxItem comboBoxItem2 = (ComboBoxItem)this.m_MultiLanguage.Items[j];
-                if (comboBoxItem2.Tag.Equals(GlobalClass.Language))
+                ComboBoxItem languageItem = (ComboBoxItem)this.m_MultiLanguage.Items[j];
+                if (languageItem.Tag.Equals(GlobalClass.Language))
                 {
-                    comboBoxItem2.IsSelected = true;
+                    languageItem.IsSelected = true;
                     return;
                 }
             }
@@ -276,11 +266,11 @@ namespace APO_CPL
         public override string GenerateXMLPropertyString()
         {
             System.Windows.FrameworkElement frameworkElement = null;
-            string text = "<AppSetting>\r\n";
+            string settingXml = "<AppSetting>\r\n";
             object obj = null;
             for (int i = 0; i < this.m_PropertySet.Count; i++)
             {
-                text = text + "\t<Property UIName=\"" + this.m_PropertySet[i].UIName + "\" ";
+                settingXml = settingXml + "\t<Property UIName=\"" + this.m_PropertySet[i].UIName + "\" ";
                 frameworkElement = (System.Windows.FrameworkElement)this.m_UI.FindName(this.m_PropertySet[i].UIName);
                 if (frameworkElement != null)
                 {
@@ -311,18 +301,18 @@ namespace APO_CPL
                             break;
                     }
                 }
-                text = text + "Value=\"" + Convert.ToString(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat) + "\">\r\n";
-                text += "\t</Property>\r\n";
+                settingXml = settingXml + "Value=\"" + Convert.ToString(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat) + "\">\r\n";
+                settingXml += "\t</Property>\r\n";
             }
-            text += "</AppSetting>\r\n";
-            string text2 = Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\FaceLift";
-            DirectoryInfo directoryInfo = new DirectoryInfo(text2);
+            settingXml += "</AppSetting>\r\n";
+            string settingFolder = Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\FaceLift";
+            DirectoryInfo directoryInfo = new DirectoryInfo(settingFolder);
             if (!directoryInfo.Exists)
             {
                 directoryInfo.Create();
             }
-            StreamWriter streamWriter = new StreamWriter(text2 + "\\AppSetting.xml");
-            streamWriter.Write(text);
+            StreamWriter streamWriter = new StreamWriter(settingFolder + "\\AppSetting.xml");
+            streamWriter.Write(settingXml);
             streamWriter.Flush();
             streamWriter.Close();
             return "";
@@ -408,9 +398,9 @@ namespace APO_CPL
             this.m_MultiLanguage.Items.Clear();
             DirectoryInfo directoryInfo = new DirectoryInfo(Directory.GetCurrentDirectory() + "\\" + GlobalClass.LanguageBasePath);
             DirectoryInfo[] directories = directoryInfo.GetDirectories();
-            foreach (DirectoryInfo directoryInfo2 in directories)
+            foreach (DirectoryInfo languageDirectory in directories)
             {
-                FileInfo[] files = directoryInfo2.GetFiles("common.xaml");
+                FileInfo[] files = languageDirectory.GetFiles("common.xaml");
                 if (files.Length != 0)
                 {
                     ResourceDictionary resourceDictionary = (ResourceDictionary)ISkinUIElement.LoadUIFromXAML(files[0].FullName);
@@ -426,57 +416,57 @@ namespace APO_CPL
 
         private void SaveSetting()
         {
-            bool flag = false;
-            bool flag2 = false;
-            bool flag3 = false;
-            bool flag4 = false;
-            bool flag5 = false;
+            bool languageChanged = false;
+            bool deviceChanged = false;
+            bool skinChanged = false;
+            bool transparencyChanged = false;
+            bool systemTrayChanged = false;
             this.m_MultiLanguageSelectedItemTag = ((System.Windows.FrameworkElement)this.m_MultiLanguage.SelectedItem).Tag;
             ComboBoxItem comboBoxItem = (ComboBoxItem)this.m_AudioDevice.SelectedItem;
             MainWindow mainWindow = (MainWindow)GlobalClass.MainWindow;
             if (!comboBoxItem.Tag.Equals(GlobalClass.CurrentDeviceId))
             {
-                flag2 = true;
+                deviceChanged = true;
                 GlobalClass.CurrentDeviceId = (string)comboBoxItem.Tag;
             }
             if (!GlobalClass.Language.Equals(this.m_MultiLanguageSelectedItemTag))
             {
-                flag = true;
+                languageChanged = true;
                 GlobalClass.Language = (string)this.m_MultiLanguageSelectedItemTag;
             }
             bool visible = mainWindow.m_SystemTray.Visible;
             bool? isChecked = this.m_SystemTray.IsChecked;
             if (visible != isChecked.GetValueOrDefault() || isChecked == null)
             {
-                flag5 = true;
+                systemTrayChanged = true;
             }
             if (mainWindow.m_UI.Opacity != this.m_Transparency)
             {
-                flag4 = true;
+                transparencyChanged = true;
             }
-            this.m_IsChanaged = (flag || flag2 || flag3 || flag4 || flag5 || this.FlagWlCMsg);
+            this.m_IsChanaged = (languageChanged || deviceChanged || skinChanged || transparencyChanged || systemTrayChanged || this.FlagWlCMsg);
             if (this.m_IsChanaged)
             {
                 this.GenerateXMLPropertyString();
                 this.FlagWlCMsg = false;
             }
-            if (flag5)
+            if (systemTrayChanged)
             {
                 mainWindow.ShowSystemTray(this.m_SystemTray.IsChecked.Value);
             }
-            if (flag2)
+            if (deviceChanged)
             {
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, GlobalClass.ChangeSelectDevice);
             }
-            if (flag3)
+            if (skinChanged)
             {
                 this.SkinReloading();
             }
-            if (flag || flag3)
+            if (languageChanged || skinChanged)
             {
                 this.LangReloading();
             }
-            if ((flag || flag2) && !flag3)
+            if ((languageChanged || deviceChanged) && !skinChanged)
             {
                 if (GlobalClass.ReloadUIOperation != null)
                 {
@@ -497,10 +487,10 @@ namespace APO_CPL
         {
             for (int i = System.Windows.Application.Current.Resources.MergedDictionaries.Count - 1; i > -1; i--)
             {
-                System.Windows.ResourceDictionary value = System.Windows.Application.Current.Resources.MergedDictionaries[i];
-                if (value["StyleResource"] == null)
+                System.Windows.ResourceDictionary mergedDictionary = System.Windows.Application.Current.Resources.MergedDictionaries[i];
+                if (mergedDictionary["StyleResource"] == null)
                 {
-                    System.Windows.Application.Current.Resources.MergedDictionaries.Remove(value);
+                    System.Windows.Application.Current.Resources.MergedDictionaries.Remove(mergedDictionary);
                 }
             }
             GlobalClass.LanguagePath = GlobalClass.LanguageBasePath + "\\" + GlobalClass.Language + "\\";
@@ -518,8 +508,8 @@ namespace APO_CPL
                 IEndpointInterface endpointInterface = (IEndpointInterface)GlobalClass.EndpointList[j];
                 for (int k = 0; k < endpointInterface.m_APOEffects.Count; k++)
                 {
-                    IAPOInterface iapointerface = (IAPOInterface)endpointInterface.m_APOEffects[k];
-                    iapointerface.LangStringMapping();
+                    IAPOInterface apoEffect = (IAPOInterface)endpointInterface.m_APOEffects[k];
+                    apoEffect.LangStringMapping();
                 }
             }
             ((ISkinUIElement)GlobalClass.DialogAppSetting).LangStringMapping();

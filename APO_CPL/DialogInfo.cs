@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -11,7 +10,6 @@ using System.Windows.Navigation;
 using System.Xml;
 using System.Threading;
 using System.Windows.Threading;
-using System.Reflection;
 
 namespace APO_CPL
 {
@@ -77,7 +75,7 @@ namespace APO_CPL
                     winObj.DragMove();
                 }
             }
-            catch (Exception exc)
+            catch (Exception)
             {
             }
         }
@@ -87,7 +85,7 @@ namespace APO_CPL
         /// </summary>
         public void GetInformationData()
         {
-            object computerVar = null;
+            object propertyValue = null;
             DEVICEINFO ptrDevInfo = new DEVICEINFO();
 
             // Get Device Information
@@ -105,14 +103,14 @@ namespace APO_CPL
             {
                 DEVICESTATE state = ptrDevInfo.DeviceState;
                 ptrDevInfo.DeviceState = DEVICESTATE.DEVICE_STATE_ACTIVE;
-                GlobalClass.GetPropertyValue(ptrDevInfo, "GetAudioCodecName", null, ref computerVar, typeof(String), "0.0.0.0", false);
-                m_AudioCodec.Text = (String)computerVar;
-                GlobalClass.GetPropertyValue(ptrDevInfo, "GetDriverVer", null, ref computerVar, typeof(String), "0.0.0.0", false);
-                m_DriverVer.Text = (String)computerVar;
-                GlobalClass.GetPropertyValue(ptrDevInfo, "GetFirmwareVer", null, ref computerVar, typeof(String), "0.0.0.0", false);
-                m_FirmwareVer.Text = (String)computerVar;
-                GlobalClass.GetPropertyValue(ptrDevInfo, "GetDirectXVer", null, ref computerVar, typeof(String), "0.0.0.0", false);
-                m_DirectXVer.Text = (String)computerVar;
+                GlobalClass.GetPropertyValue(ptrDevInfo, "GetAudioCodecName", null, ref propertyValue, typeof(String), "0.0.0.0", false);
+                m_AudioCodec.Text = (String)propertyValue;
+                GlobalClass.GetPropertyValue(ptrDevInfo, "GetDriverVer", null, ref propertyValue, typeof(String), "0.0.0.0", false);
+                m_DriverVer.Text = (String)propertyValue;
+                GlobalClass.GetPropertyValue(ptrDevInfo, "GetFirmwareVer", null, ref propertyValue, typeof(String), "0.0.0.0", false);
+                m_FirmwareVer.Text = (String)propertyValue;
+                GlobalClass.GetPropertyValue(ptrDevInfo, "GetDirectXVer", null, ref propertyValue, typeof(String), "0.0.0.0", false);
+                m_DirectXVer.Text = (String)propertyValue;
                 ptrDevInfo.DeviceState = state;
 
                 m_CPLVer.Text = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
@@ -216,8 +214,8 @@ namespace APO_CPL
                 XmlNodeList nodeList = myXmlDoc.GetElementsByTagName("Information");
                 XmlNode nd = nodeList[0];
                 XmlAttribute SourceValue = null;
-                XmlAttribute LicenseValue = null;
                 XmlAttribute VersionValue = null;
+                XmlAttribute ModifiedDateValue = null;
 
                 Border newBorder = null;
                 TextBlock newTextBlock = null;
@@ -228,8 +226,8 @@ namespace APO_CPL
                 {
                     m_DetailContent.RowDefinitions.Add(new RowDefinition());
                     SourceValue = (XmlAttribute)nd.ChildNodes[i].Attributes.GetNamedItem("Name");
-                    LicenseValue = (XmlAttribute)nd.ChildNodes[i].Attributes.GetNamedItem("Version");
-                    VersionValue = (XmlAttribute)nd.ChildNodes[i].Attributes.GetNamedItem("ModifiedDate");
+                    VersionValue = (XmlAttribute)nd.ChildNodes[i].Attributes.GetNamedItem("Version");
+                    ModifiedDateValue = (XmlAttribute)nd.ChildNodes[i].Attributes.GetNamedItem("ModifiedDate");
 
                     newBorder = new Border();
                     newBorder.BorderThickness = new Thickness(0, 0, 1, 1);
@@ -251,7 +249,7 @@ namespace APO_CPL
                     newTextBlock = new TextBlock();
                     newTextBlock.TextAlignment = TextAlignment.Center;
                     newTextBlock.Foreground = (SolidColorBrush)m_MainContent.Resources["DetailFontColor"];
-                    newTextBlock.Text = LicenseValue.Value;
+                    newTextBlock.Text = VersionValue.Value;
                     newBorder.Child = newTextBlock;
                     m_DetailContent.Children.Add(newBorder);
 
@@ -270,13 +268,13 @@ namespace APO_CPL
                     newTextBlock = new TextBlock();
                     newTextBlock.TextAlignment = TextAlignment.Center;
                     newTextBlock.Foreground = (SolidColorBrush)m_MainContent.Resources["DetailFontColor"];
-                    newTextBlock.Text = VersionValue.Value;
+                    newTextBlock.Text = ModifiedDateValue.Value;
                     newBorder.Child = newTextBlock;
                     m_DetailContent.Children.Add(newBorder);
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
 
@@ -314,7 +312,7 @@ namespace APO_CPL
                 }
 
             }
-            catch (Exception exc)
+            catch (Exception)
             {
             }
         }
