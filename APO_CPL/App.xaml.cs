@@ -351,7 +351,7 @@ namespace APO_CPL
                         ConfLibary.EnumThreadWindows((uint)ProcessList[i].Threads[0].Id, new ConfLibary.EnumWindowsProc(EnumWindowsProc), (IntPtr)0);
                     }
                 }
-                catch (Exception msg)
+                catch (Exception)
                 {
                     // faile access module ,skip 
                 }
@@ -1126,7 +1126,7 @@ namespace APO_CPL
                 appsetting = doc.GetElementsByTagName("AppSetting");
 
             }
-            catch (Exception exp)
+            catch (Exception)
             {
                 // File path exception or not exist , so skip
                 return;
@@ -1197,7 +1197,7 @@ namespace APO_CPL
                 }
             }
 
-            catch (Exception objException)
+            catch (Exception)
             {
                 return 3;
             }
@@ -1751,7 +1751,7 @@ namespace APO_CPL
                         {
                             GPIObuttonLEDUIUpdate(GlobalClass.pGPIOButtonIntPtr);
                         }
-                        catch(Exception msg)
+                        catch(Exception)
                         {
                             //like a U disk set.
                         }
@@ -1948,7 +1948,7 @@ namespace APO_CPL
                     sw.Close();
                 }
             }
-            catch (Exception expt)
+            catch (Exception)
             { }
         }
 
@@ -2011,7 +2011,7 @@ namespace APO_CPL
                     XmlDocument doc = new XmlDocument();
                     doc.XmlResolver = null;
                     try { doc.Load(ProfilePath); }
-                    catch (Exception msg) { return 1; }
+                    catch (Exception) { return 1; }
 
                     ProfileRoot = doc.GetElementsByTagName("Profile");
                 }
@@ -2172,7 +2172,7 @@ namespace APO_CPL
                                         GlobalClass.GPIOClose();
                                         CloseASIOPanel();
                                     }
-                                    catch (Exception exp)
+                                    catch (Exception)
                                     { }
                                 }
                             }
@@ -2269,7 +2269,7 @@ namespace APO_CPL
                         }
                     }
                 }
-                catch (Exception exp)
+                catch (Exception)
                 {
                     // some order error from skin designer.
                 }
@@ -2356,7 +2356,7 @@ namespace APO_CPL
                         }
                     }
                 }
-                catch (Exception exp)
+                catch (Exception)
                 {
                     // some error from skin designer.
                 }
