@@ -4,17 +4,14 @@ namespace APO_CPL
     using System.Runtime.InteropServices;
     using System.Windows;
     using System.Windows.Interop;
-    using System.Reflection;
     using System.Collections;
     using System.IO;
     using System.Windows.Controls;
     using System.Collections.Generic;
-    using System.Security.Cryptography;
     using System.Text;
     using System.Threading;
     using System.Windows.Threading;
     using System.Xml;
-    using System.Globalization;
     using System.Diagnostics;	
 
 
