@@ -280,11 +280,11 @@ namespace APO_CPL
             if (m_IsQuit||m_AppInstanceCount > 2)
             {
                 //have parameter about try clear profile or not
-                ConfLibary.SendMessage(hWnd, (uint)(0x0400 + 1), (IntPtr)Convert.ToInt32(m_IsClearProfile), (IntPtr)0);
+                ConfLibary.SendMessage(hWnd, ConfLibary.WM_EXIT_CPL, (IntPtr)Convert.ToInt32(m_IsClearProfile), (IntPtr)0);
             }
             else
             {
-                ConfLibary.SendMessage(hWnd, (uint)(0x0400 + 2), IntPtr.Zero, IntPtr.Zero);
+                ConfLibary.SendMessage(hWnd, ConfLibary.WM_SHOW_CPL, IntPtr.Zero, IntPtr.Zero);
             }
             return true;
         }
@@ -2093,7 +2093,7 @@ namespace APO_CPL
                     }
                     break;
 
-                case 0x0400 + 1:
+                case ConfLibary.WM_EXIT_CPL:
                     //quit request from another instance, wParam tells whether the profile is cleared
                     {
                         if (wParam.ToInt32() == 0)
@@ -2110,7 +2110,7 @@ namespace APO_CPL
                     }
                     break;
 
-                case 0x0400 + 2:
+                case ConfLibary.WM_SHOW_CPL:
                     //bring window to front when receiving 0x0400 + 2 from another instance 
                     {
 
