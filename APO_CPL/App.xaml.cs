@@ -1676,7 +1676,7 @@ namespace APO_CPL
             #endregion 
 
             #region GPIO register
-            if ((EventId & (1)) != 0)
+            if ((EventId & GlobalClass.CB_EVENT_DEVICE_ACTIVE) != 0)
             {
                 if (GlobalClass.GPIOIsRegistered == false && GlobalClass.GPIORegisterEnter == false)
                 {
@@ -1689,7 +1689,7 @@ namespace APO_CPL
 
 
             #region Device Notify
-            if ((EventId & (1 | 2 | 4 | 8)) != 0)
+            if ((EventId & (GlobalClass.CB_EVENT_DEVICE_ACTIVE | GlobalClass.CB_EVENT_DEVICE_DISABLED | GlobalClass.CB_EVENT_DEVICE_NOTPRESENT | GlobalClass.CB_EVENT_DEVICE_UNPLUGGED)) != 0)
             {
                 bool need2Reload = true;
                 if ((GlobalClass.ReloadUIOperation != null)
@@ -1715,7 +1715,7 @@ namespace APO_CPL
 
 
             #region Audio Configuration Change
-            if ((EventId & (0x00000100)) != 0)
+            if ((EventId & GlobalClass.CB_EVENT_DEVICE_FORMAT) != 0)
             {
                 for (int i = 0; i < GlobalClass.EndpointList.Count; i++)
                 {
@@ -1759,7 +1759,7 @@ namespace APO_CPL
                 }
             }
 
-            if (EventId == 64)
+            if (EventId == GlobalClass.CB_EVENT_DEFAULT_DEVICE)
             {
                 GlobalClass.DefaultRenderDevIndex  = -1;
                 GlobalClass.DefaultCaptureDevIndex  = -1;
