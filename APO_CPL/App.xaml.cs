@@ -622,7 +622,7 @@ namespace APO_CPL
         {
             IAPOInterface APO = null;
             Button jackbtn;
-            bool flag = false;
+            bool pageFound = false;
 
             if (GlobalClass.CurrentSelectedPage == null)
             {
@@ -669,7 +669,7 @@ namespace APO_CPL
                     jackbtn = (Button)((Panel)endpoint.m_JackButton).Children[0];
                     jackbtn.MinWidth = 0;
 
-                    if (!flag)
+                    if (!pageFound)
                     {
                         for (int j = 0; j < endpoint.m_APOEffects.Count; j++)
                         {
@@ -680,7 +680,7 @@ namespace APO_CPL
                                 && ((ISkinUIElement)APO).Name.Equals(((ISkinUIElement)((IAPOInterface)GlobalClass.CurrentSelectedPage)).Name))
                             {
                                 GlobalClass.CurrentSelectedPage = APO;
-                                flag = true;
+                                pageFound = true;
                                 break;
                             }
                         }
