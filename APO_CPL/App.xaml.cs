@@ -1897,7 +1897,7 @@ namespace APO_CPL
         {
             //ReLoadEndpointList
             UpdateEndpointInterface();
-            ((MainWindow)m_MainWindow).GetUIValue(null, null);
+            m_MainWindow.GetUIValue(null, null);
             ((PanelStatus)m_PanelStatus).GetUIValue(null, null);
             GlobalClass.CurrentSelectedPage = null;
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(((DialogInfo)m_DlgWnd).GetInformationData));
