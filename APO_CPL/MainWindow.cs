@@ -134,7 +134,7 @@ namespace APO_CPL
                     continue;   // new endpoint, its button comes with LoadEndpointButton
                 }
                 endpoint.m_JackButton.IsEnabled = (endpoint.DevInfo.DeviceState == DEVICESTATE.Active);
-                GlobalClass.GetPropertyValue(endpoint.DevInfo, "DefaultDeviceControl", new object[] { (int)1 }, ref value, typeof(int), (int)0, false);
+                GlobalClass.GetPropertyValue(endpoint.DevInfo, "DefaultDeviceControl", new object[] { 1 }, ref value, typeof(int), 0, false);
                 ((RadioButton)((Panel)endpoint.m_JackButton).Children[1]).IsChecked = ((int)value == 1);
             }
 
