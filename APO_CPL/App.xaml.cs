@@ -4,17 +4,14 @@ namespace APO_CPL
     using System.Runtime.InteropServices;
     using System.Windows;
     using System.Windows.Interop;
-    using System.Reflection;
     using System.Collections;
     using System.IO;
     using System.Windows.Controls;
     using System.Collections.Generic;
-    using System.Security.Cryptography;
     using System.Text;
     using System.Threading;
     using System.Windows.Threading;
     using System.Xml;
-    using System.Globalization;
     using System.Diagnostics;	
 
 
@@ -283,11 +280,11 @@ namespace APO_CPL
             if (m_IsQuit||m_AppInstanceCount > 2)
             {
                 //have parameter about try clear profile or not
-                ConfLibary.SendMessage(hWnd, (uint)(0x0400 + 1), (IntPtr)Convert.ToInt32(m_IsClearProfile), (IntPtr)0);
+                ConfLibary.SendMessage(hWnd, ConfLibary.WM_EXIT_CPL, (IntPtr)Convert.ToInt32(m_IsClearProfile), (IntPtr)0);
             }
             else
             {
-                ConfLibary.SendMessage(hWnd, (uint)(0x0400 + 2), IntPtr.Zero, IntPtr.Zero);
+                ConfLibary.SendMessage(hWnd, ConfLibary.WM_SHOW_CPL, IntPtr.Zero, IntPtr.Zero);
             }
             return true;
         }
@@ -351,7 +348,7 @@ namespace APO_CPL
                         ConfLibary.EnumThreadWindows((uint)ProcessList[i].Threads[0].Id, new ConfLibary.EnumWindowsProc(EnumWindowsProc), (IntPtr)0);
                     }
                 }
-                catch (Exception msg)
+                catch (Exception)
                 {
                     // faile access module ,skip 
                 }
@@ -625,7 +622,7 @@ namespace APO_CPL
         {
             IAPOInterface APO = null;
             Button jackbtn;
-            bool flag = false;
+            bool pageFound = false;
 
             if (GlobalClass.CurrentSelectedPage == null)
             {
@@ -672,7 +669,7 @@ namespace APO_CPL
                     jackbtn = (Button)((Panel)endpoint.m_JackButton).Children[0];
                     jackbtn.MinWidth = 0;
 
-                    if (!flag)
+                    if (!pageFound)
                     {
                         for (int j = 0; j < endpoint.m_APOEffects.Count; j++)
                         {
@@ -683,7 +680,7 @@ namespace APO_CPL
                                 && ((ISkinUIElement)APO).Name.Equals(((ISkinUIElement)((IAPOInterface)GlobalClass.CurrentSelectedPage)).Name))
                             {
                                 GlobalClass.CurrentSelectedPage = APO;
-                                flag = true;
+                                pageFound = true;
                                 break;
                             }
                         }
@@ -1126,7 +1123,7 @@ namespace APO_CPL
                 appsetting = doc.GetElementsByTagName("AppSetting");
 
             }
-            catch (Exception exp)
+            catch (Exception)
             {
                 // File path exception or not exist , so skip
                 return;
@@ -1197,7 +1194,7 @@ namespace APO_CPL
                 }
             }
 
-            catch (Exception objException)
+            catch (Exception)
             {
                 return 3;
             }
@@ -1679,7 +1676,7 @@ namespace APO_CPL
             #endregion 
 
             #region GPIO register
-            if ((EventId & (1)) != 0)
+            if ((EventId & GlobalClass.CB_EVENT_DEVICE_ACTIVE) != 0)
             {
                 if (GlobalClass.GPIOIsRegistered == false && GlobalClass.GPIORegisterEnter == false)
                 {
@@ -1692,7 +1689,7 @@ namespace APO_CPL
 
 
             #region Device Notify
-            if ((EventId & (1 | 2 | 4 | 8)) != 0)
+            if ((EventId & (GlobalClass.CB_EVENT_DEVICE_ACTIVE | GlobalClass.CB_EVENT_DEVICE_DISABLED | GlobalClass.CB_EVENT_DEVICE_NOTPRESENT | GlobalClass.CB_EVENT_DEVICE_UNPLUGGED)) != 0)
             {
                 bool need2Reload = true;
                 if ((GlobalClass.ReloadUIOperation != null)
@@ -1718,7 +1715,7 @@ namespace APO_CPL
 
 
             #region Audio Configuration Change
-            if ((EventId & (0x00000100)) != 0)
+            if ((EventId & GlobalClass.CB_EVENT_DEVICE_FORMAT) != 0)
             {
                 for (int i = 0; i < GlobalClass.EndpointList.Count; i++)
                 {
@@ -1751,7 +1748,7 @@ namespace APO_CPL
                         {
                             GPIObuttonLEDUIUpdate(GlobalClass.pGPIOButtonIntPtr);
                         }
-                        catch(Exception msg)
+                        catch(Exception)
                         {
                             //like a U disk set.
                         }
@@ -1762,7 +1759,7 @@ namespace APO_CPL
                 }
             }
 
-            if (EventId == 64)
+            if (EventId == GlobalClass.CB_EVENT_DEFAULT_DEVICE)
             {
                 GlobalClass.DefaultRenderDevIndex  = -1;
                 GlobalClass.DefaultCaptureDevIndex  = -1;
@@ -1900,7 +1897,7 @@ namespace APO_CPL
         {
             //ReLoadEndpointList
             UpdateEndpointInterface();
-            ((MainWindow)m_MainWindow).GetUIValue(null, null);
+            m_MainWindow.GetUIValue(null, null);
             ((PanelStatus)m_PanelStatus).GetUIValue(null, null);
             GlobalClass.CurrentSelectedPage = null;
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(((DialogInfo)m_DlgWnd).GetInformationData));
@@ -1948,7 +1945,7 @@ namespace APO_CPL
                     sw.Close();
                 }
             }
-            catch (Exception expt)
+            catch (Exception)
             { }
         }
 
@@ -2011,7 +2008,7 @@ namespace APO_CPL
                     XmlDocument doc = new XmlDocument();
                     doc.XmlResolver = null;
                     try { doc.Load(ProfilePath); }
-                    catch (Exception msg) { return 1; }
+                    catch (Exception) { return 1; }
 
                     ProfileRoot = doc.GetElementsByTagName("Profile");
                 }
@@ -2096,7 +2093,7 @@ namespace APO_CPL
                     }
                     break;
 
-                case 0x0400 + 1:
+                case ConfLibary.WM_EXIT_CPL:
                     //quit request from another instance, wParam tells whether the profile is cleared
                     {
                         if (wParam.ToInt32() == 0)
@@ -2113,7 +2110,7 @@ namespace APO_CPL
                     }
                     break;
 
-                case 0x0400 + 2:
+                case ConfLibary.WM_SHOW_CPL:
                     //bring window to front when receiving 0x0400 + 2 from another instance 
                     {
 
@@ -2172,7 +2169,7 @@ namespace APO_CPL
                                         GlobalClass.GPIOClose();
                                         CloseASIOPanel();
                                     }
-                                    catch (Exception exp)
+                                    catch (Exception)
                                     { }
                                 }
                             }
@@ -2269,7 +2266,7 @@ namespace APO_CPL
                         }
                     }
                 }
-                catch (Exception exp)
+                catch (Exception)
                 {
                     // some order error from skin designer.
                 }
@@ -2356,7 +2353,7 @@ namespace APO_CPL
                         }
                     }
                 }
-                catch (Exception exp)
+                catch (Exception)
                 {
                     // some error from skin designer.
                 }
