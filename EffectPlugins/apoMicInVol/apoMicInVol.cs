@@ -60,7 +60,7 @@ namespace APO_CPL
             ConfLibary ConfObj = (ConfLibary)GlobalClass.ConfLib;
             if (m_ListenToDevice.IsChecked == true)
             {
-                if (0x100 == EventId)
+                if (GlobalClass.CB_EVENT_DEVICE_FORMAT == EventId)
                 {
                     if(!EndpointObject.IsFormatChanged())
                     {
@@ -68,7 +68,7 @@ namespace APO_CPL
                     }
                     ConfObj.m_osStopListen2Device(new ACLDEVICEINFO(EndpointObject.DevInfo));
                 }
-                if (0x40 == EventId)
+                if (GlobalClass.CB_EVENT_DEFAULT_DEVICE == EventId)
                 {
                     if (GlobalClass.DevInfoList.Count > m_DefaultRenderDevIndex)
                     {
