@@ -48,7 +48,7 @@ namespace APO_CPL
         public override bool IsSupported(DEVICEINFO DevInfo)
         {
             object tmpValue = null;
-            int hr = 0;
+            int hr;
 
             hr = GlobalClass.GetPropertyValue(
                         EndpointObject.DevInfo,

@@ -78,7 +78,7 @@ namespace APO_CPL
         /// <param name="arg2"></param>
         public override void GetUIValue(object arg1, object arg2)
         {
-            UInt32 value = 0;
+            UInt32 value;
             Object objValue = null;
 
             GlobalClass.GetPropertyValue(EndpointObject.DevInfo, m_PropertySet[1].Name, null, ref objValue, typeof(UInt32), 0u);

@@ -54,7 +54,7 @@ namespace APO_CPL
         public override void EffectSync(int ComponentType, int EventId)
         {
             object Val = null;
-            int Status = 0;
+            int Status;
             bool bADCSelector = false;
             bool bDefaultDevice = false;
             ConfLibary ConfObj = (ConfLibary)GlobalClass.ConfLib;
@@ -201,7 +201,7 @@ namespace APO_CPL
         public override void GetUIValue(object arg1, object arg2)
         {
             object Val = null;
-            bool bNoiseVibrationReduction = false;
+            bool bNoiseVibrationReduction;
             float volume = 0f;
             float decibel = 0f;
 
@@ -447,7 +447,7 @@ namespace APO_CPL
             m_ListenToDevice.Click += ListenToDevice_Click;
 
             object Val = null;
-            int Status = 0;
+            int Status;
             GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "GetMaxVol", null, ref Val, typeof(float), 0f, false);
             m_MaxVol = (float)Val;
             GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "GetMinVol", null, ref Val, typeof(float), 0f, false);
