@@ -34,7 +34,7 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(
                     EndpointObject.DevInfo,
                     "BoostControl",
-                    new object[] { (int)0 },
+                    new object[] { 0 },
                     ref tmpValue,
                     typeof(float),
                     (float)0, false);
@@ -53,7 +53,7 @@ namespace APO_CPL
             hr = GlobalClass.GetPropertyValue(
                         EndpointObject.DevInfo,
                         "BoostControl",
-                        new object[] { (int)0 },
+                        new object[] { 0 },
                         ref tmpValue,
                         typeof(float),
                         (float)0, false);
@@ -85,7 +85,7 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(
                     EndpointObject.DevInfo,
                     "BoostControl",
-                    new object[] { (int)1 },
+                    new object[] { 1 },
                     ref tmpObject,
                     typeof(float),
                     (float)0, false);
@@ -94,7 +94,7 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(
                     EndpointObject.DevInfo,
                     "BoostControl",
-                    new object[] { (int)2 },
+                    new object[] { 2 },
                     ref tmpObject,
                     typeof(float),
                     (float)0, false);
@@ -103,7 +103,7 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(
                     EndpointObject.DevInfo,
                     "BoostControl",
-                    new object[] { (int)3 },
+                    new object[] { 3 },
                     ref tmpObject,
                     typeof(float),
                     (float)0, false);
