@@ -4,9 +4,6 @@ namespace APO_CPL
     using System.Windows;
     using System.Windows.Controls;
     using System.Collections.Generic;
-#if DEBUG
-    using System.Diagnostics;  //For trace
-#endif
 
     public class apoMicInBoost : IAPOInterface
     {
