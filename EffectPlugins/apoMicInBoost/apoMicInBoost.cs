@@ -4,9 +4,6 @@ namespace APO_CPL
     using System.Windows;
     using System.Windows.Controls;
     using System.Collections.Generic;
-#if DEBUG
-    using System.Diagnostics;  //For trace
-#endif
 
     public class apoMicInBoost : IAPOInterface
     {
@@ -34,7 +31,7 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(
                     EndpointObject.DevInfo,
                     "BoostControl",
-                    new object[] { (int)0 },
+                    new object[] { 0 },
                     ref tmpValue,
                     typeof(float),
                     (float)0, false);
@@ -48,12 +45,12 @@ namespace APO_CPL
         public override bool IsSupported(DEVICEINFO DevInfo)
         {
             object tmpValue = null;
-            int hr = 0;
+            int hr;
 
             hr = GlobalClass.GetPropertyValue(
                         EndpointObject.DevInfo,
                         "BoostControl",
-                        new object[] { (int)0 },
+                        new object[] { 0 },
                         ref tmpValue,
                         typeof(float),
                         (float)0, false);
@@ -85,7 +82,7 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(
                     EndpointObject.DevInfo,
                     "BoostControl",
-                    new object[] { (int)1 },
+                    new object[] { 1 },
                     ref tmpObject,
                     typeof(float),
                     (float)0, false);
@@ -94,7 +91,7 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(
                     EndpointObject.DevInfo,
                     "BoostControl",
-                    new object[] { (int)2 },
+                    new object[] { 2 },
                     ref tmpObject,
                     typeof(float),
                     (float)0, false);
@@ -103,7 +100,7 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(
                     EndpointObject.DevInfo,
                     "BoostControl",
-                    new object[] { (int)3 },
+                    new object[] { 3 },
                     ref tmpObject,
                     typeof(float),
                     (float)0, false);
