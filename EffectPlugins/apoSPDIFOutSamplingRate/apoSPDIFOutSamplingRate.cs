@@ -27,8 +27,8 @@ namespace APO_CPL
         public apoSPDIFOutSamplingRate()
         {
             this.m_BTN = "";
-            ((ISkinUIElement)this).Name = "SPDIFOutSamplingRate";
-            ((ISkinUIElement)this).m_UIFileName = "apoSPDIFOutSamplingRate.xaml";
+            Name = "SPDIFOutSamplingRate";
+            m_UIFileName = "apoSPDIFOutSamplingRate.xaml";
 
             DevInfo.DataFlow = EDataFlow.eRender;
             DevInfo.JackType = FormFactor.SPDIF;
@@ -60,11 +60,11 @@ namespace APO_CPL
             m_BtnFrequency = new RadioButton[m_FrequencyUIControlName.Count];
             m_BtnBitDepth = new RadioButton[m_BitDepthUIControlName.Count];
 
-            ((ISkinUIElement)this).m_PropertySet = new Dictionary<int, ISkinUIElement.ProfilePropertySet>();
-            ((ISkinUIElement)this).m_PropertySet.Add(0, new ISkinUIElement.ProfilePropertySet("DevSampleRateControl", "", typeof(UInt32), 48000u, "", null));
-            ((ISkinUIElement)this).m_PropertySet.Add(1, new ISkinUIElement.ProfilePropertySet("DevBitDepthControl", "", typeof(UInt16), (ushort)16, "", null));
-            ((ISkinUIElement)this).m_PropertySet.Add(2, new ISkinUIElement.ProfilePropertySet("DTSInteractiveControl", "", typeof(UInt32), 0u, "", null));
-            ((ISkinUIElement)this).m_PropertySet.Add(3, new ISkinUIElement.ProfilePropertySet("DolbyDigitalLiveControl", "", typeof(UInt32), 0u, "", null));
+            m_PropertySet = new Dictionary<int, ISkinUIElement.ProfilePropertySet>();
+            m_PropertySet.Add(0, new ISkinUIElement.ProfilePropertySet("DevSampleRateControl", "", typeof(UInt32), 48000u, "", null));
+            m_PropertySet.Add(1, new ISkinUIElement.ProfilePropertySet("DevBitDepthControl", "", typeof(UInt16), (ushort)16, "", null));
+            m_PropertySet.Add(2, new ISkinUIElement.ProfilePropertySet("DTSInteractiveControl", "", typeof(UInt32), 0u, "", null));
+            m_PropertySet.Add(3, new ISkinUIElement.ProfilePropertySet("DolbyDigitalLiveControl", "", typeof(UInt32), 0u, "", null));
 
             EnablePropertyName = new string[2, 2];
             EnablePropertyName[0, 0] = "DTSInteractiveControl";
@@ -282,22 +282,22 @@ namespace APO_CPL
         {
             for (int i = 0; i < m_BitDepthUIControlName.Count; ++i)
             {
-                m_BtnBitDepth[i] = (RadioButton)((ISkinUIElement)this).m_UI.FindName(m_BitDepthUIControlName[i]);
+                m_BtnBitDepth[i] = (RadioButton)m_UI.FindName(m_BitDepthUIControlName[i]);
                 m_BtnBitDepth[i].Click -= BitDepth_Click;
                 m_BtnBitDepth[i].Click += BitDepth_Click;
             }
             for (int i = 0; i < m_FrequencyUIControlName.Count; ++i)
             {
-                m_BtnFrequency[i] = (RadioButton)((ISkinUIElement)this).m_UI.FindName(m_FrequencyUIControlName[i]);
+                m_BtnFrequency[i] = (RadioButton)m_UI.FindName(m_FrequencyUIControlName[i]);
                 m_BtnFrequency[i].Click -= Frequency_Click;
                 m_BtnFrequency[i].Click += Frequency_Click;
             }
 
-            m_BtnDDL = (RadioButton)((ISkinUIElement)this).m_UI.FindName("BtnDDL");
+            m_BtnDDL = (RadioButton)m_UI.FindName("BtnDDL");
             m_BtnDDL.Click -= BtnDDL_Click;
             m_BtnDDL.Click += BtnDDL_Click;
 
-            m_BtnDTS = (RadioButton)((ISkinUIElement)this).m_UI.FindName("BtnDTS");
+            m_BtnDTS = (RadioButton)m_UI.FindName("BtnDTS");
             m_BtnDTS.Click -= BtnDTS_Click;
             m_BtnDTS.Click += BtnDTS_Click;
 
@@ -338,7 +338,7 @@ namespace APO_CPL
                 strArgs[i] = xmlNodeList[0].ChildNodes[i].Attributes.GetNamedItem("Args").Value;
                 strArgsType[i] = xmlNodeList[0].ChildNodes[i].Attributes.GetNamedItem("ArgsType").Value;
 
-                if ((strName[i].Equals(((ISkinUIElement)this).m_PropertySet[2].Name) || strName[i].Equals(((ISkinUIElement)this).m_PropertySet[3].Name))
+                if ((strName[i].Equals(m_PropertySet[2].Name) || strName[i].Equals(m_PropertySet[3].Name))
                     && strValue[i].Equals("1"))
                 {
                     dtsddlValueIndex = i;
@@ -368,7 +368,7 @@ namespace APO_CPL
             {
                 for (int i = 0; i < strName.Length; ++i)
                 {
-                    if (strName[i].Equals(((ISkinUIElement)this).m_PropertySet[2].Name) || strName[i].Equals(((ISkinUIElement)this).m_PropertySet[3].Name))
+                    if (strName[i].Equals(m_PropertySet[2].Name) || strName[i].Equals(m_PropertySet[3].Name))
                         continue;
 
                     argsType = System.Type.GetType(strArgsType[i]);
