@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
-using APO_CPL;
 
 namespace APO_CPL
 {
