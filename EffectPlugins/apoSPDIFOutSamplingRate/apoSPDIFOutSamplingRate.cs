@@ -236,7 +236,7 @@ namespace APO_CPL
                 this.m_BtnBitDepth[m_BitDepthValueIndex[16]].IsChecked = true;
                 for (int i = 0; i < m_BitDepthUIControlName.Count; ++i)
                 {
-                    if (System.Convert.ToUInt16(m_BtnBitDepth[i].Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat) == (UInt16)16)
+                    if (System.Convert.ToUInt16(m_BtnBitDepth[i].Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat) == 16)
                     {
                         m_BtnBitDepth[i].IsChecked = true;
                     }
@@ -268,7 +268,7 @@ namespace APO_CPL
                 this.m_BtnBitDepth[m_BitDepthValueIndex[16]].IsChecked = true;
                 for (int i = 0; i < m_BitDepthUIControlName.Count; ++i)
                 {
-                    if (System.Convert.ToUInt16(m_BtnBitDepth[i].Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat) == (UInt16)16)
+                    if (System.Convert.ToUInt16(m_BtnBitDepth[i].Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat) == 16)
                     {
                         m_BtnBitDepth[i].IsChecked = true;
                     }
