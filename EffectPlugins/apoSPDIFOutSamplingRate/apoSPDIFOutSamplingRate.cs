@@ -74,7 +74,7 @@ namespace APO_CPL
 
         public override void GetUIValue(object arg1, object arg2)
         {
-            int nResult = 0;
+            int nResult;
             object temp = null;
 
             nResult = GlobalClass.GetPropertyValue(DevInfo, "IsSupportDolbyDigitalLive", null, ref temp, typeof(uint));
@@ -146,7 +146,7 @@ namespace APO_CPL
         }
         private void BitDepthSupportCheck(UInt32 SampleRate)
         {
-            object temp = null;
+            object temp;
             for (int i = 0; i < m_BtnBitDepth.Length; ++i)
             {
                 temp = null;
@@ -164,7 +164,7 @@ namespace APO_CPL
 
         private void SampleRateSupportCheck(UInt16 BitDepth)
         {
-            object temp = null;
+            object temp;
             for (int i = 0; i < m_BtnFrequency.Length; ++i)
             {
                 temp = null;
@@ -214,7 +214,7 @@ namespace APO_CPL
         }
         private void BtnDDL_Click(object sender, RoutedEventArgs e)
         {
-            int nResult = 0;
+            int nResult;
             object temp = null;
 
             bool bChecked = false;
@@ -246,7 +246,7 @@ namespace APO_CPL
         }
         private void BtnDTS_Click(object sender, RoutedEventArgs e)
         {
-            int nResult = 0;
+            int nResult;
             object temp = null;
             bool bChecked = false;
 
@@ -324,8 +324,8 @@ namespace APO_CPL
             string[] strArgsType = new string[xmlNodeList[0].ChildNodes.Count];
 
             Type uiElementValueType, argsType;
-            object[] args = null;
-            int nResult = 0;
+            object[] args;
+            int nResult;
             object output = null;
             int dtsddlValueIndex = -1;
             for (int i = 0; i < xmlNodeList[0].ChildNodes.Count; ++i)
