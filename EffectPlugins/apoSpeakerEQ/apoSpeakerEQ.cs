@@ -164,8 +164,8 @@ namespace APO_CPL
         }
         private int LoadEQProfileList()
         {
-            DirectoryInfo dirInfo = null;
-            FileInfo[] fileInfo = null;
+            DirectoryInfo dirInfo;
+            FileInfo[] fileInfo;
 
             dirInfo = new DirectoryInfo(m_ProfilePath);
 
@@ -365,7 +365,7 @@ namespace APO_CPL
             m_BtnDelete = (Button)m_UI.FindName("BtnDelete");
             m_EQProfileName = (TextBox)m_UI.FindName("EQProfileName");
 
-            DirectoryInfo dirInfo = null;               
+            DirectoryInfo dirInfo;               
             m_ProfilePath = Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\FaceLift\\EffectPlugins\\apoSpeakerEQ\\";
             dirInfo = new DirectoryInfo(m_ProfilePath);
             if (!dirInfo.Exists) { dirInfo.Create(); }
