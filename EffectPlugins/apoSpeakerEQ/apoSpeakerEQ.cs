@@ -152,8 +152,7 @@ namespace APO_CPL
                     m_Predefine_EQ[Key][8] == m_cHz8K.Value &&
                     m_Predefine_EQ[Key][9] == m_cHz16K.Value)
                 {
-                    RadioButton radioButton = ((RadioButton)m_UI.FindName("Btn" + Key));                    
-                    radioButton.IsChecked = true;
+                    ((RadioButton)m_UI.FindName("Btn" + Key)).IsChecked = true;
                     notMatched = false;
                 }
             }
