@@ -46,7 +46,7 @@ namespace APO_CPL
 
             // Profile property set mapping.
             m_PropertySet = new Dictionary<int, ProfilePropertySet>();
-            m_PropertySet.Add(0, new ProfilePropertySet("MuteControl", String.Empty, typeof(int), (int)0, String.Empty, (Type)null));
+            m_PropertySet.Add(0, new ProfilePropertySet("MuteControl", String.Empty, typeof(int), 0, String.Empty, null));
             m_PropertySet.Add(1, new ProfilePropertySet("VolumeControl", String.Empty, typeof(float), (float)0, "0", typeof(int)));
             m_PropertySet.Add(2, new ProfilePropertySet("VolumeControl", String.Empty, typeof(float), (float)0, "1", typeof(int)));
             m_PropertySet.Add(3, new ProfilePropertySet("VolumeControl", String.Empty, typeof(float), (float)0, "2", typeof(int)));
@@ -56,10 +56,10 @@ namespace APO_CPL
             m_PropertySet.Add(7, new ProfilePropertySet("VolumeControl", String.Empty, typeof(float), (float)0, "6", typeof(int)));
             m_PropertySet.Add(8, new ProfilePropertySet("VolumeControl", String.Empty, typeof(float), (float)0, "7", typeof(int)));
 
-            m_PropertySet.Add(9, new ProfilePropertySet(String.Empty, "FrontBalance", typeof(bool), null, String.Empty, (Type)null));
-            m_PropertySet.Add(10, new ProfilePropertySet(String.Empty, "RearBalance", typeof(bool), null, String.Empty, (Type)null));
-            m_PropertySet.Add(11, new ProfilePropertySet(String.Empty, "CWBalance", typeof(bool), null, String.Empty, (Type)null));
-            m_PropertySet.Add(12, new ProfilePropertySet(String.Empty, "SideBalance", typeof(bool), null, String.Empty, (Type)null));
+            m_PropertySet.Add(9, new ProfilePropertySet(String.Empty, "FrontBalance", typeof(bool), null, String.Empty, null));
+            m_PropertySet.Add(10, new ProfilePropertySet(String.Empty, "RearBalance", typeof(bool), null, String.Empty, null));
+            m_PropertySet.Add(11, new ProfilePropertySet(String.Empty, "CWBalance", typeof(bool), null, String.Empty, null));
+            m_PropertySet.Add(12, new ProfilePropertySet(String.Empty, "SideBalance", typeof(bool), null, String.Empty, null));
         }
         /// <summary>
         /// 更新此頁面的UI控制項
@@ -81,7 +81,7 @@ namespace APO_CPL
             m_MasterVol.Value = (float)value * 100;
             m_MasterVol.ValueChanged += new RoutedPropertyChangedEventHandler<double>(MasterVol_ValueChanged);
 
-            GlobalClass.GetPropertyValue(DevInfo, "MuteControl", null, ref value, typeof(int), (int)0, false);
+            GlobalClass.GetPropertyValue(DevInfo, "MuteControl", null, ref value, typeof(int), 0, false);
             m_BtnMute.IsChecked = Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
 
             GlobalClass.GetPropertyValue(DevInfo, "VolumeControl", new object[] { -1 }, ref value, typeof(float), (float)0, false);
@@ -150,7 +150,7 @@ namespace APO_CPL
         }
         private void BtnMute_Click(object sender, RoutedEventArgs e)
         {
-            GlobalClass.SetPropertyValue(DevInfo, "MuteControl", Convert.ToInt32(m_BtnMute.IsChecked, GlobalClass.NumberFormatBy_enUS.NumberFormat), (object[])null);
+            GlobalClass.SetPropertyValue(DevInfo, "MuteControl", Convert.ToInt32(m_BtnMute.IsChecked, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
             string tmpText = m_BtnMute.IsChecked == true ? "ml_SpeakerVol_UnMute" : "ml_SpeakerVol_Mute";
             m_BtnMute.ToolTip = (string)Application.Current.Resources[tmpText];
 
