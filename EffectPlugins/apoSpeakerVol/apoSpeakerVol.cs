@@ -213,8 +213,7 @@ namespace APO_CPL
                     //檢查賦值範圍
                     if ((vol < m_MinVol) || (vol > m_MaxVol))
                         throw new Exception();
-                    int retv = GlobalClass.SetPropertyValue(DevInfo, "VolumeControl", vol, idx);
-                    if (retv != 0)
+                    if (GlobalClass.SetPropertyValue(DevInfo, "VolumeControl", vol, idx) != 0)
                         throw new Exception();
                     #region Update ui.
                     ((MainWindow)GlobalClass.MainWindow).GetUIValue(null, null);
@@ -258,8 +257,7 @@ namespace APO_CPL
                     //檢查賦值範圍
                     if ((vol < m_MinVol) || (vol > m_MaxVol))
                         throw new Exception();
-                    int retv = GlobalClass.SetPropertyValue(DevInfo, "VolumeControl", vol, idx);
-                    if (retv != 0)
+                    if (GlobalClass.SetPropertyValue(DevInfo, "VolumeControl", vol, idx) != 0)
                         throw new Exception();
                     #region Update ui.
                     ((MainWindow)GlobalClass.MainWindow).GetUIValue(null, null);
