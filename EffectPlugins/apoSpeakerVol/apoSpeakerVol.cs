@@ -213,7 +213,7 @@ namespace APO_CPL
                     //檢查賦值範圍
                     if ((vol < m_MinVol) || (vol > m_MaxVol))
                         throw new Exception();
-                    if (GlobalClass.SetPropertyValue(DevInfo, "VolumeControl", vol, idx) != 0)
+                    if (GlobalClass.SetPropertyValue(DevInfo, "VolumeControl", vol, idx) != (int)Error.S_OK)
                         throw new Exception();
                     #region Update ui.
                     ((MainWindow)GlobalClass.MainWindow).GetUIValue(null, null);
@@ -257,7 +257,7 @@ namespace APO_CPL
                     //檢查賦值範圍
                     if ((vol < m_MinVol) || (vol > m_MaxVol))
                         throw new Exception();
-                    if (GlobalClass.SetPropertyValue(DevInfo, "VolumeControl", vol, idx) != 0)
+                    if (GlobalClass.SetPropertyValue(DevInfo, "VolumeControl", vol, idx) != (int)Error.S_OK)
                         throw new Exception();
                     #region Update ui.
                     ((MainWindow)GlobalClass.MainWindow).GetUIValue(null, null);
