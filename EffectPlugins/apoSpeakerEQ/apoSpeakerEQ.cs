@@ -152,8 +152,7 @@ namespace APO_CPL
                     m_Predefine_EQ[Key][8] == m_cHz8K.Value &&
                     m_Predefine_EQ[Key][9] == m_cHz16K.Value)
                 {
-                    RadioButton radioButton = ((RadioButton)m_UI.FindName("Btn" + Key));                    
-                    radioButton.IsChecked = true;
+                    ((RadioButton)m_UI.FindName("Btn" + Key)).IsChecked = true;
                     notMatched = false;
                 }
             }
@@ -164,8 +163,8 @@ namespace APO_CPL
         }
         private int LoadEQProfileList()
         {
-            DirectoryInfo dirInfo = null;
-            FileInfo[] fileInfo = null;
+            DirectoryInfo dirInfo;
+            FileInfo[] fileInfo;
 
             dirInfo = new DirectoryInfo(m_ProfilePath);
 
@@ -365,7 +364,7 @@ namespace APO_CPL
             m_BtnDelete = (Button)m_UI.FindName("BtnDelete");
             m_EQProfileName = (TextBox)m_UI.FindName("EQProfileName");
 
-            DirectoryInfo dirInfo = null;               
+            DirectoryInfo dirInfo;               
             m_ProfilePath = Environment.GetEnvironmentVariable("ALLUSERSPROFILE") + "\\FaceLift\\EffectPlugins\\apoSpeakerEQ\\";
             dirInfo = new DirectoryInfo(m_ProfilePath);
             if (!dirInfo.Exists) { dirInfo.Create(); }
