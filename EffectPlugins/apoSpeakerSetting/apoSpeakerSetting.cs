@@ -191,7 +191,7 @@ namespace APO_CPL
             m_DelaySide.Value = dDelay = Convert.ToDouble(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             m_DelayTimeSide.Content = dDelay;
 
-            if (Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == 8)
+            if (Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == (int)EAPOInterfaceBroadcastEvent.STOP)
             {
                 m_IsPlaying = false;
                 GlobalClass.ConfLib.CloseTestSound();
@@ -202,7 +202,7 @@ namespace APO_CPL
             {
                 m_IsStoping = false;
             }
-            else if ((m_PlayTestSoundOrder.Count != 0 && Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == 8) || m_IsStartPlaying)
+            else if ((m_PlayTestSoundOrder.Count != 0 && Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == (int)EAPOInterfaceBroadcastEvent.STOP) || m_IsStartPlaying)
             {
                 m_IsStartPlaying = false;
                 switch ((UInt32)m_PlayTestSoundOrder[m_PlayTestSoundOrder.Count - 1])
@@ -242,7 +242,7 @@ namespace APO_CPL
                 }
                 m_PlayTestSoundOrder.Remove(m_PlayTestSoundOrder[m_PlayTestSoundOrder.Count - 1]);
             }
-            else if ((m_PlayTestSoundOrder.Count == 0 && Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == 8) || Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == -1)
+            else if ((m_PlayTestSoundOrder.Count == 0 && Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == (int)EAPOInterfaceBroadcastEvent.STOP) || Convert.ToInt32(arg1, GlobalClass.NumberFormatBy_enUS.NumberFormat) == -1)
             {
                 m_PlayTestSoundOrder.Clear();
                 m_IsPlaying = false;
