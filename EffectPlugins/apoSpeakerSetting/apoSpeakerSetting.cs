@@ -83,8 +83,8 @@ namespace APO_CPL
         public override void GetUIValue(object arg1, object arg2)
         {
             object obj = null;
-            int iRet = 0;
-            int iIsSupportState = 0;
+            int iRet;
+            int iIsSupportState;
 
             iRet = GlobalClass.GetPropertyValue(DevInfo, "IsSupportFormat", new object[] { (UInt16)2, (UInt16)16, (UInt32)44100 }, ref obj, typeof(int), 0);
             iIsSupportState = Convert.ToInt32(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat);
@@ -124,7 +124,7 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(DevInfo, "Enable_Channel_COPY_LFX", null, ref obj, typeof(UInt32), (UInt32)0, true);
             m_ChannelCopy.IsChecked = Convert.ToBoolean(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat);
 
-            UInt32 nStatus = 2;
+            UInt32 nStatus;
             GlobalClass.GetPropertyValue(DevInfo, "DevChannelNumControl", null, ref obj, typeof(UInt16), (UInt16)2, false);
             nStatus = Convert.ToUInt16(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat);
 
@@ -267,7 +267,7 @@ namespace APO_CPL
             RadioButton rd = (RadioButton)sender;
             int iRet = 0;
             object obj = null;
-            UInt16 nStatus = 2, nTag=2;
+            UInt16 nStatus, nTag;
             GlobalClass.GetPropertyValue(DevInfo, "DevChannelNumControl", null, ref obj, typeof(UInt16), (UInt16)2, false);
             nStatus = Convert.ToUInt16(obj, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             nTag = Convert.ToUInt16(rd.Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat);
