@@ -69,9 +69,9 @@ namespace APO_CPL
         public override void GetUIValue(object arg1, object arg2)
         {
             object value = null;
-            GlobalClass.GetPropertyValue(DevInfo,@"DevBitDepthControl",null,ref value,typeof(ushort),(object)(ushort)16);
+            GlobalClass.GetPropertyValue(DevInfo,@"DevBitDepthControl",null,ref value,typeof(ushort),(ushort)16);
             m_BitDepth = (ushort)value;
-            GlobalClass.GetPropertyValue(DevInfo,@"DevSampleRateControl",null,ref value,typeof(uint),(object)48000u);
+            GlobalClass.GetPropertyValue(DevInfo,@"DevSampleRateControl",null,ref value,typeof(uint),48000u);
             m_SampleRate = (uint)value;
 
             if(!(m_FrequencyValueIndex.ContainsKey(m_SampleRate) && m_BitDepthValueIndex.ContainsKey(m_BitDepth)))
