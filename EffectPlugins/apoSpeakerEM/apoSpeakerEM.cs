@@ -102,7 +102,7 @@ namespace APO_CPL
             GlobalClass.SetPropertyValue(this.DevInfo, "RFX_ENVIRONMENT", Convert.ToUInt32(comItem.Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat), null);
         }
 
-        // |1| mapping the event handler
+        // mapping the event handler
         public override int EventHandlerMapping()
         {
             m_EMButton[0] = (RadioButton)this.m_UI.FindName("BtnUnderWater");
