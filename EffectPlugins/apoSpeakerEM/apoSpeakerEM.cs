@@ -49,8 +49,8 @@ namespace APO_CPL
             m_EffectList.SelectionChanged -= EffectList_SelectionChangedEventHandler;
             for (int i = 0; i < m_EffectList.Items.Count; i++)
             {
-                ComboBoxItem comItem2 = (ComboBoxItem)m_EffectList.Items[i];
-                if (comItem2.Tag.Equals(value.ToString()))
+                ComboBoxItem comItem = (ComboBoxItem)m_EffectList.Items[i];
+                if (comItem.Tag.Equals(value.ToString()))
                 {
                     m_EffectList.SelectedIndex = i;
                     break;
