@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Threading;
-using System.Text.RegularExpressions;
 using System.Windows.Threading;
 
 
