@@ -323,30 +323,30 @@ namespace APO_CPL
                     }
 
 
-                    Int32 tempStep = 180;
-                    Int32 tempStepMinus = 360 * Math.Sign(step);
+                    Int32 maxAngle = 180;
+                    Int32 wrapAngle = 360 * Math.Sign(step);
                     m_LastXPoint = MousePos.X;
                     m_Angle_C += step;
-                    if (Math.Abs(m_Angle_C) > tempStep)
-                        m_Angle_C -= tempStepMinus;
+                    if (Math.Abs(m_Angle_C) > maxAngle)
+                        m_Angle_C -= wrapAngle;
                     m_Angle_LF += step;
-                    if (Math.Abs(m_Angle_LF) > tempStep)
-                        m_Angle_LF -= tempStepMinus;
+                    if (Math.Abs(m_Angle_LF) > maxAngle)
+                        m_Angle_LF -= wrapAngle;
                     m_Angle_RF += step;
-                    if (Math.Abs(m_Angle_RF) > tempStep)
-                        m_Angle_RF -= tempStepMinus;
+                    if (Math.Abs(m_Angle_RF) > maxAngle)
+                        m_Angle_RF -= wrapAngle;
                     m_Angle_LB += step;
-                    if (Math.Abs(m_Angle_LB) > tempStep)
-                        m_Angle_LB -= tempStepMinus;
+                    if (Math.Abs(m_Angle_LB) > maxAngle)
+                        m_Angle_LB -= wrapAngle;
                     m_Angle_RB += step;
-                    if (Math.Abs(m_Angle_RB) > tempStep)
-                        m_Angle_RB -= tempStepMinus;
+                    if (Math.Abs(m_Angle_RB) > maxAngle)
+                        m_Angle_RB -= wrapAngle;
                     m_Angle_LS += step;
-                    if (Math.Abs(m_Angle_LS) > tempStep)
-                        m_Angle_LS -= tempStepMinus;
+                    if (Math.Abs(m_Angle_LS) > maxAngle)
+                        m_Angle_LS -= wrapAngle;
                     m_Angle_RS += step;
-                    if (Math.Abs(m_Angle_RS) > tempStep)
-                        m_Angle_RS -= tempStepMinus;
+                    if (Math.Abs(m_Angle_RS) > maxAngle)
+                        m_Angle_RS -= wrapAngle;
 
                     GlobalClass.SetPropertyValue(DevInfo, "SS_C_ANGLE", m_Angle_C, null);
                     GlobalClass.SetPropertyValue(DevInfo, "SS_LF_ANGLE", m_Angle_LF, null);
