@@ -533,13 +533,13 @@ namespace APO_CPL
             if (Angle > 180)
                 Angle = -(360 - Angle);
 
-            double xPos = -1 * System.Math.Sin((Angle) * m_PIdivide180) * TempDist;
-            double yPos = -1 * System.Math.Cos(Angle * m_PIdivide180) * TempDist;
-            yPos = yPos + SoundField_CenterX - Speaker.Width / 2;
-            xPos = xPos + SoundField_CenterY - Speaker.Height / 2;
+            double yPos = -1 * System.Math.Sin((Angle) * m_PIdivide180) * TempDist;
+            double xPos = -1 * System.Math.Cos(Angle * m_PIdivide180) * TempDist;
+            xPos = xPos + SoundField_CenterX - Speaker.Width / 2;
+            yPos = yPos + SoundField_CenterY - Speaker.Height / 2;
 
-            Canvas.SetLeft(Speaker, yPos);
-            Canvas.SetTop(Speaker, xPos);
+            Canvas.SetLeft(Speaker, xPos);
+            Canvas.SetTop(Speaker, yPos);
         }
 
 
