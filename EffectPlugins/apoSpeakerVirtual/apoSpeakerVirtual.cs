@@ -734,7 +734,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_C --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -756,7 +756,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_W --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -778,7 +778,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_LF --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -800,7 +800,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_RF --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -822,7 +822,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_LB --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -844,7 +844,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_RB --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -866,7 +866,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_LS --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -888,7 +888,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_RS --> UI, APO will not change , so APO must change one Distence unit to check the result
