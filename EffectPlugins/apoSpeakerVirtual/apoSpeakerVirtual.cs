@@ -163,35 +163,35 @@ namespace APO_CPL
 
 
             /* [Angle - LF] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_LF_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(-45));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_LF_ANGLE", null, ref PropVal, typeof(Int32), -45);
             m_Angle_LF = (Int32)PropVal;
 
             /* [Angle - RF] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_RF_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(45));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_RF_ANGLE", null, ref PropVal, typeof(Int32), 45);
             m_Angle_RF = (Int32)PropVal;
 
             /* [Angle - LB] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_LB_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(-135));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_LB_ANGLE", null, ref PropVal, typeof(Int32), -135);
             m_Angle_LB = (Int32)PropVal;
 
             /* [Angle - RB] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_RB_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(135));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_RB_ANGLE", null, ref PropVal, typeof(Int32), 135);
             m_Angle_RB = (Int32)PropVal;
 
             /* [Angle - LS] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_LS_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(-90));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_LS_ANGLE", null, ref PropVal, typeof(Int32), -90);
             m_Angle_LS = (Int32)PropVal;
 
             /* [Angle - RS] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_RS_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(90));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_RS_ANGLE", null, ref PropVal, typeof(Int32), 90);
             m_Angle_RS = (Int32)PropVal;
 
             /* [Angle - C] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_C_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(0));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_C_ANGLE", null, ref PropVal, typeof(Int32), 0);
             m_Angle_C = (Int32)PropVal;
 
             /* [Angle - W] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_LFE_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(20));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_LFE_ANGLE", null, ref PropVal, typeof(Int32), 20);
             m_Angle_W = (Int32)PropVal;
 
             /* [Distance - LF] */
@@ -1048,7 +1048,7 @@ namespace APO_CPL
             m_SoundField.MouseMove += new MouseEventHandler(SoundField_MouseMove);
 
             double MaxLength;
-            MaxLength = (double)Math.Max(m_Center.Width, m_Woofer.Width);
+            MaxLength = Math.Max(m_Center.Width, m_Woofer.Width);
             MaxLength = Math.Max(MaxLength, m_FrontLeft.Width);
             MaxLength = Math.Max(MaxLength, m_FrontRight.Width);
             MaxLength = Math.Max(MaxLength, m_BackLeft.Width);
@@ -1057,7 +1057,7 @@ namespace APO_CPL
             MaxLength = Math.Max(MaxLength, m_SideRight.Width);
 
             double MaxHeight;
-            MaxHeight = (double)Math.Max(m_Center.Height, m_Woofer.Height);
+            MaxHeight = Math.Max(m_Center.Height, m_Woofer.Height);
             MaxHeight = Math.Max(MaxHeight, m_FrontLeft.Height);
             MaxHeight = Math.Max(MaxHeight, m_FrontRight.Height);
             MaxHeight = Math.Max(MaxHeight, m_BackLeft.Height);
@@ -1066,7 +1066,7 @@ namespace APO_CPL
             MaxHeight = Math.Max(MaxHeight, m_SideRight.Height);
 
             m_SpeakerUIMaxLength = Math.Max(MaxLength, MaxHeight);
-            m_DistanceRatio = (double)((m_SoundField.Width - m_SpeakerUIMaxLength) / 2) / (double)MaxDistance;
+            m_DistanceRatio = (m_SoundField.Width - m_SpeakerUIMaxLength) / 2 / MaxDistance;
 
             m_TimerClock.Interval = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(m_UI.Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat));
 
