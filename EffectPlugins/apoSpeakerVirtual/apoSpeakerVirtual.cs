@@ -277,8 +277,7 @@ namespace APO_CPL
         {
             if (m_WiseArround.IsChecked == true)
             {
-                Boolean CaptureResult;
-                CaptureResult = Mouse.Capture((FrameworkElement)sender);
+                Mouse.Capture((FrameworkElement)sender);
                 m_Flag_Drag = true;
 
                 Point PosXY4_SF = Mouse.GetPosition(m_SoundField);
@@ -361,10 +360,9 @@ namespace APO_CPL
 
         private void SoundField_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            Boolean CaptureResult;
             if (m_WiseArround.IsChecked == true)
             {
-                CaptureResult = Mouse.Capture(null);
+                Mouse.Capture(null);
             }
             m_Flag_Drag = false;
         }
@@ -374,12 +372,11 @@ namespace APO_CPL
             if (m_Manual.IsChecked == true)
             {
                 UIElement DragElement;
-                Boolean CaptureResult;
 
 
                 DragElement = (UIElement)sender;
                 m_Flag_Drag = true;
-                CaptureResult = Mouse.Capture(DragElement);
+                Mouse.Capture(DragElement);
                 Canvas.SetZIndex(DragElement, Int32.MaxValue);
 
                 Point PosXY4_SF = Mouse.GetPosition(m_SoundField);
@@ -394,8 +391,7 @@ namespace APO_CPL
         {
             if (m_Manual.IsChecked == true)
             {
-                Boolean CaptureResult;
-                CaptureResult = Mouse.Capture(null);
+                Mouse.Capture(null);
                 m_Flag_SettingByUI = false;
             }
         }
