@@ -1081,5 +1081,5 @@ namespace APO_CPL
             }
         }
 
-    }    // end of class apoSpeakerVirtual
-} // end of namespace APO_CPL
+    }
+}
