@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Threading;
-using System.Text.RegularExpressions;
 using System.Windows.Threading;
 
 
@@ -165,35 +163,35 @@ namespace APO_CPL
 
 
             /* [Angle - LF] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_LF_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(-45));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_LF_ANGLE", null, ref PropVal, typeof(Int32), -45);
             m_Angle_LF = (Int32)PropVal;
 
             /* [Angle - RF] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_RF_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(45));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_RF_ANGLE", null, ref PropVal, typeof(Int32), 45);
             m_Angle_RF = (Int32)PropVal;
 
             /* [Angle - LB] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_LB_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(-135));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_LB_ANGLE", null, ref PropVal, typeof(Int32), -135);
             m_Angle_LB = (Int32)PropVal;
 
             /* [Angle - RB] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_RB_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(135));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_RB_ANGLE", null, ref PropVal, typeof(Int32), 135);
             m_Angle_RB = (Int32)PropVal;
 
             /* [Angle - LS] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_LS_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(-90));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_LS_ANGLE", null, ref PropVal, typeof(Int32), -90);
             m_Angle_LS = (Int32)PropVal;
 
             /* [Angle - RS] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_RS_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(90));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_RS_ANGLE", null, ref PropVal, typeof(Int32), 90);
             m_Angle_RS = (Int32)PropVal;
 
             /* [Angle - C] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_C_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(0));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_C_ANGLE", null, ref PropVal, typeof(Int32), 0);
             m_Angle_C = (Int32)PropVal;
 
             /* [Angle - W] */
-            GlobalClass.GetPropertyValue(DevInfo, "SS_LFE_ANGLE", null, ref PropVal, typeof(Int32), (Int32)(20));
+            GlobalClass.GetPropertyValue(DevInfo, "SS_LFE_ANGLE", null, ref PropVal, typeof(Int32), 20);
             m_Angle_W = (Int32)PropVal;
 
             /* [Distance - LF] */
@@ -279,8 +277,7 @@ namespace APO_CPL
         {
             if (m_WiseArround.IsChecked == true)
             {
-                Boolean CaptureResult;
-                CaptureResult = Mouse.Capture((FrameworkElement)sender);
+                Mouse.Capture((FrameworkElement)sender);
                 m_Flag_Drag = true;
 
                 Point PosXY4_SF = Mouse.GetPosition(m_SoundField);
@@ -325,30 +322,30 @@ namespace APO_CPL
                     }
 
 
-                    Int32 tempStep = 180;
-                    Int32 tempStepMinus = 360 * Math.Sign(step);
+                    Int32 maxAngle = 180;
+                    Int32 wrapAngle = 360 * Math.Sign(step);
                     m_LastXPoint = MousePos.X;
                     m_Angle_C += step;
-                    if (Math.Abs(m_Angle_C) > tempStep)
-                        m_Angle_C -= tempStepMinus;
+                    if (Math.Abs(m_Angle_C) > maxAngle)
+                        m_Angle_C -= wrapAngle;
                     m_Angle_LF += step;
-                    if (Math.Abs(m_Angle_LF) > tempStep)
-                        m_Angle_LF -= tempStepMinus;
+                    if (Math.Abs(m_Angle_LF) > maxAngle)
+                        m_Angle_LF -= wrapAngle;
                     m_Angle_RF += step;
-                    if (Math.Abs(m_Angle_RF) > tempStep)
-                        m_Angle_RF -= tempStepMinus;
+                    if (Math.Abs(m_Angle_RF) > maxAngle)
+                        m_Angle_RF -= wrapAngle;
                     m_Angle_LB += step;
-                    if (Math.Abs(m_Angle_LB) > tempStep)
-                        m_Angle_LB -= tempStepMinus;
+                    if (Math.Abs(m_Angle_LB) > maxAngle)
+                        m_Angle_LB -= wrapAngle;
                     m_Angle_RB += step;
-                    if (Math.Abs(m_Angle_RB) > tempStep)
-                        m_Angle_RB -= tempStepMinus;
+                    if (Math.Abs(m_Angle_RB) > maxAngle)
+                        m_Angle_RB -= wrapAngle;
                     m_Angle_LS += step;
-                    if (Math.Abs(m_Angle_LS) > tempStep)
-                        m_Angle_LS -= tempStepMinus;
+                    if (Math.Abs(m_Angle_LS) > maxAngle)
+                        m_Angle_LS -= wrapAngle;
                     m_Angle_RS += step;
-                    if (Math.Abs(m_Angle_RS) > tempStep)
-                        m_Angle_RS -= tempStepMinus;
+                    if (Math.Abs(m_Angle_RS) > maxAngle)
+                        m_Angle_RS -= wrapAngle;
 
                     GlobalClass.SetPropertyValue(DevInfo, "SS_C_ANGLE", m_Angle_C, null);
                     GlobalClass.SetPropertyValue(DevInfo, "SS_LF_ANGLE", m_Angle_LF, null);
@@ -363,10 +360,9 @@ namespace APO_CPL
 
         private void SoundField_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            Boolean CaptureResult;
             if (m_WiseArround.IsChecked == true)
             {
-                CaptureResult = Mouse.Capture(null);
+                Mouse.Capture(null);
             }
             m_Flag_Drag = false;
         }
@@ -376,12 +372,11 @@ namespace APO_CPL
             if (m_Manual.IsChecked == true)
             {
                 UIElement DragElement;
-                Boolean CaptureResult;
 
 
                 DragElement = (UIElement)sender;
                 m_Flag_Drag = true;
-                CaptureResult = Mouse.Capture(DragElement);
+                Mouse.Capture(DragElement);
                 Canvas.SetZIndex(DragElement, Int32.MaxValue);
 
                 Point PosXY4_SF = Mouse.GetPosition(m_SoundField);
@@ -396,8 +391,7 @@ namespace APO_CPL
         {
             if (m_Manual.IsChecked == true)
             {
-                Boolean CaptureResult;
-                CaptureResult = Mouse.Capture(null);
+                Mouse.Capture(null);
                 m_Flag_SettingByUI = false;
             }
         }
@@ -535,13 +529,13 @@ namespace APO_CPL
             if (Angle > 180)
                 Angle = -(360 - Angle);
 
-            double xPos = -1 * System.Math.Sin((Angle) * m_PIdivide180) * TempDist;
-            double yPos = -1 * System.Math.Cos(Angle * m_PIdivide180) * TempDist;
-            yPos = yPos + SoundField_CenterX - Speaker.Width / 2;
-            xPos = xPos + SoundField_CenterY - Speaker.Height / 2;
+            double yPos = -1 * System.Math.Sin((Angle) * m_PIdivide180) * TempDist;
+            double xPos = -1 * System.Math.Cos(Angle * m_PIdivide180) * TempDist;
+            xPos = xPos + SoundField_CenterX - Speaker.Width / 2;
+            yPos = yPos + SoundField_CenterY - Speaker.Height / 2;
 
-            Canvas.SetLeft(Speaker, yPos);
-            Canvas.SetTop(Speaker, xPos);
+            Canvas.SetLeft(Speaker, xPos);
+            Canvas.SetTop(Speaker, yPos);
         }
 
 
@@ -736,7 +730,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_C --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -758,7 +752,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_W --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -780,7 +774,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_LF --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -802,7 +796,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_RF --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -824,7 +818,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_LB --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -846,7 +840,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_RB --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -868,7 +862,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_LS --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -890,7 +884,7 @@ namespace APO_CPL
             Distance = Convert.ToUInt32(Zero_dB_Distance / Value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
             if ((Distance >= MaxDistance && TempValue < 0) || (Distance <= MinDistance && TempValue > 0))
             {
-                Distance = (UInt32)(Distance <= MinDistance ? 19 : 50);
+                Distance = Distance <= MinDistance ? MinDistance : MaxDistance;
             }
             else
             {   // Distance == m_Distance_RS --> UI, APO will not change , so APO must change one Distence unit to check the result
@@ -1050,7 +1044,7 @@ namespace APO_CPL
             m_SoundField.MouseMove += new MouseEventHandler(SoundField_MouseMove);
 
             double MaxLength;
-            MaxLength = (double)Math.Max(m_Center.Width, m_Woofer.Width);
+            MaxLength = Math.Max(m_Center.Width, m_Woofer.Width);
             MaxLength = Math.Max(MaxLength, m_FrontLeft.Width);
             MaxLength = Math.Max(MaxLength, m_FrontRight.Width);
             MaxLength = Math.Max(MaxLength, m_BackLeft.Width);
@@ -1059,7 +1053,7 @@ namespace APO_CPL
             MaxLength = Math.Max(MaxLength, m_SideRight.Width);
 
             double MaxHeight;
-            MaxHeight = (double)Math.Max(m_Center.Height, m_Woofer.Height);
+            MaxHeight = Math.Max(m_Center.Height, m_Woofer.Height);
             MaxHeight = Math.Max(MaxHeight, m_FrontLeft.Height);
             MaxHeight = Math.Max(MaxHeight, m_FrontRight.Height);
             MaxHeight = Math.Max(MaxHeight, m_BackLeft.Height);
@@ -1068,7 +1062,7 @@ namespace APO_CPL
             MaxHeight = Math.Max(MaxHeight, m_SideRight.Height);
 
             m_SpeakerUIMaxLength = Math.Max(MaxLength, MaxHeight);
-            m_DistanceRatio = (double)((m_SoundField.Width - m_SpeakerUIMaxLength) / 2) / (double)MaxDistance;
+            m_DistanceRatio = (m_SoundField.Width - m_SpeakerUIMaxLength) / 2 / MaxDistance;
 
             m_TimerClock.Interval = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(m_UI.Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat));
 
@@ -1087,5 +1081,5 @@ namespace APO_CPL
             }
         }
 
-    }    // end of class apoSpeakerVirtual
-} // end of namespace APO_CPL
+    }
+}
