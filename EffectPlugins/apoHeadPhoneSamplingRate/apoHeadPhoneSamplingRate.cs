@@ -78,7 +78,7 @@ namespace APO_CPL
             }
             m_BtnFrequency[m_FrequencyValueIndex[EndpointObject.m_SampleRate]].IsChecked = true;
             m_BtnBitDepth[m_BitDepthValueIndex[EndpointObject.m_BitDepth]].IsChecked = true;
-            if ((arg2 != null) && (arg2.Equals(256) || arg2.Equals(-1)))
+            if ((arg2 != null) && (arg2.Equals(GlobalClass.CB_EVENT_DEVICE_FORMAT) || arg2.Equals(-1)))
             {
                 FormatSupportCheck();
             }
