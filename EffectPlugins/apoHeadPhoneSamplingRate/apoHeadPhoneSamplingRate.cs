@@ -85,18 +85,18 @@ namespace APO_CPL
         }
         private void FormatSupportCheck()
         {
-            Object m_RetData = null;
-            Boolean m_CHecker = false;
+            Object value = null;
+            Boolean bitDepthUnsupported = false;
             for (Int32 i = 0; i < m_BtnBitDepth.Length; ++i)
             {
-                m_RetData = null;
-                GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportFormat", new Object[] { (UInt16)2, Convert.ToUInt16(m_BtnBitDepth[i].Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat), EndpointObject.m_SampleRate }, ref m_RetData, typeof(Int32), 0, false);
+                value = null;
+                GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportFormat", new Object[] { (UInt16)2, Convert.ToUInt16(m_BtnBitDepth[i].Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat), EndpointObject.m_SampleRate }, ref value, typeof(Int32), 0, false);
                 m_CanvasBitDepth[i].Height = 0;
                 m_CanvasBitDepth[i].Width = 0;
                 m_CanvasBitDepth[i].Visibility = Visibility.Collapsed;
                 try
                 {
-                    m_BtnBitDepth[i].IsEnabled = Convert.ToBoolean(m_RetData, GlobalClass.NumberFormatBy_enUS.NumberFormat);
+                    m_BtnBitDepth[i].IsEnabled = Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                     if (m_BtnBitDepth[i].IsEnabled.Equals(true))
                     {
                         m_CanvasBitDepth[i].Height = 25;
@@ -104,14 +104,14 @@ namespace APO_CPL
                         m_CanvasBitDepth[i].Visibility = Visibility.Visible;
                     }
                     else
-                        m_CHecker = true;
+                        bitDepthUnsupported = true;
                 }
                 catch (Exception)
                 {
                     m_BtnBitDepth[i].IsEnabled = false;
                 }
             }
-            if (m_CHecker.Equals(true))
+            if (bitDepthUnsupported.Equals(true))
             {
                 for (Int32 i = 0; i < m_BtnBitDepth.Length; ++i)
                 {
@@ -123,14 +123,14 @@ namespace APO_CPL
             }
             for (Int32 i = 0; i < m_BtnFrequency.Length; ++i)
             {
-                m_RetData = null;
-                GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportFormat", new Object[] { (UInt16)2, EndpointObject.m_BitDepth, Convert.ToUInt32(m_BtnFrequency[i].Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat) }, ref m_RetData, typeof(Int32), 0, false);
+                value = null;
+                GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "IsSupportFormat", new Object[] { (UInt16)2, EndpointObject.m_BitDepth, Convert.ToUInt32(m_BtnFrequency[i].Tag, GlobalClass.NumberFormatBy_enUS.NumberFormat) }, ref value, typeof(Int32), 0, false);
                 m_CanvasFrequency[i].Height = 0;
                 m_CanvasFrequency[i].Width = 0;
                 m_CanvasFrequency[i].Visibility = Visibility.Collapsed;
                 try
                 {
-                    m_BtnFrequency[i].IsEnabled = Convert.ToBoolean(m_RetData, GlobalClass.NumberFormatBy_enUS.NumberFormat);
+                    m_BtnFrequency[i].IsEnabled = Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                     if (m_BtnFrequency[i].IsEnabled.Equals(true))
                     {
                         m_CanvasFrequency[i].Height = 25;
