@@ -85,7 +85,7 @@ namespace APO_CPL
         }
         private void FormatSupportCheck()
         {
-            Object value = null;
+            Object value;
             Boolean bitDepthUnsupported = false;
             for (Int32 i = 0; i < m_BtnBitDepth.Length; ++i)
             {
