@@ -4,8 +4,6 @@ namespace APO_CPL
     using System.Windows;
     using System.Windows.Controls;
     using System.Collections.Generic;
-    using Microsoft.Win32;
-    using System.Windows.Interop;
 
     public class apoHeadPhoneEM : IAPOInterface
     {
