@@ -3,9 +3,7 @@ namespace APO_CPL
     using System;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Media.Animation;
     using System.Collections;
-    using System.Resources;
     using System.Collections.Generic;
     using System.Threading;
     using System.Windows.Threading;
