@@ -41,7 +41,7 @@ namespace APO_CPL
             m_DataFlow = EDataFlow.RenderingDevice;
             m_JackType = FormFactor.Headphone;
 
-            //Step 1. settup Properties Add m_PropertySet
+            //settup Properties Add m_PropertySet
             m_PropertySet = new Dictionary<int, ProfilePropertySet>();
             m_PropertySet.Add(0, new ProfilePropertySet("Enable_CONLAB_HPSPK_LFX", "", typeof(uint), (uint)0, "", null));
             m_PropertySet.Add(1, new ProfilePropertySet("CONLAB_HPSPK_USEHP", "", typeof(uint), (uint)0, "", null));
@@ -50,7 +50,7 @@ namespace APO_CPL
             m_PropertySet.Add(4, new ProfilePropertySet("CONLAB_HPSPK_SPKANGLE", "", typeof(uint), (uint)3, "", null));
             m_PropertySet.Add(5, new ProfilePropertySet("Enable_Channel_COPY_LFX", "", typeof(uint), (uint)0, "", null));          
 
-            //Step 2. settup EnablePropertyName EnableExeName
+            //settup EnablePropertyName EnableExeName
 
 
             EnablePropertyName = new string[1, 2];
