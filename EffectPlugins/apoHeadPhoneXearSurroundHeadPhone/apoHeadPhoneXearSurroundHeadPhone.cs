@@ -288,14 +288,14 @@ namespace APO_CPL
         }
         private void ChannelsSetting_Click(object sender, RoutedEventArgs e)
         {
-            IAPOInterface m_Obj = null;
+            IAPOInterface apoEffect = null;
             for (int i = 0; i < EndpointObject.m_APOEffects.Count; i++)
             {
-                m_Obj = ((IAPOInterface)EndpointObject.m_APOEffects[i]);
+                apoEffect = ((IAPOInterface)EndpointObject.m_APOEffects[i]);
 
-                if (m_Obj.Name.Equals("SpeakerSetting"))
+                if (apoEffect.Name.Equals("SpeakerSetting"))
                 {
-                    ((MainWindow)GlobalClass.MainWindow).JackPopupMenu_Click(m_Obj.m_UI.Resources["TitleBtn"], null);
+                    ((MainWindow)GlobalClass.MainWindow).JackPopupMenu_Click(apoEffect.m_UI.Resources["TitleBtn"], null);
                     break;
                 }
             }
