@@ -84,7 +84,7 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(EndpointObject.DevInfo, m_PropertySet[0].Name, null, ref oValue, typeof(UInt32), (UInt32)0);
             m_BtnEnableXearSurroundHeadPhone.IsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
 
-            int result = 0;
+            int result;
 
             result = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DevChannelNumControl", null, ref oValue, typeof(UInt16), (UInt16)2);           
                                  
@@ -288,7 +288,7 @@ namespace APO_CPL
         }
         private void ChannelsSetting_Click(object sender, RoutedEventArgs e)
         {
-            IAPOInterface apoEffect = null;
+            IAPOInterface apoEffect;
             for (int i = 0; i < EndpointObject.m_APOEffects.Count; i++)
             {
                 apoEffect = ((IAPOInterface)EndpointObject.m_APOEffects[i]);
