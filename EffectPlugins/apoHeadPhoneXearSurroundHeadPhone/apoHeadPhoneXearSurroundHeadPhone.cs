@@ -3,9 +3,7 @@ namespace APO_CPL
     using System;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Media.Animation;
     using System.Collections;
-    using System.Resources;
     using System.Collections.Generic;
     using System.Threading;
     using System.Windows.Threading;
@@ -43,7 +41,7 @@ namespace APO_CPL
             m_DataFlow = EDataFlow.RenderingDevice;
             m_JackType = FormFactor.Headphone;
 
-            //Step 1. settup Properties Add m_PropertySet
+            //settup Properties Add m_PropertySet
             m_PropertySet = new Dictionary<int, ProfilePropertySet>();
             m_PropertySet.Add(0, new ProfilePropertySet("Enable_CONLAB_HPSPK_LFX", "", typeof(uint), (uint)0, "", null));
             m_PropertySet.Add(1, new ProfilePropertySet("CONLAB_HPSPK_USEHP", "", typeof(uint), (uint)0, "", null));
@@ -52,7 +50,7 @@ namespace APO_CPL
             m_PropertySet.Add(4, new ProfilePropertySet("CONLAB_HPSPK_SPKANGLE", "", typeof(uint), (uint)3, "", null));
             m_PropertySet.Add(5, new ProfilePropertySet("Enable_Channel_COPY_LFX", "", typeof(uint), (uint)0, "", null));          
 
-            //Step 2. settup EnablePropertyName EnableExeName
+            //settup EnablePropertyName EnableExeName
 
 
             EnablePropertyName = new string[1, 2];
@@ -86,7 +84,7 @@ namespace APO_CPL
             GlobalClass.GetPropertyValue(EndpointObject.DevInfo, m_PropertySet[0].Name, null, ref oValue, typeof(UInt32), (UInt32)0);
             m_BtnEnableXearSurroundHeadPhone.IsChecked = Convert.ToBoolean(oValue, GlobalClass.NumberFormatBy_enUS.NumberFormat);
 
-            int result = 0;
+            int result;
 
             result = GlobalClass.GetPropertyValue(EndpointObject.DevInfo, "DevChannelNumControl", null, ref oValue, typeof(UInt16), (UInt16)2);           
                                  
@@ -290,14 +288,14 @@ namespace APO_CPL
         }
         private void ChannelsSetting_Click(object sender, RoutedEventArgs e)
         {
-            IAPOInterface m_Obj = null;
+            IAPOInterface apoEffect;
             for (int i = 0; i < EndpointObject.m_APOEffects.Count; i++)
             {
-                m_Obj = ((IAPOInterface)EndpointObject.m_APOEffects[i]);
+                apoEffect = ((IAPOInterface)EndpointObject.m_APOEffects[i]);
 
-                if (m_Obj.Name.Equals("SpeakerSetting"))
+                if (apoEffect.Name.Equals("SpeakerSetting"))
                 {
-                    ((MainWindow)GlobalClass.MainWindow).JackPopupMenu_Click(m_Obj.m_UI.Resources["TitleBtn"], null);
+                    ((MainWindow)GlobalClass.MainWindow).JackPopupMenu_Click(apoEffect.m_UI.Resources["TitleBtn"], null);
                     break;
                 }
             }
