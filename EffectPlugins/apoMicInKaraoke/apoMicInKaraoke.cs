@@ -166,7 +166,7 @@ namespace APO_CPL
 
         private void EnableMircophoneEffectsBtn_Click(object sender, RoutedEventArgs e)
         {
-            if (m_EnableMircophoneEffectsBtn.IsChecked == true && true == m_EnableMircophoneEffectsBtn.IsChecked)
+            if (m_EnableMircophoneEffectsBtn.IsChecked == true)
             {
                 GlobalClass.SetPropertyValue(EndpointObject.DevInfo, m_PropertySet[3].Name, Convert.ToUInt32(false, GlobalClass.NumberFormatBy_enUS.NumberFormat));
             }
@@ -186,7 +186,7 @@ namespace APO_CPL
 
         private void EnableMagicVoice_Click(object sender, RoutedEventArgs e)
         {
-            if (m_EnableMagicVoiceBtns.IsChecked == true && true == m_EnableMagicVoiceBtns.IsChecked)
+            if (m_EnableMagicVoiceBtns.IsChecked == true)
             {
                 GlobalClass. SetPropertyValue(EndpointObject.DevInfo, m_PropertySet[1].Name, Convert.ToUInt32(false, GlobalClass.NumberFormatBy_enUS.NumberFormat));
             }
@@ -210,7 +210,7 @@ namespace APO_CPL
 
         private void BtnMEReset_Click(object sender, RoutedEventArgs e)
         {
-            if (m_EnableMircophoneEffectsBtn.IsChecked == true && true == m_EnableMircophoneEffectsBtn.IsChecked)
+            if (m_EnableMircophoneEffectsBtn.IsChecked == true)
             {
                 GlobalClass.SetPropertyValue(EndpointObject.DevInfo, m_PropertySet[2].Name, Convert.ToUInt32(0, GlobalClass.NumberFormatBy_enUS.NumberFormat));
             }
