@@ -98,7 +98,7 @@ namespace APO_CPL
                 {
                     m_BtnBitDepth[i].IsEnabled = System.Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     m_BtnBitDepth[i].IsEnabled = false;
                 }
@@ -111,7 +111,7 @@ namespace APO_CPL
                 {
                     m_BtnFrequency[i].IsEnabled = System.Convert.ToBoolean(value, GlobalClass.NumberFormatBy_enUS.NumberFormat);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     m_BtnFrequency[i].IsEnabled = false;
                 }
