@@ -1208,7 +1208,7 @@ namespace APO_CPL
         {
             #region Local Variable declaration
             IEndpointInterface endpoint;
-            IAPOInterface      asfeffect;
+            IAPOInterface      apoEffect;
 
             DEVICEINFO         tempdev;
 
@@ -1381,11 +1381,11 @@ namespace APO_CPL
                 #region Remove all Asuio feature from Visuial Tree
                 for (int j = endpoint.m_APOEffects.Count - 1; j > -1; j--)
                 {
-                    asfeffect = (IAPOInterface)endpoint.m_APOEffects[j];
-                    ISkinUIElement.RemoveFromVisualTree(asfeffect.m_UI);
-                    ISkinUIElement.RemoveFromVisualTree((FrameworkElement)asfeffect.m_UI.Resources["TitleBtn"]);
+                    apoEffect = (IAPOInterface)endpoint.m_APOEffects[j];
+                    ISkinUIElement.RemoveFromVisualTree(apoEffect.m_UI);
+                    ISkinUIElement.RemoveFromVisualTree((FrameworkElement)apoEffect.m_UI.Resources["TitleBtn"]);
                     endpoint.m_APOEffects.RemoveAt(j);
-                    asfeffect = null;
+                    apoEffect = null;
                 }
                 #endregion
 
@@ -1578,12 +1578,12 @@ namespace APO_CPL
                 int count = 0;
                 for (int j = 0; j < endpoint.m_APOEffects.Count; j++)
                 {
-                    IAPOInterface asfe = (IAPOInterface)endpoint.m_APOEffects[j];
+                    IAPOInterface apoEffect = (IAPOInterface)endpoint.m_APOEffects[j];
 
-                    if (asfe.m_IsSupported)
+                    if (apoEffect.m_IsSupported)
                     {
-                        asfe.m_TitleBtn.Click -= new RoutedEventHandler(m_MainWindow.JackPopupMenu_Click);
-                        asfe.m_TitleBtn.Click += new RoutedEventHandler(m_MainWindow.JackPopupMenu_Click);
+                        apoEffect.m_TitleBtn.Click -= new RoutedEventHandler(m_MainWindow.JackPopupMenu_Click);
+                        apoEffect.m_TitleBtn.Click += new RoutedEventHandler(m_MainWindow.JackPopupMenu_Click);
 
                         if ((count % JackPopupMenuMaximumRows) == 0)
                         {
@@ -1598,20 +1598,20 @@ namespace APO_CPL
                             g.RowDefinitions.Add(row);
                         }
 
-                        Grid TitleParent = (Grid)asfe.m_TitleBtn.Parent;
+                        Grid TitleParent = (Grid)apoEffect.m_TitleBtn.Parent;
 
                         if ((TitleParent != null))
                         {
-                            if (TitleParent.Children.Contains(asfe.m_TitleBtn))
+                            if (TitleParent.Children.Contains(apoEffect.m_TitleBtn))
                             {
-                                TitleParent.Children.Remove(asfe.m_TitleBtn);
+                                TitleParent.Children.Remove(apoEffect.m_TitleBtn);
                             }
                             TitleParent = null;
                         }
 
-                        g.Children.Add(asfe.m_TitleBtn);
-                        Grid.SetRow(asfe.m_TitleBtn, count % (int)JackPopupMenuMaximumRows);
-                        Grid.SetColumn(asfe.m_TitleBtn, (int)Math.Floor((double)(count / JackPopupMenuMaximumRows)));
+                        g.Children.Add(apoEffect.m_TitleBtn);
+                        Grid.SetRow(apoEffect.m_TitleBtn, count % (int)JackPopupMenuMaximumRows);
+                        Grid.SetColumn(apoEffect.m_TitleBtn, (int)Math.Floor((double)(count / JackPopupMenuMaximumRows)));
                         count++;
                     }
                 }
@@ -1636,15 +1636,15 @@ namespace APO_CPL
                 IEndpointInterface endpoint = (IEndpointInterface)GlobalClass.EndpointList[i];
                 for (int j = 0; j < endpoint.m_APOEffects.Count; j++)
                 {
-                    IAPOInterface asfe = (IAPOInterface)endpoint.m_APOEffects[j];
-                    asfe.m_UI.SetValue(System.Windows.Controls.UserControl.VisibilityProperty, Visibility.Hidden);
+                    IAPOInterface apoEffect = (IAPOInterface)endpoint.m_APOEffects[j];
+                    apoEffect.m_UI.SetValue(System.Windows.Controls.UserControl.VisibilityProperty, Visibility.Hidden);
 
-                    Grid AsfeParent = (Grid)asfe.m_UI.Parent;
-                    if ((AsfeParent != null) && AsfeParent.Children.Contains(asfe.m_UI))
+                    Grid AsfeParent = (Grid)apoEffect.m_UI.Parent;
+                    if ((AsfeParent != null) && AsfeParent.Children.Contains(apoEffect.m_UI))
                     {
-                        AsfeParent.Children.Remove(asfe.m_UI);
+                        AsfeParent.Children.Remove(apoEffect.m_UI);
                     }
-                    FrameContent.Children.Add(asfe.m_UI);
+                    FrameContent.Children.Add(apoEffect.m_UI);
                 }
             }
         }
@@ -1668,8 +1668,8 @@ namespace APO_CPL
                     IEndpointInterface endpoint = (IEndpointInterface)GlobalClass.EndpointList[j];
                     for (int k = 0; k < endpoint.m_APOEffects.Count; k++)
                     {
-                        IAPOInterface asfe = (IAPOInterface)endpoint.m_APOEffects[k];
-                        asfe.EffectSync(ComponentType, (int)EventId);
+                        IAPOInterface apoEffect = (IAPOInterface)endpoint.m_APOEffects[k];
+                        apoEffect.EffectSync(ComponentType, (int)EventId);
                     }
                 }
             }
@@ -1821,7 +1821,7 @@ namespace APO_CPL
         public void UIReload()
         {
             IEndpointInterface endpoint;
-            IAPOInterface      asfe;
+            IAPOInterface      apoEffect;
 
             LoadDevice();
             UpdateEndpointInterface();
@@ -1850,8 +1850,8 @@ namespace APO_CPL
                         endpoint = (IEndpointInterface)GlobalClass.EndpointList[i];
                         for (int j = 0; j < endpoint.m_APOEffects.Count; j++)
                         {
-                            asfe = (IAPOInterface)endpoint.m_APOEffects[j];
-                            asfe.EffectSync(0, -2);
+                            apoEffect = (IAPOInterface)endpoint.m_APOEffects[j];
+                            apoEffect.EffectSync(0, -2);
                         }
                     }
                     #endregion           
@@ -1906,7 +1906,7 @@ namespace APO_CPL
         public void SaveUIFunctionToProfile()
         {
             IEndpointInterface endpoint;
-            IAPOInterface asfe;
+            IAPOInterface apoEffect;
 
             string content = "<Profile Name=\"Backup\">\r\n";
 
@@ -1919,9 +1919,9 @@ namespace APO_CPL
                 content += "\t<Endpoint Name=\"" + endpoint.DevInfo.JackType.ToString() + "\" DataFlow=\"" + DF + "\">\r\n";
                 for (int j = 0; j < endpoint.m_APOEffects.Count; j++)
                 {
-                    asfe = (IAPOInterface)endpoint.m_APOEffects[j];
+                    apoEffect = (IAPOInterface)endpoint.m_APOEffects[j];
 
-                    content += ((ISkinUIElement)asfe).GenerateXMLUIFunctionString();
+                    content += ((ISkinUIElement)apoEffect).GenerateXMLUIFunctionString();
                 }
                 content += "\t</Endpoint>\r\n\r\n";
             }
@@ -1952,7 +1952,7 @@ namespace APO_CPL
         public void SaveCurrentSettingToProfile(string FileName, string ProfileName)
         {
             IEndpointInterface endpoint;
-            IAPOInterface asfe;
+            IAPOInterface apoEffect;
 
             string content = "<Profile Name=\"" + ProfileName + "\">\r\n";
 
@@ -1965,9 +1965,9 @@ namespace APO_CPL
                 content += "\t<Endpoint Name=\"" + endpoint.DevInfo.JackType.ToString() + "\" DataFlow=\"" + DF + "\">\r\n";
                 for (int j = 0; j < endpoint.m_APOEffects.Count; j++)
                 {
-                    asfe = (IAPOInterface)endpoint.m_APOEffects[j];
+                    apoEffect = (IAPOInterface)endpoint.m_APOEffects[j];
 
-                    content += asfe.GenerateXMLPropertyString();
+                    content += apoEffect.GenerateXMLPropertyString();
                 }
                 content += "\t</Endpoint>\r\n\r\n";
             }
@@ -2018,7 +2018,7 @@ namespace APO_CPL
 
             XmlNode node = null;
             IEndpointInterface endpoint = null;
-            IAPOInterface asfe = null;
+            IAPOInterface apoEffect = null;
             XmlAttribute jackname = null;
             XmlAttribute dataflow = null;
             string DF = "";
@@ -2039,10 +2039,10 @@ namespace APO_CPL
                         {
                             for (int l = 0; l < endpoint.m_APOEffects.Count; l++)
                             {
-                                asfe = (IAPOInterface)endpoint.m_APOEffects[l];
-                                if (node.ChildNodes[k].Attributes.GetNamedItem("Name").Value.Equals(((ISkinUIElement)asfe).Name))
+                                apoEffect = (IAPOInterface)endpoint.m_APOEffects[l];
+                                if (node.ChildNodes[k].Attributes.GetNamedItem("Name").Value.Equals(((ISkinUIElement)apoEffect).Name))
                                 {
-                                    ((ISkinUIElement)asfe).SetPropertyValue(node.ChildNodes[k].OuterXml);
+                                    ((ISkinUIElement)apoEffect).SetPropertyValue(node.ChildNodes[k].OuterXml);
                                     break;
                                 }
                             }
@@ -2058,8 +2058,8 @@ namespace APO_CPL
                 endpoint = (IEndpointInterface)GlobalClass.EndpointList[j];
                 for (int k = 0; k < endpoint.m_APOEffects.Count; k++)
                 {
-                    asfe = (IAPOInterface)endpoint.m_APOEffects[k];
-                    asfe.EffectSync( 0, -2);
+                    apoEffect = (IAPOInterface)endpoint.m_APOEffects[k];
+                    apoEffect.EffectSync( 0, -2);
                 }
             }
             #endregion  
